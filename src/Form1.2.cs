@@ -1,6 +1,3 @@
-using AGCWindows;
-using Clocklib;
-using ZalleDor.Interfaces;
 using Microsoft.VisualBasic;
 using OmniRigX;
 using System;

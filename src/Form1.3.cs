@@ -563,7 +563,7 @@ namespace ZalleDor
                 }
                 SaveColumnWidthDXSpots3();
 
-                Variables.ApplicationClosing = true;
+                MainWorker.FinalClosingProcedures();
                 N3FJPTCP.Close();
                 N3FJPAPIClient.CloseClient();
                 FormResize.SaveFormLocationAndSize(this, MainWorker.userPathSettings + "\\" + this.Name + ".xml", Variables.ResetFormWidthandHeight);

@@ -11,7 +11,6 @@
  */
 namespace ZalleDor
 {
-    using Telvalin;
     using System;
     using System.IO;
 

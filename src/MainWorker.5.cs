@@ -12,7 +12,6 @@ using System.Linq;
 using System.IO;
 using System.Linq.Expressions;
 using System.Windows.Forms;
-using DXCC;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Threading;
@@ -162,9 +161,9 @@ namespace ZalleDor
                     // connection warning.
                     bool SuccessfulAccessConnection = false;
                     if (StayOpen == 0)
-                        SuccessfulAccessConnection = Data_Access.AccessDatabaseManager.SendSQLCommandResetCounter(userPathFile, sCommand);
+                        SuccessfulAccessConnection = AccessDatabaseManager.SendSQLCommandResetCounter(userPathFile, sCommand);
                     if (StayOpen == 1)
-                        SuccessfulAccessConnection = Data_Access.AccessDatabaseManager.SendSQLCommandStayOpen(sCommand);
+                        SuccessfulAccessConnection = AccessDatabaseManager.SendSQLCommandStayOpen(sCommand);
                     if ( SuccessfulAccessConnection == true ) 
                     {
                         // The backup flag is raised only after a send that reports success.
@@ -218,10 +217,10 @@ namespace ZalleDor
                 "', fldSPC='" + SNSQC(qso.fldSPC) + "', fldSPCNum='" + SNSQC(qso.fldSPCNum) + "', fldState='" + SNSQC(qso.fldState) + "', fldStation='" + SNSQC(qso.fldStation) + "', fldTenTen='" + SNSQC(qso.fldTenTen) +
                 "', fldTimeOffStr='" + SNSQC(qso.fldTimeOffStr) + "', fldTimeOnStr='" + SNSQC(qso.fldTimeOnStr) + "', fldTransmitterID='" + SNSQC(qso.fldTransmitterID) + "' where fldPrimaryKey=" + qPrimaryKey.ToString();
 
-            Data_Access.AccessDatabaseManager.SendSQLCommandResetCounter(qFilePath, sCommand);
+            AccessDatabaseManager.SendSQLCommandResetCounter(qFilePath, sCommand);
             // The database update runs first, then WriteEditDeleteFile with false, then
             // WSJTWorker.Reindex, one after another on the calling thread.
-            bool resultWriteEditDelete = WriteEditDeleteFile(qFilePath, false);
+            WriteEditDeleteFile(qFilePath, false);
             WSJTWorker.Reindex();   
         }
 
@@ -242,9 +241,9 @@ namespace ZalleDor
                 // Locks are taken as SpinLock first and then the list, the same order
                 // UpdateLogFile uses. Keeping that order prevents the two from deadlocking each
                 // other.
-                lock (MainWorker.QSOList.QSOlist)
+                lock (QSOList.QSOlist)
                 {
-                    MainWorker.QSOList.QSOlist.Clear();
+                    QSOList.QSOlist.Clear();
                 }
             }
 
@@ -252,15 +251,15 @@ namespace ZalleDor
             {
                 // The fldCall index is created only when it is missing, so later opens skip the
                 // CREATE INDEX.
-                if (Data_Access.AccessDatabaseManager.DetermineIfIndexExists(userPathFile, "tblContacts", "Index_fldCall") == false)
+                if (AccessDatabaseManager.DetermineIfIndexExists(userPathFile, "tblContacts", "Index_fldCall") == false)
                 {
-                    Data_Access.AccessDatabaseManager.AddIndexToFieldInFile(userPathFile, "CREATE INDEX Index_fldCall ON tblContacts (fldCall)");
+                    AccessDatabaseManager.AddIndexToFieldInFile(userPathFile, "CREATE INDEX Index_fldCall ON tblContacts (fldCall)");
                 }
 
                 // Ordering by key makes the last row read the highest key, which UpdateLogFile
                 // relies on as its starting point.
                 string sCommand = "select * from tblcontacts" + " order by fldPrimaryKey";
-                DataSet ds = Data_Access.AccessDatabaseManager.GetDatasetResetCounter(userPathFile, sCommand);
+                DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, sCommand);
                 try
                 {
                     // The totals are zeroed before UpdateScoreTotals adds each row again; without
@@ -339,7 +338,7 @@ namespace ZalleDor
                         // Fetches only rows newer than the last loaded key, in key order, so they
                         // are appended in the same order the list already keeps.
                         string sCommand = "select * from tblcontacts where fldPrimaryKey>" + LastLoadedPrimaryKey.ToString() + " order by fldPrimaryKey";
-                        DataSet ds = Data_Access.AccessDatabaseManager.GetDatasetResetCounter(userPathFile, sCommand);
+                        DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, sCommand);
                         try
                         {
                             LastLoadedPrimaryKey = 0;
@@ -354,7 +353,7 @@ namespace ZalleDor
                                     {
                                         PopulateListQSORecordFromDatarow(Row, qso);
                                     }
-                                    MainWorker.QSOList.QSOlist.Add(qso);
+                                    QSOList.QSOlist.Add(qso);
                                     UpdateScoreTotals(qso);
                                     LastLoadedPrimaryKey = qso.fldPrimaryKey;
                                 }
@@ -389,12 +388,12 @@ namespace ZalleDor
         {
             lock (QSOListTemp.QSOlistTemp)
             {
-                MainWorker.QSOListTemp.QSOlistTemp.Clear();
+                QSOListTemp.QSOlistTemp.Clear();
             }
 
             if (ApplicationPath.FileExists(ConnectionString) == true)
             {
-                DataSet ds = Data_Access.AccessDatabaseManager.GetDatasetResetCounter(userPathFile, SQLString);
+                DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, SQLString);
 
 
                 // An empty result leaves the temporary list empty after the clear above.
@@ -408,7 +407,7 @@ namespace ZalleDor
                             PopulateListQSORecordFromDatarow(Row, qso);
                         }
 
-                        MainWorker.QSOListTemp.QSOlistTemp.Add(qso);
+                        QSOListTemp.QSOlistTemp.Add(qso);
 
                     }
                 }
@@ -524,7 +523,7 @@ namespace ZalleDor
         /// </summary>
         public static void ListCallsInMainList(Form f, ListView l, int t)
         {
-            QSOListTemp.QSOlistTemp = MainWorker.QSOList.QSOlist.ToList();
+            QSOListTemp.QSOlistTemp = QSOList.QSOlist.ToList();
 
             RefreshListView(l);
 
@@ -557,7 +556,7 @@ namespace ZalleDor
             // One array is refilled on every pass; only slots 0 to 8 are ever assigned.
             string[] sCalls = new string[12];
 
-            lock (MainWorker.DXSpotsListACLog.DXSpotslist)
+            lock (DXSpotsListACLog.DXSpotslist)
             {
                 FormFunctions.SetClearListView(f, l);
             }

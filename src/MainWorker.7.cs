@@ -16,7 +16,6 @@ using System.Data;
 using System.Windows.Forms;
 using System.Linq;
 using System.Net;
-using Errors=TelvalinErrorHandling.Error;
 using System.Net.Mail;
 using System.Net.Http;
 using System.Threading;

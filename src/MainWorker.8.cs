@@ -49,7 +49,6 @@ namespace ZalleDor
         public static string userPathFile = "";
         public static string ProgramDataPathSettings = "";
 
-        public delegate void DXSpotForLargeList(ListViewItem lv);
 
         public static int CCounter = 0;
         public static int LastLoadedPrimaryKeyNumberIncrement = 0;
@@ -104,7 +103,6 @@ namespace ZalleDor
         /// </summary>
         public static string WebsiteStoredSettings = "";
 
-        public delegate void EnterComplete();
 
 
         public static  bool DontAskAgain = false;
@@ -133,7 +131,6 @@ namespace ZalleDor
 
         private static object SpinLock = new Object();
          
-        public delegate void NoteListUpdated();
 
 
 

@@ -1,0 +1,70 @@
+/*
+ * Posts the station's running contest status to an online status page at a set interval. The
+ * settings (Enabled, URL, IntervalMinutes) are read from WebContestStatus.xml in the settings
+ * folder; without that file the uploader stays off. MinuteTick is driven by Form1's minute timer.
+ */
+using System;
+using System.Windows.Forms;
+
+namespace ZalleDor
+{
+    class WebContestStatusUploader
+    {
+        private static bool Enabled = false;
+        private static string URL = "";
+        private static int IntervalMinutes = 10;
+        private static int MinutesSinceLastPost = 0;
+
+        #region Load Preferences
+        public static void LoadPreferences()
+        {
+            string path = MainWorker.userPathSettings + "\\WebContestStatus.xml";
+            if (!ApplicationPath.FileExists(path))
+            {
+                return;
+            }
+            try
+            {
+                UserPreferencesGeneric settings = new UserPreferencesGeneric();
+                settings.LoadSettingsFile(path);
+                bool.TryParse(settings.GetUserPerferences("Enabled"), out Enabled);
+                URL = settings.GetUserPerferences("URL");
+                int minutes;
+                // A missing or non-positive interval keeps the default.
+                if (int.TryParse(settings.GetUserPerferences("IntervalMinutes"), out minutes) && minutes > 0)
+                {
+                    IntervalMinutes = minutes;
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error loading the online status settings.\r\n\r\n" + ex.Message, "Error Loading Settings", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+        #endregion
+
+        #region Minute Tick
+        /// <summary>
+        /// Counts the minutes and posts once the interval is reached; does nothing while off.
+        /// </summary>
+        public static void MinuteTick()
+        {
+            if (!Enabled || URL.Length == 0)
+            {
+                return;
+            }
+            MinutesSinceLastPost++;
+            if (MinutesSinceLastPost >= IntervalMinutes)
+            {
+                MinutesSinceLastPost = 0;
+                PostStatus();
+            }
+        }
+
+        private static void PostStatus()
+        {
+            throw new NotImplementedException();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,74 @@
+/*
+ * Stand-in for OmniRig, the COM rig-control server (its interop namespace OmniRigX), which does
+ * not exist off Windows. It keeps the COM object model's names (OmniRigX server, Rig1 and Rig2
+ * of type RigX, the RigParamX and RigStatusX values) but holds one simulated rig per slot in
+ * memory: frequency in Hz, mode and transmit state. Only the members RigInterface uses are here.
+ */
+namespace OmniRigX
+{
+    /// <summary>
+    /// Parameter values as OmniRig reports them for mode and transmit state.
+    /// </summary>
+    public enum RigParamX
+    {
+        PM_UNKNOWN = 0x00000001,
+        PM_RX = 0x00200000,
+        PM_TX = 0x00400000,
+        PM_CW_U = 0x00800000,
+        PM_CW_L = 0x01000000,
+        PM_SSB_U = 0x02000000,
+        PM_SSB_L = 0x04000000,
+        PM_DIG_U = 0x08000000,
+        PM_DIG_L = 0x10000000,
+        PM_AM = 0x20000000,
+        PM_FM = 0x40000000
+    }
+
+    /// <summary>
+    /// Link state of a rig as OmniRig reports it.
+    /// </summary>
+    public enum RigStatusX
+    {
+        ST_NOTCONFIGURED = 0,
+        ST_DISABLED = 1,
+        ST_PORTBUSY = 2,
+        ST_NOTRESPONDING = 3,
+        ST_ONLINE = 4
+    }
+
+    /// <summary>
+    /// One simulated rig. It answers at once and keeps whatever the program sets.
+    /// </summary>
+    public class RigX
+    {
+        public int Freq = 14200000;
+        public RigParamX Mode = RigParamX.PM_SSB_U;
+        public RigParamX Tx = RigParamX.PM_RX;
+        public RigStatusX Status = RigStatusX.ST_ONLINE;
+
+        public string StatusStr
+        {
+            get { return Status == RigStatusX.ST_ONLINE ? "On-line" : "Rig is not on-line"; }
+        }
+    }
+
+    /// <summary>
+    /// The server object. Like the COM server, every instance talks to the same two rigs, so the
+    /// rig state lives on after the program lets go of one instance and makes another.
+    /// </summary>
+    public class OmniRigX
+    {
+        private static readonly RigX rig1 = new RigX();
+        private static readonly RigX rig2 = new RigX();
+
+        public RigX Rig1
+        {
+            get { return rig1; }
+        }
+
+        public RigX Rig2
+        {
+            get { return rig2; }
+        }
+    }
+}
