@@ -445,7 +445,7 @@ namespace ZalleDor
             lblEntryUserFrequency.Visible = false;
             webBrowser1.SendToBack();
 
-            this.Text = Constants.FullTitle;
+            UpdateTitleBar();
 
             List<string> myHeaders = new List<string>();
             List<int> myHeaderWidths = new List<int>();

@@ -414,6 +414,11 @@ namespace ZalleDor
         {
             try
             {
+                lblPossibleDuplicates.Text = DupeCheck.DupeCheckFromList(call.Text);
+                if (lblPossibleDuplicates.Text.Length > 0)
+                {
+                    PlayDuplicateSound();
+                }
                 if (!CheckIf2ndOr3rdIsNumeric(call.Text))
                 {
                     System.Media.SystemSounds.Beep.Play();
@@ -449,6 +454,16 @@ namespace ZalleDor
         {
             try
             {
+                // A contact with this call on the current band and mode is a duplicate: it is
+                // refused unless duplicates are allowed.
+                string dupe = DupeCheck.DupeCheckFromList(call.Text.Trim());
+                lblPossibleDuplicates.Text = dupe;
+                if (dupe.Length > 0 && !AllowDuplicates)
+                {
+                    PlayDuplicateSound();
+                    lblDialogue.Text = dupe;
+                    return false;
+                }
                 return true;
             }
             catch

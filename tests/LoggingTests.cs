@@ -1,0 +1,81 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ZalleDor.Tests
+{
+    [Collection("Program")]
+    public class LoggingTests
+    {
+        private static T Field<T>(Form1 f, string name)
+        {
+            return (T)typeof(Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+        }
+
+        [Fact]
+        public void ContactTypedIntoTheEntryFieldsIsListedAndStored()
+        {
+            StartTests.FreshProfile();
+            Form1 f = new Form1();
+            Variables.userCall = "W1AW";
+            Variables.userLatitude = 41.71;
+            Variables.userLongitude = 72.73;
+            QSOList.QSOlist.Clear();
+
+            Field<TextBox>(f, "txtEntryCall").Text = "JA1XYZ";
+            f.ActiveControl = Field<TextBox>(f, "txtEntryDate");
+            f.txtEntryCall_Leave(f, EventArgs.Empty);
+            Field<TextBox>(f, "txtEntryRSTS").Text = "599";
+            f.LogTheContact();
+
+            BackgroundWorker saver = Field<BackgroundWorker>(f, "backgroundWorker1");
+            for (int i = 0; i < 200 && saver.IsBusy; i++)
+            {
+                Thread.Sleep(25);
+                Application.DoEvents();
+            }
+
+            VariablesQSORecord qso = QSOList.QSOlist[QSOList.QSOlist.Count - 1];
+            Assert.Equal("JA1XYZ", qso.fldCall);
+            Assert.Equal("Japan", qso.fldCountryWorked);
+            Assert.Equal("25", qso.fldCQZone);
+            DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, "SELECT fldCall, fldCountryWorked, fldRstS FROM tblContacts");
+            Assert.Single(ds.Tables[0].Rows);
+            Assert.Equal("Japan", ds.Tables[0].Rows[0]["fldCountryWorked"]);
+            Assert.Equal("599", ds.Tables[0].Rows[0]["fldRstS"]);
+            f.Dispose();
+        }
+
+        [Fact]
+        public void DuplicateOnTheSameBandAndModeIsRefusedUnlessAllowed()
+        {
+            QSOList.QSOlist.Clear();
+            QSOList.QSOlist.Add(new VariablesQSORecord { fldCall = "K1ABC", fldBand = "20", fldModeContest = "PH", fldDateStr = "2026/12/18", fldTimeOnStr = "12:00", fldPrimaryKey = 7 });
+            Variables.currentMode = "SSB";
+            TextBox call = new TextBox { Text = "K1ABC" };
+            Label dialogue = new Label();
+            Label dupes = new Label();
+
+            MainWorker.AllowDuplicates = false;
+            Variables.currentBand = "20";
+            Assert.False(MainWorker.PreLogCheck(call, dialogue, dupes));
+            Assert.StartsWith("Duplicate!", dupes.Text);
+            Assert.Contains("Rec# 7", dialogue.Text);
+
+            MainWorker.AllowDuplicates = true;
+            Assert.True(MainWorker.PreLogCheck(call, dialogue, dupes));
+
+            MainWorker.AllowDuplicates = false;
+            Variables.currentBand = "40";
+            Assert.True(MainWorker.PreLogCheck(call, dialogue, dupes));
+            Variables.currentBand = "20";
+            Variables.currentMode = "CW";
+            Assert.True(MainWorker.PreLogCheck(call, dialogue, dupes));
+            QSOList.QSOlist.Clear();
+        }
+    }
+}
