@@ -778,7 +778,14 @@ namespace ZalleDor
         }
         private void ColorSectionsWorkedOnLoad()
         {
-
+            ResetSectionColors();
+            foreach (VariablesQSORecord qso in QSOList.QSOlist)
+            {
+                if (!string.IsNullOrEmpty(qso.fldSection))
+                {
+                    ColorSectionsWorkedSingle(qso.fldSection.ToUpper());
+                }
+            }
         }
         #endregion  
         #region "  Control Events                       "

@@ -134,7 +134,36 @@ namespace ZalleDor
         
         private void PopulaterMasterSectionList()
         {
-  
+            // The ARRL and RAC sections, one for each lblSec label, a line per call area. The two
+            // arrays are parallel, and LookupFullSectionName reads SectionCounter entries of them.
+            LookupSectionAbbreviation = new string[]
+            {
+                "CT", "EMA", "ME", "NH", "RI", "VT", "WMA",
+                "ENY", "NLI", "NNJ", "NNY", "SNJ", "WNY",
+                "DE", "EPA", "MDC", "WPA",
+                "AL", "GA", "KY", "NC", "NFL", "SC", "SFL", "WCF", "TN", "VA", "PR", "VI",
+                "AR", "LA", "MS", "NM", "NTX", "OK", "STX", "WTX",
+                "EB", "LAX", "ORG", "PAC", "SB", "SCV", "SDG", "SF", "SJV", "SV",
+                "AK", "AZ", "EWA", "ID", "MT", "NV", "OR", "UT", "WWA", "WY",
+                "MI", "OH", "WV",
+                "IL", "IN", "WI",
+                "CO", "IA", "KS", "MN", "MO", "NE", "ND", "SD",
+                "AB", "BC", "GH", "MB", "NB", "NL", "NS", "ONE", "ONN", "ONS", "PE", "QC", "SK", "TER"
+            };
+            LookupSectionName = new string[]
+            {
+                "Connecticut", "Eastern Massachusetts", "Maine", "New Hampshire", "Rhode Island", "Vermont", "Western Massachusetts",
+                "Eastern New York", "New York City - Long Island", "Northern New Jersey", "Northern New York", "Southern New Jersey", "Western New York",
+                "Delaware", "Eastern Pennsylvania", "Maryland - DC", "Western Pennsylvania",
+                "Alabama", "Georgia", "Kentucky", "North Carolina", "Northern Florida", "South Carolina", "Southern Florida", "West Central Florida", "Tennessee", "Virginia", "Puerto Rico", "Virgin Islands",
+                "Arkansas", "Louisiana", "Mississippi", "New Mexico", "North Texas", "Oklahoma", "South Texas", "West Texas",
+                "East Bay", "Los Angeles", "Orange", "Pacific", "Santa Barbara", "Santa Clara Valley", "San Diego", "San Francisco", "San Joaquin Valley", "Sacramento Valley",
+                "Alaska", "Arizona", "Eastern Washington", "Idaho", "Montana", "Nevada", "Oregon", "Utah", "Western Washington", "Wyoming",
+                "Michigan", "Ohio", "West Virginia",
+                "Illinois", "Indiana", "Wisconsin",
+                "Colorado", "Iowa", "Kansas", "Minnesota", "Missouri", "Nebraska", "North Dakota", "South Dakota",
+                "Alberta", "British Columbia", "Golden Horseshoe", "Manitoba", "New Brunswick", "Newfoundland and Labrador", "Nova Scotia", "Ontario East", "Ontario North", "Ontario South", "Prince Edward Island", "Quebec", "Saskatchewan", "Territories"
+            };
         }
 
         private string LookupFullSectionName(string q)

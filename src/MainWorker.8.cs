@@ -65,8 +65,9 @@ namespace ZalleDor
 
 
         // ============== Stats  ==============
-        public static Label[] lblSecCtl = new Label[0];
-        public static string[] lblSecAbbr = new string[0];
+        // One slot per lblSec label on Form1: the 85 ARRL and RAC sections of its section map.
+        public static Label[] lblSecCtl = new Label[85];
+        public static string[] lblSecAbbr = new string[85];
 
         public static int CWContactCount = 0;
         public static int PHContactCount = 0;
