@@ -818,6 +818,8 @@ namespace ZalleDor
         #region " private functions            "
         private void UpdateScoreLabels()
         {
+            lblScore.Text = "CW: " + MainWorker.CWContactCount + "   Phone: " + MainWorker.PHContactCount + "   Digital: " + MainWorker.DIGContactCount
+                + "   Points: " + MainWorker.TotalContactPoints.ToString("N0");
         }
         #endregion
         #region "   Timers                               "

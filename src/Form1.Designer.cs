@@ -262,6 +262,7 @@ namespace ZalleDor
             this.lblEntryUserFrequency = new Label();
             this.lblEntryRecentContacts = new Label();
             this.lblListedItems = new Label();
+            this.lblScore = new Label();
             this.radioButtonLast20 = new RadioButton();
             this.radioButtonAl = new RadioButton();
             this.chkCurrentBand = new CheckBox();
@@ -2149,6 +2150,9 @@ namespace ZalleDor
             this.lblFileName.Location = new Point(1220, 894);
             this.lblFileName.Name = "lblFileName";
             this.lblFileName.Size = new Size(674, 22);
+            this.lblScore.Location = new Point(1220, 920);
+            this.lblScore.Name = "lblScore";
+            this.lblScore.Size = new Size(674, 22);
             this.progressBar1.Visible = false;
             this.progressBar1.Location = new Point(1220, 920);
             this.progressBar1.Name = "progressBar1";
@@ -2437,6 +2441,7 @@ namespace ZalleDor
             this.Controls.Add(this.lblEntryUserFrequency);
             this.Controls.Add(this.lblEntryRecentContacts);
             this.Controls.Add(this.lblListedItems);
+            this.Controls.Add(this.lblScore);
             this.Controls.Add(this.radioButtonLast20);
             this.Controls.Add(this.radioButtonAl);
             this.Controls.Add(this.chkCurrentBand);
@@ -2710,6 +2715,7 @@ namespace ZalleDor
         private Label lblEntryUserFrequency;
         private Label lblEntryRecentContacts;
         private Label lblListedItems;
+        private Label lblScore;
         private RadioButton radioButtonLast20;
         private RadioButton radioButtonAl;
         private CheckBox chkCurrentBand;
