@@ -42,7 +42,7 @@ namespace ZalleDor
             Writer.UpdateUserPreferences("FormColor", StringFunctions.ColorToString(Variables.FormColor));
             Writer.UpdateUserPreferences("FormForecolor", StringFunctions.ColorToString(Variables.FormForeColor));
 
-            Writer.UpdateUserPreferences("FormFont", StringFunctions.FontToString(Variables.FormBearingDistContFont));
+            Writer.UpdateUserPreferences("FormFont", StringFunctions.FontToString(Variables.FormFont));
             Writer.UpdateUserPreferences("FormBearingDistContFont", StringFunctions.FontToString(Variables.FormBearingDistContFont));
             Writer.UpdateUserPreferences("FormMenuFont", StringFunctions.FontToString(Variables.FormMenuFont));
 

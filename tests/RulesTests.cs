@@ -51,6 +51,8 @@ namespace ZalleDor.Tests
             Variables.MainListDefaultCount = 20;
             Variables.TextBoxBackColor = Color.FromArgb(10, 20, 30);
             Variables.TextBoxFont = new Font("DejaVu Sans", 11F, FontStyle.Bold);
+            Variables.FormFont = new Font("DejaVu Sans", 9F);
+            Variables.FormBearingDistContFont = new Font("DejaVu Sans", 14F);
             MainWorker.SaveSettings("");
             MainWorker.SaveColorsAndFonts();
 
@@ -60,6 +62,7 @@ namespace ZalleDor.Tests
             Variables.MainListDefaultCount = 50;
             Variables.TextBoxBackColor = Color.White;
             Variables.TextBoxFont = null;
+            Variables.FormFont = null;
             MainWorker.OnStart();
 
             Assert.Equal("FN31PR", Variables.userGrid);
@@ -69,6 +72,8 @@ namespace ZalleDor.Tests
             Assert.Equal(Color.FromArgb(10, 20, 30).ToArgb(), Variables.TextBoxBackColor.ToArgb());
             Assert.Equal(11F, Variables.TextBoxFont.Size);
             Assert.True(Variables.TextBoxFont.Bold);
+            Assert.Equal(9F, Variables.FormFont.Size);
+            Assert.Equal(14F, Variables.FormBearingDistContFont.Size);
         }
 
         [Fact]
