@@ -8,6 +8,5 @@ namespace ZalleDor
     {
         // Dotted numbers, as StringFunctions.VersionCompare compares them part by part.
         public const string ProgramVersion = "7.0";
-        public const string FullTitle = "FENVIDEX's Amateur Contact Log " + ProgramVersion;
     }
 }

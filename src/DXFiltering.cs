@@ -45,14 +45,6 @@ namespace ZalleDor
         /// Raised after a spot was clicked on the band map and its call placed in the entry field.
         /// </summary>
         public static event CompletedClickingHandler CompletedClicking;
-
-        /// <summary>
-        /// Lets the band map raise CompletedClicking.
-        /// </summary>
-        public static void OnCompletedClicking()
-        {
-            CompletedClicking?.Invoke();
-        }
         #endregion
 
         #region Spot Table
