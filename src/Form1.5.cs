@@ -463,9 +463,10 @@ namespace ZalleDor
             FormFunctions.SetTextToControl(this, lblSerialNext, MainWorker.DetermineSerialNumberSent(true), 0);
             FormFunctions.SetTextToControl(this, lblBand, Variables.currentBand, 0);
 
-            // The radio is retuned only while it is being polled and the setting allows software
-            // band changes to move it.
-            if (RigInterface.PollingRig && RigInterface.ChangeRigWhenChangingBandFromSoftware)
+            // The radio is retuned only while it is being polled, the setting allows software
+            // band changes to move it, and it is not already on the band (a band change the rig
+            // itself reported leaves the rig where it is).
+            if (RigInterface.PollingRig && RigInterface.ChangeRigWhenChangingBandFromSoftware && BandSectionStateLookup.BandFromFrequency(RigInterface.strFrequency) != Variables.currentBand)
             {
                 // Values are MHz, so band 20 tunes to 14.175. SAT, OTH and any band without a case
                 // keep this 1.90 default.

@@ -52,4 +52,22 @@ internal class FrequencyPrivileges
         }
     }
 
+    /// <summary>
+    /// True when a segment of the band plan lets the licence class use frequency (MHz) in the
+    /// mode's group (CW, PH or DIG). CW may be sent in every segment of the class; digital modes
+    /// in the CW segments too; phone only in PH segments. ALL segments take every mode.
+    /// </summary>
+    public static bool IsWithinPrivileges(double frequency, string licenseClass, string mode)
+    {
+        string group = RigInterface.PH_CWorDig(mode);
+        foreach (VariablesFrequencyList f in FrequencyPrivilegeList.FrequencyprivilegeList)
+        {
+            if (f.fldLicenseClass == licenseClass && frequency >= f.fldLowerLimit && frequency <= f.fldUpperLimit
+                && (f.fldModePhCwAll == "ALL" || f.fldModePhCwAll == group || group == "CW" || (group == "DIG" && f.fldModePhCwAll == "CW")))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
 }

@@ -90,6 +90,28 @@ namespace ZalleDor
                 MessageBox.Show("Error loading rig interface settings.\r\n\r\n" + ex.Message, "Error Loading Rig Interface Settings", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
+
+        /// <summary>
+        /// Writes the rig settings under the keys LoadRigInterfaceSettings reads.
+        /// </summary>
+        public static void SaveRigInterfaceSettings(string filePath)
+        {
+            try
+            {
+                UserPreferencesGeneric pm = new UserPreferencesGeneric();
+                pm.UpdateUserPreferences("RIGNAME", RigName);
+                pm.UpdateUserPreferences("POLLINGINTERVAL", PollingInterval.ToString());
+                pm.UpdateUserPreferences("RETURNFREQUENCY", ReturnFrequency.ToString());
+                pm.UpdateUserPreferences("RETURNMODE", ReturnMode.ToString());
+                pm.UpdateUserPreferences("CHANGERIGWITHBAND", ChangeRigWhenChangingBandFromSoftware.ToString());
+                pm.UpdateUserPreferences("CTRLKEYTUNING", EnableCtrlKeyTuning.ToString());
+                pm.SaveSettingsFile(filePath);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error saving rig interface settings.\r\n\r\n" + ex.Message, "Error Saving Rig Interface Settings", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            }
+        }
         #endregion
 
         #region Port
@@ -300,9 +322,28 @@ namespace ZalleDor
             rig.Freq += step;
         }
 
+        /// <summary>
+        /// Ctrl+X: moves control between OmniRig's Rig1 and Rig2. The entry's frequency, band and
+        /// mode are blanked so the next poll fills them from the other rig. Only the two OmniRig
+        /// rigs can be swapped; otherwise the user hears a beep and is told why.
+        /// </summary>
         public static void SwapRigs(RigInterface rfi, ComboBox band, ComboBox mode, TextBox frequency, Label lblBand, Label lblMode, Label lblUserFrequency, Label lblDialogue)
         {
-            throw new NotImplementedException();
+            if (RigName != "OmniRig Rig1" && RigName != "OmniRig Rig2")
+            {
+                SystemSounds.Beep.Play();
+                lblDialogue.Text = "Swapping rigs needs OmniRig Rig1 or Rig2 in the rig interface.";
+                return;
+            }
+            rfi.ClosePort();
+            RigName = RigName == "OmniRig Rig1" ? "OmniRig Rig2" : "OmniRig Rig1";
+            frequency.Text = "";
+            band.Text = "";
+            mode.Text = "";
+            lblBand.Text = "";
+            lblMode.Text = "";
+            lblUserFrequency.Text = "";
+            lblDialogue.Text = rfi.OpenPort() ? "Now controlling " + RigName + "." : RigName + " could not be opened.";
         }
         #endregion
 

@@ -3,7 +3,14 @@
  * not exist off Windows. It keeps the COM object model's names (OmniRigX server, Rig1 and Rig2
  * of type RigX, the RigParamX and RigStatusX values) but holds one simulated rig per slot in
  * memory: frequency in Hz, mode and transmit state. Only the members RigInterface uses are here.
+ * For hand runs, OMNIRIGX_FILE1 and OMNIRIGX_FILE2 may name a text file per rig holding
+ * "FREQUENCY_HZ MODE TX", e.g. "7180000 SSB_L RX" (MODE and TX as below, without the PM_ prefix).
+ * Editing the file turns the rig, as a user turning the radio's dial; what the program sets is
+ * written back to it, so the rig's state can be read there.
  */
+using System;
+using System.IO;
+
 namespace OmniRigX
 {
     /// <summary>
@@ -41,10 +48,69 @@ namespace OmniRigX
     /// </summary>
     public class RigX
     {
-        public int Freq = 14200000;
-        public RigParamX Mode = RigParamX.PM_SSB_U;
-        public RigParamX Tx = RigParamX.PM_RX;
+        private int freq = 14200000;
+        private RigParamX mode = RigParamX.PM_SSB_U;
+        private RigParamX tx = RigParamX.PM_RX;
         public RigStatusX Status = RigStatusX.ST_ONLINE;
+
+        private readonly string file;
+        private DateTime fileTime = DateTime.MinValue;
+
+        public RigX(string fileVariable)
+        {
+            file = Environment.GetEnvironmentVariable(fileVariable);
+        }
+
+        public int Freq
+        {
+            get { Read(); return freq; }
+            set { Read(); freq = value; Write(); }
+        }
+
+        public RigParamX Mode
+        {
+            get { Read(); return mode; }
+            set { Read(); mode = value; Write(); }
+        }
+
+        public RigParamX Tx
+        {
+            get { Read(); return tx; }
+            set { Read(); tx = value; Write(); }
+        }
+
+        // Takes the file's values when someone else changed it since it was last read or written.
+        private void Read()
+        {
+            if (string.IsNullOrEmpty(file) || !File.Exists(file) || File.GetLastWriteTimeUtc(file) == fileTime)
+            {
+                return;
+            }
+            fileTime = File.GetLastWriteTimeUtc(file);
+            string[] parts = File.ReadAllText(file).Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length > 0)
+            {
+                int.TryParse(parts[0], out freq);
+            }
+            if (parts.Length > 1)
+            {
+                Enum.TryParse("PM_" + parts[1].ToUpper(), out mode);
+            }
+            if (parts.Length > 2)
+            {
+                Enum.TryParse("PM_" + parts[2].ToUpper(), out tx);
+            }
+        }
+
+        private void Write()
+        {
+            if (string.IsNullOrEmpty(file))
+            {
+                return;
+            }
+            File.WriteAllText(file, freq + " " + mode.ToString().Substring(3) + " " + tx.ToString().Substring(3) + "\n");
+            fileTime = File.GetLastWriteTimeUtc(file);
+        }
 
         public string StatusStr
         {
@@ -58,8 +124,8 @@ namespace OmniRigX
     /// </summary>
     public class OmniRigX
     {
-        private static readonly RigX rig1 = new RigX();
-        private static readonly RigX rig2 = new RigX();
+        private static readonly RigX rig1 = new RigX("OMNIRIGX_FILE1");
+        private static readonly RigX rig2 = new RigX("OMNIRIGX_FILE2");
 
         public RigX Rig1
         {
