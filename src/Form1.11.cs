@@ -400,6 +400,7 @@ namespace ZalleDor
 
             MainWorker.OpenLogFile(MainWorker.userPathFile);
             MainWorker.ListCallsInMainList(this, listView1, -1);
+            UpdateCountLabel();
 
             this.Cursor = Cursors.Default;
             fileTimer.Enabled = true;
@@ -463,6 +464,7 @@ namespace ZalleDor
 
             MainWorker.OpenLogFile(MainWorker.userPathFile);
             MainWorker.ListCallsInMainList(this, listView1, -1);
+            UpdateCountLabel();
 
             this.Cursor = Cursors.Default;
             fileTimer.Enabled = true;

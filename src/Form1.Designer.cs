@@ -989,6 +989,8 @@ namespace ZalleDor
             this.lblNewState.Location = new Point(296, 86);
             this.lblNewState.Name = "lblNewState";
             this.lblNewState.Text = "New!";
+            // The 50 US states: the awards window counts these (its caller has room for 50).
+            this.txtEntryState.Items.AddRange(new object[] { "AL", "AK", "AZ", "AR", "CA", "CO", "CT", "DE", "FL", "GA", "HI", "ID", "IL", "IN", "IA", "KS", "KY", "LA", "ME", "MD", "MA", "MI", "MN", "MS", "MO", "MT", "NE", "NV", "NH", "NJ", "NM", "NY", "NC", "ND", "OH", "OK", "OR", "PA", "RI", "SC", "SD", "TN", "TX", "UT", "VT", "VA", "WA", "WV", "WI", "WY" });
             this.txtEntryState.Location = new Point(218, 108);
             this.txtEntryState.Name = "txtEntryState";
             this.txtEntryState.Size = new Size(140, 26);
