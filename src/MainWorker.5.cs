@@ -520,10 +520,17 @@ namespace ZalleDor
         /// <summary>
         /// ToList makes a new list holding the same record objects, so records added to
         /// QSOList.QSOlist later do not change the displayed count until this runs again.
+        /// Current Band Only keeps the records of the current band; unless All is chosen, only
+        /// the last t of them are listed, -1 (any t below 1) standing for the Last N setting.
         /// </summary>
         public static void ListCallsInMainList(Form f, ListView l, int t)
         {
-            QSOListTemp.QSOlistTemp = QSOList.QSOlist.ToList();
+            QSOListTemp.QSOlistTemp = QSOList.QSOlist.Where(q => !ListCurrentBandOnly || q.fldBand == Variables.currentBand).ToList();
+            int count = t < 1 ? Variables.MainListDefaultCount : t;
+            if (!listAll && QSOListTemp.QSOlistTemp.Count > count)
+            {
+                QSOListTemp.QSOlistTemp.RemoveRange(0, QSOListTemp.QSOlistTemp.Count - count);
+            }
 
             RefreshListView(l);
 
