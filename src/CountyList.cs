@@ -29,6 +29,7 @@ namespace ZalleDor
         static public void OpenCountyListFile(String filePath)
         {
             countyCounter = 0;
+            CStateTrackCount = -1;
 
             try
             {
