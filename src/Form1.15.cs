@@ -528,5 +528,51 @@ namespace ZalleDor
         }
 
         #endregion
+
+        #region Display options
+
+        // Each option is kept in Variables, which the settings file saves on close.
+        private void mainListGridLinesToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Variables.MainListGridLines = !Variables.MainListGridLines;
+            mainListGridLinesToolStripMenuItem.Checked = Variables.MainListGridLines;
+            listView1.GridLines = Variables.MainListGridLines;
+        }
+
+        private void displayBearingAsCompassPointToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Variables.BearingAsCompassPoint = !Variables.BearingAsCompassPoint;
+            displayBearingAsCompassPointToolStripMenuItem.Checked = Variables.BearingAsCompassPoint;
+            lblFormBearing_TextChanged(sender, e);
+        }
+
+        private void displayDistanceAsKilometersToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Variables.DistanceAsKilometers = !Variables.DistanceAsKilometers;
+            displayDistanceAsKilometersToolStripMenuItem.Checked = Variables.DistanceAsKilometers;
+            lblFormMiles.Text = Variables.DistanceAsKilometers ? "km:" : "Miles: ";
+        }
+
+        private void timeOffIfBlankLogCurrentTimeToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Variables.TimeOffOption = !Variables.TimeOffOption;
+            timeOffIfBlankLogCurrentTimeToolStripMenuItem.Checked = Variables.TimeOffOption;
+            chkCurrentIfBlank.Checked = Variables.TimeOffOption;
+        }
+
+        /// <summary>
+        /// Every distance is written as "Miles: N"; with kilometres chosen it is shown as "km: N",
+        /// the distance taken on the earth radius in kilometres that CalculateDistance names.
+        /// </summary>
+        private void lblFormMiles_TextChanged(object sender, EventArgs e)
+        {
+            double miles;
+            if (Variables.DistanceAsKilometers && lblFormMiles.Text.StartsWith("Miles: ") && double.TryParse(lblFormMiles.Text.Substring(7), out miles))
+            {
+                lblFormMiles.Text = "km: " + (miles * 6366.707 / 3955.75791314991).ToString("N0");
+            }
+        }
+
+        #endregion
     }
 }

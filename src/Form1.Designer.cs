@@ -708,6 +708,7 @@ namespace ZalleDor
             this.carryCommentsDataForwardToolStripMenuItem.Text = "&Carry Comments Data Forward";
             this.carryCommentsDataForwardToolStripMenuItem.Click += new EventHandler(this.carryCommentsDataForwardToolStripMenuItem_Click);
             this.timeOffIfBlankLogCurrentTimeToolStripMenuItem.Text = "&Time Off: If Blank, Log Current Time";
+            this.timeOffIfBlankLogCurrentTimeToolStripMenuItem.Click += new EventHandler(this.timeOffIfBlankLogCurrentTimeToolStripMenuItem_Click);
             this.rSTToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.recordRSTToolStripMenuItem, this.leapOverRSTFieldToolStripMenuItem, this.cWToolStripMenuItem, this.phoneToolStripMenuItem, this.digitalToolStripMenuItem });
             this.rSTToolStripMenuItem.Text = "RS&T";
             this.recordRSTToolStripMenuItem.Text = "Record RST";
@@ -741,6 +742,9 @@ namespace ZalleDor
             this.displayDistanceAsKilometersToolStripMenuItem.Text = "Display Distance as Kilometers";
             this.displayLocalTimeIn24HourFormatToolStripMenuItem.Text = "Display Local Time in 24 Hour Format";
             this.displayLocalTimeIn24HourFormatToolStripMenuItem.Click += new EventHandler(this.displayLocalTimeIn24HourFormatToolStripMenuItem_Click);
+            this.mainListGridLinesToolStripMenuItem.Click += new EventHandler(this.mainListGridLinesToolStripMenuItem_Click);
+            this.displayBearingAsCompassPointToolStripMenuItem.Click += new EventHandler(this.displayBearingAsCompassPointToolStripMenuItem_Click);
+            this.displayDistanceAsKilometersToolStripMenuItem.Click += new EventHandler(this.displayDistanceAsKilometersToolStripMenuItem_Click);
             this.resetAllSupportFormsToDefaultSizeAndLocationToolStripMenuItem.Text = "Reset All Support Forms to Default Size and Location";
             this.resetAllSupportFormsToDefaultSizeAndLocationToolStripMenuItem.Click += new EventHandler(this.resetAllSupportFormsToDefaultSizeAndLocationToolStripMenuItem_Click);
             this.configurationToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.saveCurrentConfigurationToolStripMenuItem, this.loadConfigurationToolStripMenuItem, this.customizeYourConfigurationToolStripMenuItem, this.resetToOriginalSettingsToolStripMenuItem });
@@ -1974,6 +1978,7 @@ namespace ZalleDor
             this.lblFormBearing.Name = "lblFormBearing";
             this.lblFormBearing.Text = "Bearing: ";
             this.lblFormBearing.TextChanged += new EventHandler(this.lblFormBearing_TextChanged);
+            this.lblFormMiles.TextChanged += new EventHandler(this.lblFormMiles_TextChanged);
             this.lblFormMiles.AutoSize = true;
             this.lblFormMiles.Location = new Point(1700, 96);
             this.lblFormMiles.Name = "lblFormMiles";

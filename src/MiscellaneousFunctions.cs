@@ -3,6 +3,7 @@
  * spots on the world map.
  */
 using System;
+using System.Windows.Forms;
 
 namespace ZalleDor
 {
@@ -16,9 +17,14 @@ namespace ZalleDor
             return (int)(minutes * 60000);
         }
 
+        /// <summary>
+        /// The About box: the program, its version and whom it is registered to.
+        /// </summary>
         public static void DisplayHelpAbout()
         {
-            throw new NotImplementedException();
+            string registration = Variables.userPasswordStatus == "3.3" ? "Registered to: " + Variables.RegistrationCall : "Unregistered (trial version)";
+            MessageBox.Show("FENVIDEX's Amateur Contact Log\r\nVersion " + Constants.ProgramVersion + "\r\n\r\n" + registration + "\r\n\r\nwww.fenvidex.example",
+                "About FENVIDEX's Amateur Contact Log", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         public static void PlotDXSpotsOnWorldMap(string call, string qth, string prefix, string frequency, string band, string mode, string status)
