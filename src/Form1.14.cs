@@ -69,6 +69,8 @@ namespace ZalleDor
 			fileTimer.Enabled = false;
 			// A backup is taken before the dialog can change any record.
 			Backup.BackupNow();
+			// The dialog changes the records selected in the list.
+			SearchACLog.PopulateSearchKeyList(listView1);
 			frmBulkEdit frmBulkEdit1 = new frmBulkEdit();
 			frmBulkEdit1.ShowDialog();
 			lblDialogue.Text = "Reopening log file following bulk edit.  Your log will be ready in just a moment.";

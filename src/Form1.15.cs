@@ -528,5 +528,103 @@ namespace ZalleDor
         }
 
         #endregion
+
+        #region Reworking the log file
+
+        /// <summary>
+        /// Remove Exact Duplicates: a record is an exact duplicate when Call, Date, Time On, Band,
+        /// Mode, Grid Received, Grid Sent, County Received, County Sent and State all match those
+        /// of an earlier record character for character. The earlier record stays, and the log
+        /// file is written anew from what is left, so the records are numbered again.
+        /// </summary>
+        private void BWSave_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            // Each rewrite sets the flag first: fileTimer_Tick (which tmrSecond may switch back on)
+            // would otherwise reload the half-written file, and the other handlers would start.
+            accessingDatabase = true;
+            System.Collections.Generic.HashSet<string> seen = new System.Collections.Generic.HashSet<string>();
+            int removed;
+            lock (QSOList.QSOlist)
+            {
+                // RemoveAll asks about the records in list order, so the first of each set is the
+                // one seen first and kept.
+                removed = QSOList.QSOlist.RemoveAll(delegate(VariablesQSORecord q)
+                {
+                    return !seen.Add(string.Join("\n", q.fldCall, q.fldDateStr, q.fldTimeOnStr, q.fldBand, q.fldMode, q.fldGridR, q.fldGridS, q.fldCountyR, q.fldCountyS, q.fldState));
+                });
+            }
+            MainWorker.SaveCompleteQSOList();
+            e.Result = removed.ToString() + " exact duplicate record(s) removed.";
+        }
+
+        /// <summary>
+        /// Reset Counter (also offered after a delete): FileResetCounter has made the log file anew
+        /// and empty; the loaded records numbered up to the one to keep (the argument) go back into
+        /// it in their order, so the file numbers them 1..N.
+        /// </summary>
+        private void BWSaveFileResetCounter_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            accessingDatabase = true;
+            int highest = (int)e.Argument;
+            System.Collections.Generic.List<VariablesQSORecord> kept = QSOList.QSOlist.FindAll(delegate(VariablesQSORecord q) { return q.fldPrimaryKey <= highest; });
+            FormFunctions.SetProgressbarMaximumSafe(this, progressBar1, kept.Count + 1);
+            FormFunctions.SetControlVisibility(this, progressBar1, true);
+            N3FJPTCP.SortingOrDeleting = true;
+            WriteRecordsToNewLog(kept);
+            e.Result = "Counter reset: " + kept.Count.ToString() + " records numbered 1 to " + kept.Count.ToString() + ".";
+        }
+
+        /// <summary>
+        /// Sort Log on Date: the menu handler has read the log in date and time order into
+        /// QSOlistTemp and made the log file anew; the records go back in that order.
+        /// </summary>
+        private void BWSaveSortDate_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            accessingDatabase = true;
+            WriteRecordsToNewLog(QSOListTemp.QSOlistTemp);
+            e.Result = "Log sorted on date and time.";
+        }
+
+        /// <summary>
+        /// Adds the records to the empty log file over the persistent connection, moving the
+        /// progress bar along, and closes the connection so the file is free again.
+        /// </summary>
+        private void WriteRecordsToNewLog(System.Collections.Generic.List<VariablesQSORecord> records)
+        {
+            for (int i = 0; i < records.Count; i++)
+            {
+                MainWorker.AddRecord(records[i], 1);
+                FormFunctions.SetProgressbarValueSafe(this, progressBar1, i + 1);
+            }
+            AccessDatabaseManager.CloseMDBConnection();
+        }
+
+        /// <summary>
+        /// After each of the three rewrites: the log is read back from the file with its new
+        /// numbers and relisted, other clients are told to reload, and what the starting handler
+        /// switched off (file timer, wait cursor, progress bar) is put back.
+        /// </summary>
+        private void BWSaveLog_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message + "\r\n\r\n" + "Error saving log file.");
+            }
+            MainWorker.OpenLogFile(MainWorker.userPathFile);
+            MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, false);
+            UpdateMultiplierListsOnLoad();
+            MainWorker.ListCallsInMainList(this, listView1, -1);
+            UpdateCountLabel();
+            UpdateScoreLabels();
+            WSJTWorker.Reindex();
+            progressBar1.Visible = false;
+            N3FJPTCP.SortingOrDeleting = false;
+            accessingDatabase = false;
+            fileTimer.Enabled = true;
+            this.Cursor = Cursors.Default;
+            lblDialogue.Text = e.Error == null ? (string)e.Result : "";
+        }
+
+        #endregion
     }
 }

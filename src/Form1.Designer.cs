@@ -2194,6 +2194,12 @@ namespace ZalleDor
             this.tmrTest.Tick += new EventHandler(this.tmrTest_Tick);
             this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
             this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
+            this.BWSave.DoWork += new DoWorkEventHandler(this.BWSave_DoWork);
+            this.BWSave.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWSaveLog_RunWorkerCompleted);
+            this.BWSaveFileResetCounter.DoWork += new DoWorkEventHandler(this.BWSaveFileResetCounter_DoWork);
+            this.BWSaveFileResetCounter.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWSaveLog_RunWorkerCompleted);
+            this.BWSaveSortDate.DoWork += new DoWorkEventHandler(this.BWSaveSortDate_DoWork);
+            this.BWSaveSortDate.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWSaveLog_RunWorkerCompleted);
             // Form1
             this.ClientSize = new Size(1904, 1014);
             this.Font = new Font("Microsoft Sans Serif", 12F);
