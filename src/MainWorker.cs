@@ -153,6 +153,11 @@ namespace ZalleDor
             WatchList.OpenWatchListFile();
             StateListFunctions.LoadStateList();
             ClubLog.LoadClubLogSettings();
+            // The DX spots and the call entry mark LoTW users from the list the LoTW dialog downloads.
+            if (LoTWUsers.LoTWUsersListEnabled || LoTWUsers.LoTWUsersCallTabEnabled)
+            {
+                LoTWUsers.OpenLoTWUserFile();
+            }
             LoadNetManagerSettings();
             CreateBandList();
             Backup.StartBackupTimer();
