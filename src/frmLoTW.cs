@@ -136,18 +136,20 @@ namespace ZalleDor
             CheckBox[] options = { chkUploadOnEntry, chkRequireEOF, chkOverwrite, chkShowRawData, chkNonUSA, chkDateRangeDialog, chkUsersInSpots, chkUsersOnCall };
             string[] captions = { "Upload each new contact on entry", "Require the EOF tag", "Overwrite existing data", "Show raw data",
                 "Include non-USA states and counties", "Let TQSL ask for the date range", "Mark LoTW users in DX spots", "Show LoTW users on call entry" };
+            string[] names = { "chkUploadOnEntry", "chkRequireEOF", "chkOverwrite", "chkShowRawData", "chkNonUSA", "chkDateRangeDialog", "chkUsersInSpots", "chkUsersOnCall" };
             for (int i = 0; i < options.Length; i++)
             {
-                frmUploadEQSL.AddCheck(tabLoTW, i, captions[i], options[i], "chkOption" + i);
+                frmUploadEQSL.AddCheck(tabLoTW, i, captions[i], options[i], names[i]);
                 options[i].Left = 500;
             }
 
             Button[] buttons = { btnUpload, btnDownload, btnDownloadAll, btnUsers };
             string[] labels = { "&Upload via TQSL", "&Download Confirmations", "Download &All Since", "LoTW Users &List" };
             EventHandler[] clicks = { btnUpload_Click, btnDownload_Click, btnDownloadAll_Click, btnUsers_Click };
+            string[] buttonNames = { "btnUpload", "btnDownload", "btnDownloadAll", "btnUsers" };
             for (int i = 0; i < buttons.Length; i++)
             {
-                frmUploadEQSL.AddButton(tabLoTW, 12 + i * 195, labels[i], buttons[i], "btnLoTW" + i).Click += clicks[i];
+                frmUploadEQSL.AddButton(tabLoTW, 12 + i * 195, labels[i], buttons[i], buttonNames[i]).Click += clicks[i];
                 buttons[i].Width = 185;
             }
 

@@ -186,7 +186,8 @@ namespace ZalleDor.WebServices
                     + Field("BAND", Get(card, "BAND")) + Field("MODE", Get(card, "MODE")) + Field("RST_SENT", Get(card, "RST_SENT"))
                     + Field("QSL_SENT", "Y") + Field("QSLMSG", Get(card, "QSLMSG")) + "<EOR>\r\n");
             }
-            string name = call.Replace('/', '_') + DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + ".adi";
+            // Lower case: the file is looked up by the lower-cased path of its request.
+            string name = call.Replace('/', '_').ToLowerInvariant() + DateTime.UtcNow.ToString("yyyyMMddHHmmssfff") + ".adi";
             string built = Path.Combine(folder, "uploads", "downloadedfiles");
             Directory.CreateDirectory(built);
             File.WriteAllText(Path.Combine(built, name), adif.ToString(), Latin1);
