@@ -176,7 +176,7 @@ namespace ZalleDor
             txtCount.Size = new Size(796, 22);
             Controls.Add(txtCount);
             frmUploadEQSL.AddOutput(this, txtData, "txtData", 352);
-            txtData.Height = 170;
+            txtData.Size = new Size(796, 170);
             txtData.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
             lvRecords.Name = "lvRecords";
