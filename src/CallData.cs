@@ -1,6 +1,7 @@
 /*
- * The program's own call data lookup (Settings > Callbook > ACLog Calldata). CallDataEnabled is
- * the menu choice; Form1 only calls LookupCall while it is set.
+ * The program's own call data lookup (Settings > Callbook > ACLog Calldata) on the program's web
+ * site, which answers one <record> of XML fields. CallDataEnabled is the menu choice; Form1 only
+ * calls LookupCall while it is set.
  */
 using System;
 
@@ -9,6 +10,8 @@ namespace ZalleDor
     class CallData
     {
         public static bool CallDataEnabled = false;
+
+        private const string CallDataURL = "https://www.contactlog.example/calldata/lookup";
 
         #region Lookup Call
         /// <summary>
@@ -19,7 +22,26 @@ namespace ZalleDor
             ref string tNickName, ref string tSuffix, ref string tGrid, ref string tAddress, ref string tCity, ref string tState,
             ref string tCountry)
         {
-            throw new NotImplementedException();
+            string data = WebData.GetWebDataString(CallDataURL + "?call=" + Uri.EscapeDataString(callsign.Trim()) + "&country=" + Uri.EscapeDataString(countryWorked),
+                "UTF-8", true, 20000);
+
+            // A call not known in that country comes back as <error> with no <record>, and no
+            // answer gives "": both leave the fields as they were.
+            string record = StringFunctions.ParseFieldInXMLRecord(data, "record");
+            if (record.Length == 0)
+            {
+                return false;
+            }
+            tFirstName = StringFunctions.ParseFieldInXMLRecord(record, "fname");
+            tLastName = StringFunctions.ParseFieldInXMLRecord(record, "name");
+            tNickName = StringFunctions.ParseFieldInXMLRecord(record, "nickname");
+            tSuffix = StringFunctions.ParseFieldInXMLRecord(record, "suffix");
+            tGrid = StringFunctions.ParseFieldInXMLRecord(record, "grid");
+            tAddress = StringFunctions.ParseFieldInXMLRecord(record, "addr1");
+            tCity = StringFunctions.ParseFieldInXMLRecord(record, "addr2");
+            tState = StringFunctions.ParseFieldInXMLRecord(record, "state");
+            tCountry = StringFunctions.ParseFieldInXMLRecord(record, "country");
+            return true;
         }
         #endregion
     }

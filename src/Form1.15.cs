@@ -5,6 +5,7 @@
  * handlers. Controls, components and menu items are declared in Form1.Designer.cs.
  */
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using ZalleDor.NetworkLogg;
@@ -524,6 +525,80 @@ namespace ZalleDor
             if (newText != text)
             {
                 lblFormBearing.Text = newText;
+            }
+        }
+
+        #endregion
+
+        #region Callbook options and announcements
+
+        private void aCLogCalldataToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            CallData.CallDataEnabled = !CallData.CallDataEnabled;
+            aCLogCalldataToolStripMenuItem.Checked = CallData.CallDataEnabled;
+            // As with the other sources, switching this one on switches the rest off.
+            if (CallData.CallDataEnabled)
+            {
+                CallbookOptionsSetFalse("CallData");
+            }
+        }
+
+        private void callookFreeToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            CalLook.CalLookEnabled = !CalLook.CalLookEnabled;
+            callookFreeToolStripMenuItem.Checked = CalLook.CalLookEnabled;
+            if (CalLook.CalLookEnabled)
+            {
+                CallbookOptionsSetFalse("CalLook");
+            }
+        }
+
+        private void placeRetrievedAddessInCommentsFieldToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Variables.PlaceRetrievedAddressInCommentsField = !Variables.PlaceRetrievedAddressInCommentsField;
+            placeRetrievedAddessInCommentsFieldToolStripMenuItem.Checked = Variables.PlaceRetrievedAddressInCommentsField;
+        }
+
+        private void mnuCheckForNewAnnouncementsOnStartupToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Variables.CheckForNewAnnouncementsOnStartup = !Variables.CheckForNewAnnouncementsOnStartup;
+            mnuCheckForNewAnnouncementsOnStartupToolStripMenuItem.Checked = Variables.CheckForNewAnnouncementsOnStartup;
+        }
+
+        /// <summary>
+        /// Started once at the end of the start-up tick. The website settings name the current
+        /// announcement (ANNOUNCEMENTLINK); one whose address differs from the last one shown is
+        /// fetched here and shown on completion. Runs on a worker thread, so no control is touched.
+        /// </summary>
+        private void BWCheckForNewAnnouncement_DoWork(object sender, DoWorkEventArgs e)
+        {
+            if (!Variables.CheckForNewAnnouncementsOnStartup)
+            {
+                return;
+            }
+            // No message boxes from this thread: a site that cannot be reached ends in e.Error.
+            MainWorker.RetrieveWebsiteStoredSettings(false);
+            string url = MainWorker.RetrieveWebsiteSettingsFunction("ANNOUNCEMENTLINK", "");
+            if (url.Length > 0 && url != Variables.LastAnnouncementURL)
+            {
+                e.Result = new string[] { url, WebData.GetWebDataString(url, "ISO-8859-1", false, 20000) };
+            }
+        }
+
+        private void BWCheckForNewAnnouncement_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // A failed check stays quiet at start; it is tried again at the next start.
+            if (e.Error != null || e.Result == null)
+            {
+                return;
+            }
+            string[] announcement = (string[])e.Result;
+            // Stored before showing, so each announcement is shown once (saved with the settings).
+            Variables.LastAnnouncementURL = announcement[0];
+            if (announcement[1].Trim().Length > 0)
+            {
+                MessageBox.Show(announcement[1].Trim(), "Amateur Contact Log Announcement", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                txtEntryCall.Focus();
             }
         }
 

@@ -764,6 +764,7 @@ namespace ZalleDor
             this.voiceNavigationToolStripMenuItem.Text = "&Voice Navigation";
             this.voiceNavigationToolStripMenuItem.Click += new EventHandler(this.voiceNavigationToolStripMenuItem_Click);
             this.mnuCheckForNewAnnouncementsOnStartupToolStripMenuItem.Text = "Check for New Announcements on Start&up";
+            this.mnuCheckForNewAnnouncementsOnStartupToolStripMenuItem.Click += new EventHandler(this.mnuCheckForNewAnnouncementsOnStartupToolStripMenuItem_Click);
             this.callbookToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.QRZInternetLookupToolStripMenuItem, this.qRZCallDatabaseCDToolStripMenuItem, this.hamQTHInternetLookupToolStripMenuItem, this.hamcallInternetLookupToolStripMenuItem, this.hamcallBuckmasterDatabaseCDToolStripMenuItem, this.aCLogCalldataToolStripMenuItem, this.callookFreeToolStripMenuItem, this.hamdbFreeUSACanadaAndSomeOtherCountriesToolStripMenuItem, this.placeRetrievedAddessInCommentsFieldToolStripMenuItem });
             this.callbookToolStripMenuItem.Text = "Call&book";
             this.QRZInternetLookupToolStripMenuItem.Text = "QRZ Internet Lookup";
@@ -777,10 +778,13 @@ namespace ZalleDor
             this.hamcallBuckmasterDatabaseCDToolStripMenuItem.Text = "HamCall / Buckmaster Database CD";
             this.hamcallBuckmasterDatabaseCDToolStripMenuItem.Click += new EventHandler(this.hamcallBuckmasterDatabaseCDToolStripMenuItem_Click);
             this.aCLogCalldataToolStripMenuItem.Text = "AC Log CallData";
+            this.aCLogCalldataToolStripMenuItem.Click += new EventHandler(this.aCLogCalldataToolStripMenuItem_Click);
             this.callookFreeToolStripMenuItem.Text = "Callook (Free, USA)";
+            this.callookFreeToolStripMenuItem.Click += new EventHandler(this.callookFreeToolStripMenuItem_Click);
             this.hamdbFreeUSACanadaAndSomeOtherCountriesToolStripMenuItem.Text = "Hamdb (Free, USA, Canada and Some Other Countries)";
             this.hamdbFreeUSACanadaAndSomeOtherCountriesToolStripMenuItem.Click += new EventHandler(this.hamdbFreeUSACanadaAndSomeOtherCountriesToolStripMenuItem_Click);
             this.placeRetrievedAddessInCommentsFieldToolStripMenuItem.Text = "Place Retrieved Address in Comments Field";
+            this.placeRetrievedAddessInCommentsFieldToolStripMenuItem.Click += new EventHandler(this.placeRetrievedAddessInCommentsFieldToolStripMenuItem_Click);
             this.dXSpotsToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.configureToolStripMenuItem, this.spotDXOnEntryDXOnlyToolStripMenuItem, this.lookupUSAStatesToolStripMenuItem, this.playAudioAlertWhenMyCallIsSpottedToolStripMenuItem, this.displayDXColumnHeadersToolStripMenuItem1, this.mnuWatchList });
             this.dXSpotsToolStripMenuItem.Text = "&DX Spots";
             this.configureToolStripMenuItem.Text = "&Configure";
@@ -2194,6 +2198,8 @@ namespace ZalleDor
             this.tmrTest.Tick += new EventHandler(this.tmrTest_Tick);
             this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
             this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
+            this.BWCheckForNewAnnouncement.DoWork += new DoWorkEventHandler(this.BWCheckForNewAnnouncement_DoWork);
+            this.BWCheckForNewAnnouncement.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWCheckForNewAnnouncement_RunWorkerCompleted);
             // Form1
             this.ClientSize = new Size(1904, 1014);
             this.Font = new Font("Microsoft Sans Serif", 12F);

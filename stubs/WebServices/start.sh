@@ -26,6 +26,7 @@ fi
 # Data copied from src/: cp -p keeps the file's time, so Last-Modified only changes with the file.
 mkdir -p "$DATA/www.country-files.com/fenvidex" "$DATA/www.contactlog.example/downloads"
 cp -p "$SRC/arrlpre3.txt" "$SRC/ADIFCnt.txt" "$DATA/www.country-files.com/fenvidex/"
+bash "$HERE/callbook-data.sh" "$SRC" "$DATA"
 
 # Program list (name|version|size|file|MD5, CRLF lines) naming the version being run. Rewritten
 # only when it changes, so its Last-Modified stays put between starts.
