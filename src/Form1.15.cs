@@ -571,6 +571,11 @@ namespace ZalleDor
             if (Variables.DistanceAsKilometers && lblFormMiles.Text.StartsWith("Miles: ") && double.TryParse(lblFormMiles.Text.Substring(7), out miles))
             {
                 lblFormMiles.Text = "km: " + (miles * 6366.707 / 3955.75791314991).ToString("N0");
+            }
+        }
+
+        #endregion
+
         #region Callbook options and announcements
 
         private void aCLogCalldataToolStripMenuItem_Click(object sender, EventArgs e)
