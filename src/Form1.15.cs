@@ -409,6 +409,16 @@ namespace ZalleDor
             NBaC.SendFromServerToClients(header + "LIST</TRANSACTION><XMLDATA></XMLDATA><EOR>");
         }
 
+        /// <summary>
+        /// Runs on TCP clients only, which do not open the log file: asks the server for its
+        /// record count and last key. The CHECK answer makes the client ask for the whole log
+        /// when its copy differs, which also loads the log at start.
+        /// </summary>
+        private void tmrTCPCheckRequest_Tick(object sender, EventArgs e)
+        {
+            NBaC.SendFromClientToServer("<BOR><NTWK><CHECK>");
+        }
+
         #endregion
 
         #region Form size
@@ -477,7 +487,17 @@ namespace ZalleDor
 
         private void netToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            throw new NotImplementedException();
+            // The network service is built with the form, so a change takes effect at the next
+            // start.
+            fileTimer.Enabled = false;
+            using (frmNetworkSettings frm = new frmNetworkSettings())
+            {
+                if (frm.ShowDialog(this) == DialogResult.OK)
+                {
+                    lblDialogue.Text = "Network settings saved.  Please restart this program for them to take effect.";
+                }
+            }
+            fileTimer.Enabled = true;
         }
 
         private void dXSpotsSummaryGraphToolStripMenuItem_Click(object sender, EventArgs e)

@@ -2191,6 +2191,8 @@ namespace ZalleDor
             this.tmrWinkeyStatus.Interval = 50;
             this.tmrWinkeyStatus.Tick += new EventHandler(this.tmrWinkeyStatus_Tick);
             this.LooptimerDelay.Tick += new EventHandler(this.CWtimerDelay_Tick);
+            this.tmrTCPCheckRequest.Interval = 5000;
+            this.tmrTCPCheckRequest.Tick += new EventHandler(this.tmrTCPCheckRequest_Tick);
             this.tmrTest.Tick += new EventHandler(this.tmrTest_Tick);
             this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
             this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
