@@ -7,8 +7,11 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace ZalleDor
@@ -56,9 +59,134 @@ namespace ZalleDor
             rigInterface = rfi;
         }
 
+        /// <summary>
+        /// Listens on Variables.N3FJPTCPPort; each program that connects is read on its own
+        /// thread. A port that cannot be opened is reported and the API stays closed.
+        /// </summary>
         public static void Open()
         {
-            throw new NotImplementedException();
+            try
+            {
+                listener = new TcpListener(IPAddress.Any, Variables.N3FJPTCPPort);
+                listener.Start();
+                TcpListener opened = listener;
+                Thread accepting = new Thread(() => AcceptPrograms(opened));
+                accepting.IsBackground = true;
+                accepting.Start();
+            }
+            catch (Exception ex)
+            {
+                listener = null;
+                MessageBox.Show("Error opening the TCP API on port " + Variables.N3FJPTCPPort + ".\r\n\r\n" + ex.Message, "Error Opening TCP API", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+
+        private static void AcceptPrograms(TcpListener opened)
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient program = opened.AcceptTcpClient();
+                    lock (clients)
+                    {
+                        clients.Add(program);
+                    }
+                    Thread reading = new Thread(() => ReadProgram(program));
+                    reading.IsBackground = true;
+                    reading.Start();
+                }
+            }
+            catch (Exception)
+            {
+                // Close stopped the listener.
+            }
+        }
+
+        /// <summary>
+        /// Commands end with </CMD>; line breaks between them are ignored.
+        /// </summary>
+        private static void ReadProgram(TcpClient program)
+        {
+            StringBuilder received = new StringBuilder();
+            byte[] buffer = new byte[4096];
+            try
+            {
+                NetworkStream stream = program.GetStream();
+                int count;
+                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    received.Append(Encoding.ASCII.GetString(buffer, 0, count));
+                    string text = received.ToString();
+                    int end;
+                    while ((end = text.IndexOf("</CMD>", StringComparison.OrdinalIgnoreCase)) > -1)
+                    {
+                        string command = text.Substring(0, end + 6).Trim();
+                        text = text.Substring(end + 6);
+                        CarryOutCommand(command);
+                    }
+                    received.Clear();
+                    received.Append(text);
+                }
+            }
+            catch (Exception)
+            {
+                // The program went away or the API was closed.
+            }
+            lock (clients)
+            {
+                clients.Remove(program);
+            }
+            program.Close();
+        }
+
+        private static void CarryOutCommand(string command)
+        {
+            if (!command.StartsWith("<CMD><", StringComparison.OrdinalIgnoreCase) || command.IndexOf('>', 6) < 0)
+            {
+                Send("<CMD><ERROR><VALUE>Unknown command</VALUE></CMD>");
+                return;
+            }
+            string name = command.Substring(6, command.IndexOf('>', 6) - 6).ToUpper();
+            // Commands that read or add to the log wait while it is being sorted or deleted from.
+            if (name == "ENTER" || name == "ENTITYCHECK")
+            {
+                while (SortingOrDeleting)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            if (name == "ENTITYCHECK")
+            {
+                // Only reads the log, so it is answered on this thread.
+                Send(EntityCheck(StringFunctions.ParseFieldInXMLRecord(command, "FIELD"), StringFunctions.ParseFieldInXMLRecord(command, "VALUE")));
+                return;
+            }
+            FormAction(command);
+        }
+
+        /// <summary>
+        /// Whether the log holds a contact whose field (for example COUNTRYWORKED, the record's
+        /// fldCountryWorked) has the value, and whether one of them is confirmed (QSL received).
+        /// </summary>
+        private static string EntityCheck(string field, string value)
+        {
+            FieldInfo recordField = typeof(VariablesQSORecord).GetField("fld" + field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            bool worked = false;
+            bool confirmed = false;
+            if (recordField != null)
+            {
+                foreach (VariablesQSORecord qso in QSOList.QSOlist.ToArray())
+                {
+                    if (string.Equals(Convert.ToString(recordField.GetValue(qso)), value, StringComparison.OrdinalIgnoreCase))
+                    {
+                        worked = true;
+                        confirmed = confirmed || qso.fldQSLR == "Y";
+                    }
+                }
+            }
+            return "<CMD><ENTITYRESPONSE><FIELD>" + field + "</FIELD><VALUE>" + value + "</VALUE><WORKED>" + worked.ToString().ToUpper() +
+                "</WORKED><CONFIRMED>" + confirmed.ToString().ToUpper() + "</CONFIRMED></CMD>";
         }
 
         /// <summary>
@@ -175,9 +303,61 @@ namespace ZalleDor
             }
         }
 
+        /// <summary>
+        /// An entry field's name (TXTENTRYCALL...) puts the value in that field, whose change then
+        /// goes out to every program as CONTROLCHANGE. ENTER logs the entry as the Enter key does
+        /// (ENTEREVENT follows), CLEAR empties it, CALLTAB leaves the call field, READFIELDS answers with every entry field,
+        /// CHANGEFREQ tunes the rig (kHz), KEYPRESSON/OFF start and stop the key presses.
+        /// </summary>
         private static void ProcessAPICommand(string name, string value)
         {
-            throw new NotImplementedException();
+            Control field = entryControls.Find(c => c.Name.ToUpper() == name);
+            if (field != null)
+            {
+                field.Text = value;
+                return;
+            }
+            switch (name)
+            {
+                case "ENTER":
+                    ((Form1)mainForm).LogTheContact();
+                    break;
+                case "CLEAR":
+                    ((Form1)mainForm).ClearLocalAllEntryTextBoxes();
+                    break;
+                case "CALLTAB":
+                    // As a Tab out of the call field: the next field becomes active and the call
+                    // field's leave work (country, zones, earlier contacts, callbooks) runs.
+                    Control call = entryControls.Find(c => c.Name == "txtEntryCall");
+                    mainForm.ActiveControl = mainForm.GetNextControl(call, true) ?? call;
+                    ((Form1)mainForm).txtEntryCall_Leave(mainForm, EventArgs.Empty);
+                    break;
+                case "READFIELDS":
+                    foreach (Control control in entryControls)
+                    {
+                        Send("<CMD><FIELD><CONTROL>" + control.Name.ToUpper() + "</CONTROL><VALUE>" + control.Text + "</VALUE></CMD>");
+                    }
+                    break;
+                case "CHANGEFREQ":
+                    double kHz;
+                    if (double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out kHz))
+                    {
+                        RigInterface.ChangeFrequency(kHz, false);
+                    }
+                    break;
+                case "KEYPRESSON":
+                    Interlocked.Increment(ref SendKeypressValues);
+                    break;
+                case "KEYPRESSOFF":
+                    if (SendKeypressValues > 0)
+                    {
+                        Interlocked.Decrement(ref SendKeypressValues);
+                    }
+                    break;
+                default:
+                    Send("<CMD><ERROR><VALUE>Unknown command " + name + "</VALUE></CMD>");
+                    break;
+            }
         }
         #endregion
     }
