@@ -4,6 +4,9 @@
  * folder; without that file the uploader stays off. MinuteTick is driven by Form1's minute timer.
  */
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Net.Http;
 using System.Windows.Forms;
 
 namespace ZalleDor
@@ -61,9 +64,35 @@ namespace ZalleDor
             }
         }
 
+        /// <summary>
+        /// Posts the station's call, band, mode, contact count and points, and the time, as form
+        /// fields, the way SendDiscord posts.
+        /// </summary>
         private static void PostStatus()
         {
-            throw new NotImplementedException();
+            Dictionary<string, string> status = new Dictionary<string, string>
+            {
+                { "call", Variables.userCall },
+                { "band", Variables.currentBand },
+                { "mode", Variables.currentMode },
+                { "qsos", QSOList.QSOlist.Count.ToString(CultureInfo.InvariantCulture) },
+                { "points", MainWorker.TotalContactPoints.ToString(CultureInfo.InvariantCulture) },
+                { "time", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) }
+            };
+            try
+            {
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    using (FormUrlEncodedContent content = new FormUrlEncodedContent(status))
+                    {
+                        httpClient.PostAsync(URL, content).Result.EnsureSuccessStatusCode();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error posting the online status to " + URL + ".\r\n\r\n" + (ex.InnerException ?? ex).Message, "Error Posting Status", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
         }
         #endregion
     }
