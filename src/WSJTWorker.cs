@@ -79,6 +79,8 @@ namespace ZalleDor
             try
             {
                 StopListening();
+                // The log is open by now; the decode colors start from what it holds.
+                Reindex();
                 UdpClient u = new UdpClient();
                 u.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 u.Client.Bind(new IPEndPoint(IPAddress.Any, port));
