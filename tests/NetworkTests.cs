@@ -62,7 +62,10 @@ namespace ZalleDor.Tests
             network.UpdateUserPreferences("ServerName", serverName);
             network.UpdateUserPreferences("ClientName", tcpClient ? "OP2" : "OP1");
             network.SaveSettingsFile(MainWorker.userPathSettings + "/NetworkDisplaySettings.xml");
+            // A client opens no log file, so nothing else sets the counters of a new start.
             QSOList.QSOlist.Clear();
+            MainWorker.CCounter = 0;
+            MainWorker.LastLoadedPrimaryKeyNumberIncrement = 0;
             NetworkList.Networklist.Clear();
             return new StartTests.UserAtStart();
         }
@@ -154,38 +157,38 @@ namespace ZalleDor.Tests
 
                 // ADD: listed, written to the log file and sent back to the station.
                 station.Send(Transaction("ADD", Record("K1ABC", 9, "")));
-                Assert.True(station.Got("<TRANSACTION>ADD</TRANSACTION>"));
-                Assert.True(WaitFor(() => QSOList.QSOlist.Any(q => q.fldCall == "K1ABC")));
+                Assert.True(station.Got("<TRANSACTION>ADD</TRANSACTION>"), "step 1");
+                Assert.True(WaitFor(() => QSOList.QSOlist.Any(q => q.fldCall == "K1ABC")), "step 2");
                 int key = QSOList.QSOlist.Single(q => q.fldCall == "K1ABC").fldPrimaryKey;
-                Assert.True(WaitFor(() => LogFile("fldCall='K1ABC'").Rows.Count == 1));
+                Assert.True(WaitFor(() => LogFile("fldCall='K1ABC'").Rows.Count == 1), "step 3");
 
                 station.Send(Transaction("EDIT", Record("K1ABC", key, "JOHN")));
-                Assert.True(WaitFor(() => QSOList.QSOlist.Single(q => q.fldCall == "K1ABC").fldNameR == "JOHN"));
-                Assert.True(WaitFor(() => (string)LogFile("fldCall='K1ABC'").Rows[0]["fldNameR"] == "JOHN"));
+                Assert.True(WaitFor(() => QSOList.QSOlist.Single(q => q.fldCall == "K1ABC").fldNameR == "JOHN"), "step 4");
+                Assert.True(WaitFor(() => (string)LogFile("fldCall='K1ABC'").Rows[0]["fldNameR"] == "JOHN"), "step 5");
 
                 // A line that is no message is passed over; the connection goes on.
                 station.Send("hello");
                 station.Send(Transaction("DELETE", key.ToString()));
-                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 0));
-                Assert.True(WaitFor(() => LogFile("fldCall='K1ABC'").Rows.Count == 0));
+                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 0), "step 6");
+                Assert.True(WaitFor(() => LogFile("fldCall='K1ABC'").Rows.Count == 0), "step 7");
 
                 station.Send("<BOR><MESG><TO>ALL</TO><FROM>OP2</FROM><MSGTXT>QSY to 40 &amp; CW</MSGTXT><EOR>");
-                Assert.True(WaitFor(() => dialogue.Text == "QSY to 40 & CW"));
+                Assert.True(WaitFor(() => dialogue.Text == "QSY to 40 & CW"), "step 8");
 
                 station.Send("<BOR><STAT><FROM>OP2</FROM><BAND>" + Variables.currentBand + "</BAND><MODE>CW</MODE><EOR>");
-                Assert.True(WaitFor(() => dialogue.Text == "Careful, OP2 is also on " + Variables.currentBand + "!"));
+                Assert.True(WaitFor(() => dialogue.Text == "Careful, OP2 is also on " + Variables.currentBand + "!"), "step 9");
                 Assert.Contains(NetworkList.Networklist, r => r.fldStationName == "OP2");
 
                 // The server's own contact goes to the station and into the server's log.
                 ((TextBox)Field(user.Window, "txtEntryCall")).Text = "JA1XYZ";
                 user.Window.LogTheContact();
-                Assert.True(station.Got("<FLDCALL>JA1XYZ</FLDCALL>"));
-                Assert.True(WaitFor(() => LogFile("fldCall='JA1XYZ'").Rows.Count == 1));
+                Assert.True(station.Got("<FLDCALL>JA1XYZ</FLDCALL>"), "step 10");
+                Assert.True(WaitFor(() => LogFile("fldCall='JA1XYZ'").Rows.Count == 1), "step 11");
 
                 station.Send("<BOR><NTWK><CHECK>");
-                Assert.True(station.Got("<COUNT>1</COUNT>"));
+                Assert.True(station.Got("<COUNT>1</COUNT>"), "step 12");
                 station.Send("<BOR><NTWK><OPEN>");
-                Assert.True(station.Got("<TRANSACTION>LIST</TRANSACTION>"));
+                Assert.True(station.Got("<TRANSACTION>LIST</TRANSACTION>"), "step 13");
                 lock (station.Lines)
                 {
                     int clear = station.Lines.FindLastIndex(l => l.Contains(">CLEAR<"));
@@ -209,22 +212,22 @@ namespace ZalleDor.Tests
             try
             {
                 client = new Peer(server.AcceptTcpClient());
-                Assert.True(client.Got("<BOR><STAT><FROM>OP2</FROM>"));
+                Assert.True(client.Got("<BOR><STAT><FROM>OP2</FROM>"), "step 14");
 
                 // The request timer asks; a count that differs makes the client ask for the log.
                 Call(user.Window, "tmrTCPCheckRequest_Tick", null, EventArgs.Empty);
-                Assert.True(client.Got("<BOR><NTWK><CHECK>"));
+                Assert.True(client.Got("<BOR><NTWK><CHECK>"), "step 15");
                 client.Send(Transaction("CHECK", "<COUNT>1</COUNT><LAST>1</LAST>"));
-                Assert.True(client.Got("<BOR><NTWK><OPEN>"));
+                Assert.True(client.Got("<BOR><NTWK><OPEN>"), "step 16");
                 client.Send(Transaction("CLEAR", ""));
                 client.Send(Transaction("GET", Record("K1ABC", 1, "")));
                 client.Send(Transaction("LIST", ""));
-                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 1 && MainWorker.CCounter == 1));
+                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 1 && MainWorker.CCounter == 1), "step 17");
 
                 // The client's contact goes to the server only; it is listed when it comes back.
                 ((TextBox)Field(user.Window, "txtEntryCall")).Text = "JA1XYZ";
                 user.Window.LogTheContact();
-                Assert.True(client.Got("<FLDCALL>JA1XYZ</FLDCALL>"));
+                Assert.True(client.Got("<FLDCALL>JA1XYZ</FLDCALL>"), "step 18");
                 Assert.Single(QSOList.QSOlist);
                 string add;
                 lock (client.Lines)
@@ -232,21 +235,21 @@ namespace ZalleDor.Tests
                     add = client.Lines.Last(l => l.Contains("<FLDCALL>JA1XYZ</FLDCALL>"));
                 }
                 client.Send(add);
-                Assert.True(WaitFor(() => QSOList.QSOlist.Any(q => q.fldCall == "JA1XYZ" && q.fldPrimaryKey == 2)));
+                Assert.True(WaitFor(() => QSOList.QSOlist.Any(q => q.fldCall == "JA1XYZ" && q.fldPrimaryKey == 2)), "step 19");
 
                 client.Send(Transaction("EDIT", Record("K1ABC", 1, "JOHN")));
-                Assert.True(WaitFor(() => QSOList.QSOlist[0].fldNameR == "JOHN"));
+                Assert.True(WaitFor(() => QSOList.QSOlist[0].fldNameR == "JOHN"), "step 20");
                 client.Send(Transaction("DELETE", "2"));
-                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 1));
+                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 1), "step 21");
 
                 client.Send("<BOR><MESG><TO>OP3</TO><FROM>OP1</FROM><MSGTXT>not for you</MSGTXT><EOR>");
                 client.Send("<BOR><MESG><TO>OP2</TO><FROM>OP1</FROM><MSGTXT>for you</MSGTXT><EOR>");
                 Label dialogue = (Label)Field(user.Window, "lblDialogue");
-                Assert.True(WaitFor(() => dialogue.Text == "for you"));
+                Assert.True(WaitFor(() => dialogue.Text == "for you"), "step 22");
 
                 // A band change tells the server.
                 user.Window.mnuBandChangeActions();
-                Assert.True(client.Got("<BOR><STAT><FROM>OP2</FROM><BAND>" + Variables.currentBand + "</BAND>"));
+                Assert.True(client.Got("<BOR><STAT><FROM>OP2</FROM><BAND>" + Variables.currentBand + "</BAND>"), "step 23");
             }
             finally
             {
@@ -342,7 +345,7 @@ namespace ZalleDor.Tests
                     }
                     // A cut-off message is passed over.
                     wsjtx.Send(new byte[] { 0xad, 0xbc, 0xcb, 0xda, 0, 0 }, 6, program);
-                    Assert.True(WaitFor(() => decodes.Items.Count == 5));
+                    Assert.True(WaitFor(() => decodes.Items.Count == 5), "step 24");
 
                     Func<string, ListViewItem> line = m => decodes.Items.Cast<ListViewItem>().Single(i => i.SubItems[4].Text == m);
                     Assert.Equal(WSJTWorker.DupeBackcolor, line("W1AW K1ABC RR73").BackColor);
@@ -355,7 +358,7 @@ namespace ZalleDor.Tests
                     byte[] when = U64((ulong)(now.Date - new DateTime(1970, 1, 1)).Days + 2440588).Concat(U32((uint)now.TimeOfDay.TotalMilliseconds)).Concat(new byte[] { 1 }).ToArray();
                     byte[] logged = WsjtMessage(5, when, Text("JA1XYZ"), Text("PM95"), U64(14075500), Text("FT8"), Text("-10"), Text("-12"), Text("100"), Text(""), Text(""), when);
                     wsjtx.Send(logged, logged.Length, program);
-                    Assert.True(WaitFor(() => QSOList.QSOlist.Any(q => q.fldCall == "JA1XYZ")));
+                    Assert.True(WaitFor(() => QSOList.QSOlist.Any(q => q.fldCall == "JA1XYZ")), "step 25");
                     VariablesQSORecord qso = QSOList.QSOlist.Single(q => q.fldCall == "JA1XYZ");
                     Assert.Equal("20", qso.fldBand);
                     Assert.Equal("FT8", qso.fldMode);
@@ -387,19 +390,19 @@ namespace ZalleDor.Tests
                     Variables.N3FJPTCPEnabled = true;
                     N3FJPTCP.Open();
                     program = new Peer(new TcpClient("127.0.0.1", Variables.N3FJPTCPPort));
-                    Assert.True(WaitFor(() => N3FJPTCP.SendKeypressValues == 0));
+                    Assert.True(WaitFor(() => N3FJPTCP.SendKeypressValues == 0), "step 26");
 
                     program.Send("<CMD><TXTENTRYCALL><VALUE>JA1XYZ</VALUE></CMD><CMD><CALLTAB></CMD>");
-                    Assert.True(program.Got("<CONTROL>TXTENTRYCALL</CONTROL><VALUE>JA1XYZ</VALUE>"));
-                    Assert.True(program.Got("<CONTROL>TXTENTRYCOUNTRYWORKED</CONTROL><VALUE>Japan</VALUE>"));
+                    Assert.True(program.Got("<CONTROL>TXTENTRYCALL</CONTROL><VALUE>JA1XYZ</VALUE>"), "step 27");
+                    Assert.True(program.Got("<CONTROL>TXTENTRYCOUNTRYWORKED</CONTROL><VALUE>Japan</VALUE>"), "step 28");
                     program.Send("<CMD><ENTER></CMD>");
-                    Assert.True(program.Got("<CMD><ENTEREVENT></CMD>"));
+                    Assert.True(program.Got("<CMD><ENTEREVENT></CMD>"), "step 29");
                     Assert.Contains(QSOList.QSOlist, q => q.fldCall == "JA1XYZ");
 
                     program.Send("<CMD><READFIELDS></CMD><CMD><NOSUCH></CMD>\r\n<CMD><KEYPRESSON></CMD>");
-                    Assert.True(program.Got("<CMD><FIELD><CONTROL>TXTENTRYCALL</CONTROL><VALUE></VALUE></CMD>"));
-                    Assert.True(program.Got("<CMD><ERROR><VALUE>Unknown command NOSUCH</VALUE></CMD>"));
-                    Assert.True(WaitFor(() => N3FJPTCP.SendKeypressValues == 1));
+                    Assert.True(program.Got("<CMD><FIELD><CONTROL>TXTENTRYCALL</CONTROL><VALUE></VALUE></CMD>"), "step 30");
+                    Assert.True(program.Got("<CMD><ERROR><VALUE>Unknown command NOSUCH</VALUE></CMD>"), "step 31");
+                    Assert.True(WaitFor(() => N3FJPTCP.SendKeypressValues == 1), "step 32");
 
                     // Another copy asks this one, the master, about the entity.
                     N3FJPAPIClient.Host = "127.0.0.1";
@@ -453,7 +456,7 @@ namespace ZalleDor.Tests
                 WebContestStatusUploader.MinuteTick();
                 Assert.Null(posted);
                 WebContestStatusUploader.MinuteTick();
-                Assert.True(answering.Wait(5000));
+                Assert.True(answering.Wait(5000), "step 33");
                 Assert.StartsWith("POST ", posted);
                 Assert.Contains("call=W1AW", posted);
                 Assert.Contains("band=40", posted);
