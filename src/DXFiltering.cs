@@ -36,6 +36,13 @@ namespace ZalleDor
         /// The separate spot window while it is open, otherwise null.
         /// </summary>
         public static Form SeparateDXForm = null;
+
+        /// <summary>
+        /// Bands ("20") and mode groups ("CW", "PH", "DIG") whose spots are not listed; set from
+        /// DXSpottingSettings.xml.
+        /// </summary>
+        public static List<string> HiddenBands = new List<string>();
+        public static List<string> HiddenModes = new List<string>();
         #endregion
 
         #region Band Map Click
@@ -45,6 +52,17 @@ namespace ZalleDor
         /// Raised after a spot was clicked on the band map and its call placed in the entry field.
         /// </summary>
         public static event CompletedClickingHandler CompletedClicking;
+
+        /// <summary>
+        /// Raised by the band map and the spot windows once they have filled the entry fields.
+        /// </summary>
+        public static void OnCompletedClicking()
+        {
+            if (CompletedClicking != null)
+            {
+                CompletedClicking();
+            }
+        }
         #endregion
 
         #region Spot Table
@@ -141,16 +159,97 @@ namespace ZalleDor
             counterSpot--;
         }
 
+        // The frequency (MHz) of the spot Ctrl+Shift+Z last went to, so the next press goes on
+        // from there while the entry is empty.
+        private static double lastJumpFrequency = 0;
+
+        /// <summary>
+        /// Goes to the spot above the frequency in the entry (or above the last spot gone to) on
+        /// the current band, wrapping round to the lowest: its call and frequency are put in the
+        /// entry, the rig is tuned where it is polled, and Form1 finishes as for a band map click.
+        /// With no spot on the band nothing changes.
+        /// </summary>
         public static void JumpToNextSpot(Form f, TextBox txtCall, TextBox txtFrequency)
         {
-            throw new NotImplementedException();
+            double current;
+            if (!double.TryParse(txtFrequency.Text, out current))
+            {
+                current = lastJumpFrequency;
+            }
+            int next = -1;
+            int lowest = -1;
+            double nextFreq = double.MaxValue;
+            double lowestFreq = double.MaxValue;
+            string call;
+            string frequency;
+            lock (SpotLock)
+            {
+                for (int i = 0; i <= counterSpot; i++)
+                {
+                    double freq;
+                    if (Band[i] != Variables.currentBand || !double.TryParse(Frequency[i], out freq))
+                    {
+                        continue;
+                    }
+                    if (freq < lowestFreq)
+                    {
+                        lowest = i;
+                        lowestFreq = freq;
+                    }
+                    if (freq > current + 0.00005 && freq < nextFreq)
+                    {
+                        next = i;
+                        nextFreq = freq;
+                    }
+                }
+                if (next == -1)
+                {
+                    next = lowest;
+                    nextFreq = lowestFreq;
+                }
+                if (next == -1)
+                {
+                    return;
+                }
+                call = Call[next];
+                frequency = Frequency[next];
+            }
+            lastJumpFrequency = nextFreq;
+            FormFunctions.SetTextToControl(f, txtCall, call);
+            FormFunctions.SetTextToControl(f, txtFrequency, frequency);
+            if (RigInterface.PollingRig)
+            {
+                RigInterface.ChangeFrequency(nextFreq, true, false);
+            }
+            // Leaving the frequency field sets band and mode from it.
+            txtFrequency.Focus();
+            txtCall.Focus();
+            OnCompletedClicking();
         }
 
+        /// <summary>
+        /// Whether a spot is listed: not when its band or its mode group is filtered out, nor,
+        /// with BlockDuplicates, when the call is already in the log on that band and mode group.
+        /// The continent filter is applied before this, by the caller.
+        /// </summary>
         public static bool PassFilter(DateTime dxDateTimeUTC, string dxCall, string dxFrequency, string dxQTH, string dxStatus,
             string dxComments, string dxFrom, string dxPrefix, string dxDateTime2, string dxContinent, string dxBearing,
             string dxDistance, string dxCQZone, string dxITUZone, string dxBand, string dxMode)
         {
-            throw new NotImplementedException();
+            if (dxBand.Length > 0 && HiddenBands.Contains(dxBand))
+            {
+                return false;
+            }
+            string group = RigInterface.PH_CWorDig(dxMode);
+            if (group.Length > 0 && HiddenModes.Contains(group))
+            {
+                return false;
+            }
+            if (BlockDuplicates && QSOList.QSOlist.Find(c => c.fldCall.ToUpper() == dxCall.ToUpper() && c.fldBand == dxBand && RigInterface.PH_CWorDig(c.fldMode) == group) != null)
+            {
+                return false;
+            }
+            return true;
         }
         #endregion
 

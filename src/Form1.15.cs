@@ -528,5 +528,35 @@ namespace ZalleDor
         }
 
         #endregion
+
+        #region DX spotting
+
+        /// <summary>
+        /// Shows or hides the spot list's column headers. The setting is stored with the others
+        /// by SaveSettings and restored at the next start.
+        /// </summary>
+        private void displayDXColumnHeadersToolStripMenuItem1_Click(object sender, EventArgs e)
+        {
+            Variables.DisplayDXColumnHeaders = !Variables.DisplayDXColumnHeaders;
+            displayDXColumnHeadersToolStripMenuItem1.Checked = Variables.DisplayDXColumnHeaders;
+            lvDXSpot.HeaderStyle = Variables.DisplayDXColumnHeaders ? ColumnHeaderStyle.Nonclickable : ColumnHeaderStyle.None;
+            txtEntryCall.Focus();
+        }
+
+        /// <summary>
+        /// Opens the watch-list window for the spot TCPDataHasArrived left in ShowWatchListSafeCall
+        /// and ShowWatchListSafeDescription, on the UI thread and without taking the focus.
+        /// </summary>
+        private void tmrDisplayWatchListForm_Tick(object sender, EventArgs e)
+        {
+            tmrDisplayWatchListForm.Enabled = false;
+            frmWatchListFound frmwl = new frmWatchListFound(ShowWatchListSafeCall, ShowWatchListSafeDescription, txtEntryCall, false);
+            frmwl.Owner = this;
+            Control activeControl = this.ActiveControl;
+            FormFunctions.FormShowSafe(frmwl);
+            FormFunctions.SetNewControlFocus(this, activeControl);
+        }
+
+        #endregion
     }
 }

@@ -792,6 +792,7 @@ namespace ZalleDor
             this.playAudioAlertWhenMyCallIsSpottedToolStripMenuItem.Text = "Play Audio Alert When My Call Is Spotted";
             this.playAudioAlertWhenMyCallIsSpottedToolStripMenuItem.Click += new EventHandler(this.playAudioAlertWhenMyCallIsSpottedToolStripMenuItem_Click);
             this.displayDXColumnHeadersToolStripMenuItem1.Text = "Display DX Column Headers";
+            this.displayDXColumnHeadersToolStripMenuItem1.Click += new EventHandler(this.displayDXColumnHeadersToolStripMenuItem1_Click);
             this.mnuWatchList.Text = "&Watch List";
             this.mnuWatchList.Click += new EventHandler(this.mnuWatchList_Click);
             this.cWToolStripMenuItem1.DropDownItems.AddRange(new ToolStripItem[] { this.cWSetupToolStripMenuItem });
@@ -2192,6 +2193,7 @@ namespace ZalleDor
             this.tmrWinkeyStatus.Tick += new EventHandler(this.tmrWinkeyStatus_Tick);
             this.LooptimerDelay.Tick += new EventHandler(this.CWtimerDelay_Tick);
             this.tmrTest.Tick += new EventHandler(this.tmrTest_Tick);
+            this.tmrDisplayWatchListForm.Tick += new EventHandler(this.tmrDisplayWatchListForm_Tick);
             this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
             this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
             // Form1

@@ -85,6 +85,10 @@ namespace ZalleDor
                 bool.TryParse(pm.GetUserPerferences("PLAYDXSPEAK", playDXSpeak.ToString()), out playDXSpeak);
                 bool.TryParse(pm.GetUserPerferences("PLAYNEEDEDAUDIO", playNeededSpotAudio.ToString()), out playNeededSpotAudio);
                 bool.TryParse(pm.GetUserPerferences("PLAYNEEDEDSPEAK", playNeededSpotSpeak.ToString()), out playNeededSpotSpeak);
+                // The spot filters live in DXFiltering, which PassFilter reads.
+                DXFiltering.HiddenBands = new System.Collections.Generic.List<string>(pm.GetUserPerferences("HIDEBANDS", string.Join(",", DXFiltering.HiddenBands)).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                DXFiltering.HiddenModes = new System.Collections.Generic.List<string>(pm.GetUserPerferences("HIDEMODES", string.Join(",", DXFiltering.HiddenModes)).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                bool.TryParse(pm.GetUserPerferences("BLOCKDUPLICATES", DXFiltering.BlockDuplicates.ToString()), out DXFiltering.BlockDuplicates);
             }
             catch (Exception ex)
             {
@@ -170,9 +174,30 @@ namespace ZalleDor
             uiContext = SynchronizationContext.Current;
         }
 
+        /// <summary>
+        /// Opens the spotting setup. After OK the settings are read back from the file, the
+        /// connection is made again with them (or dropped when spotting is off) and the spot list
+        /// on the main form is shown or hidden to match.
+        /// </summary>
         public void ShowDXSpottingForm()
         {
-            throw new NotImplementedException();
+            string file = MainWorker.userPathSettings + "\\DXSpottingSettings.xml";
+            frmDXSpotting fr = new frmDXSpotting(file);
+            if (fr.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            LoadTelnetSettings(file);
+            CloseTelnet();
+            if (telnetEnabled)
+            {
+                ResizeDXSpotting.ResizeForDXSpotting();
+                OpenTelnet();
+            }
+            else if (ResizeDXSpotting.c != null)
+            {
+                ResizeDXSpotting.c.Visible = false;
+            }
         }
         #endregion
 
