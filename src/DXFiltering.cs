@@ -63,6 +63,35 @@ namespace ZalleDor
                 CompletedClicking();
             }
         }
+
+        /// <summary>
+        /// Works a spot clicked in the band map, the spot window or the notes list: call,
+        /// frequency, band and mode go to the entry fields (a spot without a mode gets the one of
+        /// its frequency), the rig is tuned where it is polled, and CompletedClicking lets the
+        /// main form finish the entry.
+        /// </summary>
+        public static void WorkSpot(TextBox txtCall, TextBox txtFrequency, ComboBox cboBand, ComboBox cboMode, string call, string frequency, string mode)
+        {
+            double freq = 0;
+            double.TryParse(frequency, out freq);
+            if (mode.Length == 0 && freq > 0)
+            {
+                mode = RigInterface.DetermineMode(freq, "SSB", ReturnSubSegmentModesOnDXSpots);
+                if (mode == "USB" || mode == "LSB")
+                {
+                    mode = "SSB";
+                }
+            }
+            txtCall.Text = call;
+            txtFrequency.Text = frequency;
+            cboBand.Text = BandSectionStateLookup.BandFromFrequency(frequency);
+            cboMode.Text = mode;
+            if (RigInterface.PollingRig && freq > 0)
+            {
+                RigInterface.ChangeFrequency(freq, true, false);
+            }
+            OnCompletedClicking();
+        }
         #endregion
 
         #region Spot Table

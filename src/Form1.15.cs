@@ -482,7 +482,10 @@ namespace ZalleDor
 
         private void dXSpotsSummaryGraphToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            throw new NotImplementedException();
+            frmDXSpotsSummaryGraph fr = new frmDXSpotsSummaryGraph();
+            fr.Owner = this;
+            fr.Show();
+            txtEntryCall.Focus();
         }
 
         private void editFieldsDisplayedPositionAndTabOrderToolStripMenuItem_Click(object sender, EventArgs e)

@@ -21,9 +21,28 @@ namespace ZalleDor
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Pins a spot on the open world map (purple, for the purple pin duration) at its
+        /// country's position from the country list. Without an open map, or for a call of no
+        /// known country, nothing is pinned.
+        /// </summary>
         public static void PlotDXSpotsOnWorldMap(string call, string qth, string prefix, string frequency, string band, string mode, string status)
         {
-            throw new NotImplementedException();
+            if (!TelvalinExtensions.IsWorldMapActive)
+            {
+                return;
+            }
+            int j = 0;
+            int counter = 0;
+            byte found = 0;
+            CountryList.CountryLookup(call, CountryList.countryPrefix, CountryList.countryCounter, ref j, ref counter, ref found);
+            if (found != 1)
+            {
+                return;
+            }
+            // The country list keeps longitudes west-positive; the map takes them east-positive.
+            TelvalinExtensions.worldMap.AddMarker(CountryList.countryLatitude[j], CountryList.countryLongitude[j] * -1, call, true,
+                CalcMilliseconds(Variables.WorldMapPurplePinMinutesDuration), false, false, true, "purple-pin.png", null, qth, frequency, band, mode, status);
         }
     }
 }

@@ -1,17 +1,103 @@
 /*
- * frmDXSpotsLarge: a separate, larger copy of the DX spot list. Clicking a spot fills the
- * given entry fields.
+ * frmDXSpotsLarge: a separate, larger copy of the DX spot list (Ctrl+Shift+D, and at start with
+ * ShowSeparateDXFormOnStart). It starts with the columns and spots of the main list and gets
+ * each new spot through MainWorker.DXSpotForBigList. Clicking a spot fills the given entry
+ * fields.
  */
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace ZalleDor
 {
     public class frmDXSpotsLarge : Form
     {
+        #region Fields
+
+        private readonly TextBox txtCall;
+        private readonly TextBox txtFrequency;
+        private readonly ComboBox cboBand;
+        private readonly ComboBox cboMode;
+        private ListView lvSpots;
+
+        #endregion
+
         public frmDXSpotsLarge(ListView spots, TextBox call, TextBox frequency, TextBox date, TextBox timeOn, ComboBox band, ComboBox mode, TextBox name, TextBox comments, ComboBox state, ComboBox county, TextBox rstReceived, TextBox rstSent)
         {
-            throw new NotImplementedException();
+            txtCall = call;
+            txtFrequency = frequency;
+            cboBand = band;
+            cboMode = mode;
+            InitializeComponent();
+            foreach (ColumnHeader c in spots.Columns)
+            {
+                lvSpots.Columns.Add(c.Text, c.Width, c.TextAlign);
+            }
+            foreach (ListViewItem item in spots.Items)
+            {
+                lvSpots.Items.Add((ListViewItem)item.Clone());
+            }
+            lvSpots.BackColor = spots.BackColor;
+            lvSpots.ForeColor = spots.ForeColor;
+            lvSpots.Font = spots.Font;
+            MainWorker.DXSpotForBigList += NewSpot;
         }
+
+        #region Component Setup
+
+        private void InitializeComponent()
+        {
+            lvSpots = new ListView();
+            SuspendLayout();
+
+            lvSpots.Dock = DockStyle.Fill;
+            lvSpots.FullRowSelect = true;
+            lvSpots.MultiSelect = false;
+            lvSpots.Name = "lvSpots";
+            lvSpots.View = View.Details;
+            lvSpots.Click += lvSpots_Click;
+
+            ClientSize = new Size(1200, 600);
+            Controls.Add(lvSpots);
+            Name = "frmDXSpotsLarge";
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.CenterScreen;
+            Text = "DX Spots";
+            FormClosed += frmDXSpotsLarge_FormClosed;
+            ResumeLayout(false);
+        }
+
+        #endregion
+
+        #region Event Handlers
+
+        // Newest first and at most 100, as the main list.
+        private void NewSpot(ListViewItem item)
+        {
+            lvSpots.Items.Insert(0, (ListViewItem)item.Clone());
+            if (lvSpots.Items.Count > 100)
+            {
+                lvSpots.Items.RemoveAt(100);
+            }
+        }
+
+        private void lvSpots_Click(object sender, EventArgs e)
+        {
+            if (lvSpots.SelectedItems.Count == 0)
+            {
+                return;
+            }
+            // The columns of the main list: 1 call, 2 frequency, 5 mode.
+            ListViewItem item = lvSpots.SelectedItems[0];
+            DXFiltering.WorkSpot(txtCall, txtFrequency, cboBand, cboMode, item.SubItems[1].Text, item.SubItems[2].Text, item.SubItems[5].Text);
+        }
+
+        private void frmDXSpotsLarge_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            MainWorker.DXSpotForBigList -= NewSpot;
+            DXFiltering.SeparateDXForm = null;
+        }
+
+        #endregion
     }
 }
