@@ -194,8 +194,7 @@ namespace ZalleDor
 
         /// <summary>
         /// Goes to the spot above the frequency in the entry (or above the last spot gone to) on
-        /// the current band, wrapping round to the lowest: its call and frequency are put in the
-        /// entry, the rig is tuned where it is polled, and Form1 finishes as for a band map click.
+        /// the current band, wrapping round to the lowest, and works it as a band map click does.
         /// With no spot on the band nothing changes.
         /// </summary>
         public static void JumpToNextSpot(Form f, TextBox txtCall, TextBox txtFrequency)
@@ -211,6 +210,7 @@ namespace ZalleDor
             double lowestFreq = double.MaxValue;
             string call;
             string frequency;
+            string mode;
             lock (SpotLock)
             {
                 for (int i = 0; i <= counterSpot; i++)
@@ -242,18 +242,16 @@ namespace ZalleDor
                 }
                 call = Call[next];
                 frequency = Frequency[next];
+                mode = Mode[next] ?? "";
             }
             lastJumpFrequency = nextFreq;
-            FormFunctions.SetTextToControl(f, txtCall, call);
-            FormFunctions.SetTextToControl(f, txtFrequency, frequency);
-            if (RigInterface.PollingRig)
+            // The band and mode boxes of the form are worked as a band map click fills them.
+            Control[] band = f.Controls.Find("txtEntryBand", true);
+            Control[] modeBox = f.Controls.Find("txtEntryMode", true);
+            if (band.Length > 0 && modeBox.Length > 0)
             {
-                RigInterface.ChangeFrequency(nextFreq, true, false);
+                WorkSpot(txtCall, txtFrequency, (ComboBox)band[0], (ComboBox)modeBox[0], call, frequency, mode);
             }
-            // Leaving the frequency field sets band and mode from it.
-            txtFrequency.Focus();
-            txtCall.Focus();
-            OnCompletedClicking();
         }
 
         /// <summary>
