@@ -82,10 +82,21 @@ namespace ZalleDor
                     mode = "SSB";
                 }
             }
+            string band = BandSectionStateLookup.BandFromFrequency(frequency);
             txtCall.Text = call;
             txtFrequency.Text = frequency;
-            cboBand.Text = BandSectionStateLookup.BandFromFrequency(frequency);
+            cboBand.Text = band;
             cboMode.Text = mode;
+            // The main form's band and mode change actions, run on CompletedClicking, take the
+            // band and mode from these.
+            if (band.Length > 0)
+            {
+                Variables.currentBand = band;
+            }
+            if (mode.Length > 0)
+            {
+                Variables.currentMode = RigInterface.PH_CWorDig(mode);
+            }
             if (RigInterface.PollingRig && freq > 0)
             {
                 RigInterface.ChangeFrequency(freq, true, false);

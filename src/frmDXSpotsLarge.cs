@@ -35,7 +35,7 @@ namespace ZalleDor
             }
             foreach (ListViewItem item in spots.Items)
             {
-                lvSpots.Items.Add((ListViewItem)item.Clone());
+                lvSpots.Items.Add(Copy(item));
             }
             lvSpots.BackColor = spots.BackColor;
             lvSpots.ForeColor = spots.ForeColor;
@@ -74,11 +74,24 @@ namespace ZalleDor
         // Newest first and at most 100, as the main list.
         private void NewSpot(ListViewItem item)
         {
-            lvSpots.Items.Insert(0, (ListViewItem)item.Clone());
+            lvSpots.Items.Insert(0, Copy(item));
             if (lvSpots.Items.Count > 100)
             {
                 lvSpots.Items.RemoveAt(100);
             }
+        }
+
+        // A copy with the texts and colours of a main-list row. Under Mono a cloned row still
+        // belongs to the main list's view and is not drawn in this one.
+        private static ListViewItem Copy(ListViewItem item)
+        {
+            ListViewItem copy = new ListViewItem(item.Text);
+            copy.UseItemStyleForSubItems = item.UseItemStyleForSubItems;
+            for (int i = 1; i < item.SubItems.Count; i++)
+            {
+                copy.SubItems.Add(item.SubItems[i].Text, item.SubItems[i].ForeColor, item.SubItems[i].BackColor, item.SubItems[i].Font);
+            }
+            return copy;
         }
 
         private void lvSpots_Click(object sender, EventArgs e)

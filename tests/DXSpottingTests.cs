@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ZalleDor.Tests
+{
+    /// <summary>
+    /// DX spotting (issue 11): the cluster connection from the setup window to the listed spots,
+    /// working, posting and alerting, then the rules they rest on, then the windows that show
+    /// the spots. A small cluster is played here by a TcpListener on a free port.
+    /// </summary>
+    [Collection("Program")]
+    public class DXSpottingTests
+    {
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        private static T Get<T>(object o, string field)
+        {
+            return (T)o.GetType().GetField(field, Any).GetValue(o);
+        }
+
+        private static object Call(object target, string method, params object[] args)
+        {
+            Type t = target as Type ?? target.GetType();
+            return t.GetMethod(method, Any).Invoke(target is Type ? null : target, args);
+        }
+
+        private static T Find<T>(Form f, string name) where T : Control
+        {
+            return (T)f.Controls.Find(name, true)[0];
+        }
+
+        // A cluster line in the columns the parser reads: frequency ending at column 24, call at
+        // 26, comment at 39, time at 70.
+        private static string Spot(string spotter, string khz, string call, string comment = "")
+        {
+            string head = "DX de " + spotter + ":";
+            return head + khz.PadLeft(25 - head.Length) + " " + call.PadRight(13) + comment.PadRight(31) + "1200Z";
+        }
+
+        private static VariablesQSORecord Qso(string call, string country, string band, string mode, string qslr = "N")
+        {
+            VariablesQSORecord q = new VariablesQSORecord();
+            foreach (FieldInfo fi in typeof(VariablesQSORecord).GetFields())
+            {
+                if (fi.FieldType == typeof(string))
+                {
+                    fi.SetValue(q, "");
+                }
+            }
+            q.fldCall = call;
+            q.fldCountryWorked = country;
+            q.fldBand = band;
+            q.fldMode = mode;
+            q.fldQSLR = qslr;
+            q.fldFrequency = "14.0250";
+            return q;
+        }
+
+        private static void Pump(Func<bool> done, int ms = 10000)
+        {
+            for (int i = 0; i < ms / 20 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Options of the spotting code at their defaults, an empty spot table and log.
+        /// </summary>
+        private static void ResetSpotting()
+        {
+            QSOList.QSOlist.Clear();
+            DXSpotsListACLog.DXSpotslist.Clear();
+            DXFiltering.counterSpot = -1;
+            DXFiltering.HiddenBands.Clear();
+            DXFiltering.HiddenModes.Clear();
+            DXFiltering.BlockDuplicates = false;
+            DXFiltering.ReturnSubSegmentModesOnDXSpots = true;
+            DXFiltering.PauseDXSpotsScrolling = false;
+            Variables.NewAlertSetting = 1;
+            Variables.currentBand = "20";
+            WatchList.WatchiListAudioAlert = 2;
+            WatchList.ShowWatchListFormOnDXSpot = true;
+            WatchList.WatchListFoundDuration = 0;
+        }
+
+        /// <summary>
+        /// Plays the cluster: asks for the call, then sends the given lines; keeps what the client sends.
+        /// </summary>
+        private sealed class Cluster : IDisposable
+        {
+            public readonly int Port;
+            public readonly ConcurrentQueue<string> Received = new ConcurrentQueue<string>();
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private TcpClient client;
+
+            public Cluster(params string[] lines)
+            {
+                listener.Start();
+                Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                new Thread(() =>
+                {
+                    try
+                    {
+                        client = listener.AcceptTcpClient();
+                        StreamReader r = new StreamReader(client.GetStream(), Encoding.ASCII);
+                        StreamWriter w = new StreamWriter(client.GetStream(), Encoding.ASCII);
+                        w.Write("login: ");
+                        w.Flush();
+                        Received.Enqueue(r.ReadLine());
+                        foreach (string l in lines)
+                        {
+                            w.Write(l + "\r\n");
+                        }
+                        w.Flush();
+                        string s;
+                        while ((s = r.ReadLine()) != null)
+                        {
+                            Received.Enqueue(s);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Dispose()
+            {
+                MainWorker.telnetWorker.CloseTelnet();
+                listener.Stop();
+                if (client != null)
+                {
+                    client.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fills the setup window the way a user would when it opens, and presses OK.
+        /// </summary>
+        private static void AnswerSetup(int port, params string[] hiddenBands)
+        {
+            System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 50 };
+            t.Tick += delegate
+            {
+                Form fr = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x is frmDXSpotting);
+                if (fr == null)
+                {
+                    return;
+                }
+                t.Dispose();
+                Find<CheckBox>(fr, "chkEnabled").Checked = true;
+                Find<TextBox>(fr, "txtHost").Text = "127.0.0.1";
+                Find<TextBox>(fr, "txtPort").Text = port.ToString();
+                CheckedListBox bands = Find<CheckedListBox>(fr, "clbBands");
+                foreach (string b in hiddenBands)
+                {
+                    bands.SetItemChecked(bands.Items.IndexOf(b), false);
+                }
+                fr.BeginInvoke((MethodInvoker)delegate { Find<Button>(fr, "btnOK").PerformClick(); });
+            };
+            t.Start();
+        }
+
+        [Fact]
+        public void SetupConnectsAndListsRatedSpotsAlertsOnTheWatchListAndPostsTheLastContact()
+        {
+            StartTests.FreshProfile();
+            TextWriter console = Console.Out;
+            StringWriter spoken = new StringWriter();
+            string[] spots =
+            {
+                Spot("W1AW", "14025.0", "JA1ABC", "CQ up 2"),
+                Spot("DL1XYZ", "14195.0", "VK2ABC", "loud"),
+                Spot("G4ABC", "7010.5", "ZS6XYZ"),
+                Spot("K3LR", "7185.0", "PY2ABC"),
+                Spot("EA3XX", "21074.0", "F5ABC", "FT8"),
+                Spot("N1MM", "21280.0", "DL5ABC"),
+                Spot("N1MM", "18080.0", "SM5ABC"),
+                Spot("K3LR", "14200.0", "OH2BH", "watch me"),
+            };
+            using (StartTests.UserAtStart user = new StartTests.UserAtStart())
+            using (Cluster cluster = new Cluster(spots))
+            {
+                Get<System.Windows.Forms.Timer>(user, "looking").Stop();
+                // Every Form1 built in this process subscribed to the one cluster reader; only
+                // this window may take its lines.
+                typeof(TelnetWorker).GetField("DataArrived", Any).SetValue(MainWorker.telnetWorker, null);
+                MainWorker.telnetWorker.Subscribe(user.Window.TCPDataHasArrived);
+                ResetSpotting();
+                QSOList.QSOlist.Add(Qso("JA7XYZ", "Japan", "20", "CW"));
+                WatchList.AddWatchListItem("OH2BH", "Martti");
+                Console.SetOut(spoken);
+                try
+                {
+                    AnswerSetup(cluster.Port, "17");
+                    Call(user.Window, "configureToolStripMenuItem_Click", null, EventArgs.Empty);
+                    ListView lv = Get<ListView>(user.Window, "lvDXSpot");
+                    Pump(() => lv.Items.Count >= 7 && Application.OpenForms.OfType<frmWatchListFound>().Any());
+
+                    Assert.Equal("W1AW", cluster.Received.First());
+                    Assert.True(lv.Visible);
+                    // Newest first; the 17 m spot is filtered out.
+                    Assert.Equal(new[] { "OH2BH", "DL5ABC", "F5ABC", "PY2ABC", "ZS6XYZ", "VK2ABC", "JA1ABC" }, lv.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+                    ListViewItem ja = lv.Items[6];
+                    Assert.Equal(new[] { "14.0250", "Japan", "20", "CW", "Unconfirmed!" }, new[] { 2, 3, 4, 5, 6 }.Select(c => ja.SubItems[c].Text));
+                    Assert.Equal(Color.OrangeRed, ja.SubItems[6].ForeColor);
+                    Assert.Equal(new[] { "15", "FT8", "New!" }, new[] { 4, 5, 6 }.Select(c => lv.Items[2].SubItems[c].Text));
+                    Assert.Equal(Color.Red, lv.Items[2].SubItems[6].ForeColor);
+                    Assert.Contains("[speech] OH2BH, Martti, 20, SSB", spoken.ToString());
+                    Assert.Contains("OH2BH", Application.OpenForms.OfType<frmWatchListFound>().First().Controls[0].Text);
+
+                    // Working a spot fills the entry from it.
+                    ja.Selected = true;
+                    Call(user.Window, "lvDXSpot_Click", lv, EventArgs.Empty);
+                    Assert.Equal(new[] { "JA1ABC", "20", "CW" }, new[] { "txtEntryCall", "txtEntryBand", "txtEntryMode" }.Select(n => Get<Control>(user.Window, n).Text));
+                    Assert.Equal(14.025, double.Parse(Get<Control>(user.Window, "txtEntryFrequency").Text));
+
+                    // Posting the last contact sends it to the cluster.
+                    Call(user.Window, "btnSpotLast_MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                    Pump(() => cluster.Received.Any(s => s.StartsWith("DX ")), 3000);
+                    Assert.Contains("DX 14025.0 JA7XYZ", cluster.Received);
+                }
+                finally
+                {
+                    Console.SetOut(console);
+                    foreach (Form fr in Application.OpenForms.OfType<frmWatchListFound>().ToList())
+                    {
+                        fr.Close();
+                    }
+                    WatchList.RemoveWatchListItem("OH2BH");
+                }
+            }
+        }
+
+        /// <summary>
+        /// A main window built but not shown, on a fresh profile, with the spots given fed to it
+        /// as the cluster reader hands them on.
+        /// </summary>
+        private static Form1 FormWithSpots(params string[] lines)
+        {
+            StartTests.FreshProfile();
+            Form1 f = new Form1();
+            ResetSpotting();
+            Feed(f, lines);
+            return f;
+        }
+
+        private static void Feed(Form1 f, params string[] lines)
+        {
+            foreach (string l in lines)
+            {
+                f.TCPDataHasArrived(l);
+            }
+        }
+
+        private static void Entry(Form1 f, out string call, out string frequency, out string band, out string mode)
+        {
+            call = Get<Control>(f, "txtEntryCall").Text;
+            frequency = Get<Control>(f, "txtEntryFrequency").Text;
+            band = Get<Control>(f, "txtEntryBand").Text;
+            mode = Get<Control>(f, "txtEntryMode").Text;
+        }
+
+        [Fact]
+        public void LargeWindowCopiesTheSpotListFollowsNewSpotsAndWorksAClickedSpot()
+        {
+            StartTests.FreshProfile();
+            using (StartTests.UserAtStart user = new StartTests.UserAtStart())
+            {
+                Get<System.Windows.Forms.Timer>(user, "looking").Stop();
+                Form1 f = user.Window;
+                ResetSpotting();
+                Feed(f, Spot("W1AW", "14025.0", "JA1ABC"), Spot("K3LR", "7185.0", "PY2ABC"));
+                Call(f, "ShowSeparateDXForm");
+                frmDXSpotsLarge large = (frmDXSpotsLarge)DXFiltering.SeparateDXForm;
+                ListView lv = Get<ListView>(large, "lvSpots");
+                Feed(f, Spot("N1MM", "21280.0", "DL5ABC"));
+                Application.DoEvents();
+
+                Assert.Equal(new[] { "DL5ABC", "PY2ABC", "JA1ABC" }, lv.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+                Pump(() => false, 500);
+                Assert.Equal(0, lv.TopItem.Index);
+                Assert.Equal("Frequency", lv.Columns[2].Text);
+
+                lv.Items[1].Selected = true;
+                Call(large, "lvSpots_Click", lv, EventArgs.Empty);
+                string call, frequency, band, mode;
+                Entry(f, out call, out frequency, out band, out mode);
+                Assert.Equal(new[] { "PY2ABC", "7.1850", "40", "SSB" }, new[] { call, frequency, band, mode });
+
+                large.Close();
+                Assert.Null(DXFiltering.SeparateDXForm);
+            }
+        }
+    }
+}
