@@ -306,5 +306,136 @@ namespace ZalleDor.Tests
                 Assert.Null(DXFiltering.SeparateDXForm);
             }
         }
+
+        private static VariablesDXSpotRecordACLog Last()
+        {
+            return DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1];
+        }
+
+        [Fact]
+        public void SpotLinesAreReadByColumnWithBandAndModeFromTheFrequency()
+        {
+            Form1 f = FormWithSpots("DX de K1ABC:     14025.0  JA1ABC       CQ  up 2  pse" + new string(' ', 18) + "1234Z");
+            Assert.Equal(new[] { "JA1ABC", "14.0250", "20", "CW", "CQ  up 2  pse", "K1ABC:", "1234Z", "Japan" },
+                new[] { Last().dxCall, Last().dxFrequency, Last().dxBand, Last().dxMode, Last().dxComments, Last().dxFrom, Last().dxDateTime2, Last().dxQTH });
+
+            // A SH/DX line is put in the same columns; an FT8 watering hole gives FT8, the phone
+            // end SSB; a short or chat line and an unknown prefix are handled.
+            Feed(f, "   7074.0  PY2ABC      18-Dec-2026 1530Z  ft8 loud              <DL1XYZ>",
+                "DX de W1AW:       3790.0 VK2ABC",
+                "DX de W1AW:        3790.0 VK2ABC       lsb",
+                "W1AW de K1TTT > hello",
+                Spot("W1AW", "14010.0", "QQ1XYZ"));
+            List<VariablesDXSpotRecordACLog> l = DXSpotsListACLog.DXSpotslist;
+            Assert.Equal(4, l.Count);
+            Assert.Equal(new[] { "PY2ABC", "7.0740", "40", "FT8", "DL1XYZ:", "1530Z" }, new[] { l[1].dxCall, l[1].dxFrequency, l[1].dxBand, l[1].dxMode, l[1].dxFrom, l[1].dxDateTime2 });
+            Assert.Equal(new[] { "VK2ABC", "80", "SSB" }, new[] { l[2].dxCall, l[2].dxBand, l[2].dxMode });
+            Assert.Equal(new[] { "", "QQ1 *", "" }, new[] { l[3].dxQTH, l[3].dxPrefix, l[3].dxStatus });
+            f.Dispose();
+        }
+
+        [Fact]
+        public void FiltersLeaveOutContinentBandModeAndWorkedCalls()
+        {
+            Form1 f = FormWithSpots();
+            string file = MainWorker.userPathSettings + "/DXSpottingSettings.xml";
+            File.WriteAllText(file, "<UserPreferences><Preference Key=\"DISPLAYOC\" Value=\"False\" /><Preference Key=\"HIDEBANDS\" Value=\"17,15\" />"
+                + "<Preference Key=\"HIDEMODES\" Value=\"DIG\" /><Preference Key=\"BLOCKDUPLICATES\" Value=\"True\" /></UserPreferences>");
+            MainWorker.telnetWorker.LoadTelnetSettings(file);
+            QSOList.QSOlist.Add(Qso("JA1ABC", "Japan", "20", "SSB"));
+            try
+            {
+                Feed(f, Spot("W1AW", "14195.0", "VK2ABC"), Spot("W1AW", "21025.0", "JA2ABC"), Spot("W1AW", "14074.0", "JA3ABC"),
+                    Spot("W1AW", "14250.0", "JA1ABC"), Spot("W1AW", "14025.0", "JA1ABC"), Spot("W1AW", "18080.0", "OH2BH"));
+                Assert.Equal(new[] { "JA1ABC" }, DXSpotsListACLog.DXSpotslist.Select(x => x.dxCall));
+                Assert.Equal("CW", Last().dxMode);
+                Assert.True(DXFiltering.PassFilter(DateTime.UtcNow, "JA1ABC", "14.0250", "", "", "", "", "", "", "", "", "", "", "", "20", "CW"));
+                Assert.False(DXFiltering.PassFilter(DateTime.UtcNow, "JA1ABC", "14.2500", "", "", "", "", "", "", "", "", "", "", "", "20", "USB"));
+            }
+            finally
+            {
+                File.WriteAllText(file, "<UserPreferences><Preference Key=\"DISPLAYOC\" Value=\"True\" /></UserPreferences>");
+                MainWorker.telnetWorker.LoadTelnetSettings(file);
+                f.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SpotsAreRatedNeededOrWorkedByTheAlertSetting()
+        {
+            Form1 f = FormWithSpots();
+            QSOList.QSOlist.Add(Qso("JA7XYZ", "Japan", "20", "CW"));
+            QSOList.QSOlist.Add(Qso("VK3XYZ", "Australia", "40", "SSB", "Y"));
+            Func<string, string> rate = line => { Feed(f, line); return Last().dxStatus; };
+
+            Assert.Equal("Unconfirmed!", rate(Spot("W1AW", "14025.0", "JA1ABC")));
+            Assert.Equal("Unconfirmed!", rate(Spot("W1AW", "21025.0", "JA1ABC")));
+            Assert.Equal("Confirmed", rate(Spot("W1AW", "14195.0", "VK2ABC")));
+            Assert.Equal("New!", rate(Spot("W1AW", "14195.0", "PY2ABC")));
+            // A spot asking for something is not rated.
+            Assert.Equal("", rate(Spot("W1AW", "14195.0", "ZS6ABC", "pse QSL")));
+
+            Variables.NewAlertSetting = 2;
+            Assert.Equal("New!", rate(Spot("W1AW", "21025.0", "JA1ABC")));
+            Assert.Equal("Unconfirmed!", rate(Spot("W1AW", "14025.0", "JA1ABC")));
+            Variables.NewAlertSetting = 0;
+            Assert.Equal("", rate(Spot("W1AW", "14195.0", "PY2ABC")));
+            f.Dispose();
+        }
+
+        [Fact]
+        public void AWatchedCallAlertsThroughTheTimerAndMyCallSpottedIsTold()
+        {
+            Form1 f = FormWithSpots();
+            WatchList.AddWatchListItem("OH2BH", "Martti");
+            TextWriter console = Console.Out;
+            StringWriter spoken = new StringWriter();
+            Console.SetOut(spoken);
+            try
+            {
+                Feed(f, Spot("W1AW", "18080.0", "OH2BHX"));
+                Assert.False(Get<System.Windows.Forms.Timer>(f, "tmrDisplayWatchListForm").Enabled);
+                Feed(f, Spot("W1AW", "14200.0", "OH2BH", "up 5"));
+                Assert.True(Get<System.Windows.Forms.Timer>(f, "tmrDisplayWatchListForm").Enabled);
+                Assert.Contains("[speech] OH2BH, Martti, 20, SSB", spoken.ToString());
+                Assert.StartsWith("Watch List Spot!:  OH2BH  14.2000  SSB  Martti", Get<Label>(f, "lblDialogue").Text);
+
+                Call(f, "tmrDisplayWatchListForm_Tick", null, EventArgs.Empty);
+                frmWatchListFound found = Application.OpenForms.OfType<frmWatchListFound>().Single();
+                Assert.Equal("OH2BH", found.Controls[0].Text);
+                Assert.False(Get<System.Windows.Forms.Timer>(f, "tmrDisplayWatchListForm").Enabled);
+                found.Close();
+
+                Variables.userCall = "W1XYZ";
+                Feed(f, Spot("DL1ABC", "14030.0", "W1XYZ"));
+                Assert.StartsWith("You've been spotted by DL1ABC:  14.0300", Get<Label>(f, "lblDialogue").Text);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                WatchList.RemoveWatchListItem("OH2BH");
+                Variables.userCall = "";
+                f.Dispose();
+            }
+        }
+
+        [Fact]
+        public void CtrlShiftZStepsUpTheSpotsOfTheBandAndWrapsRound()
+        {
+            Form1 f = FormWithSpots(Spot("W1AW", "14195.0", "VK2ABC"), Spot("W1AW", "14025.0", "JA1ABC"), Spot("W1AW", "7010.0", "ZS6XYZ"));
+            Variables.currentBand = "20";
+            List<string> calls = new List<string>();
+            for (int i = 0; i < 3; i++)
+            {
+                // What Ctrl+Shift+Z runs after clearing the entry.
+                Call(f, "ClearLocalAllEntryTextBoxes");
+                DXFiltering.JumpToNextSpot(f, Get<TextBox>(f, "txtEntryCall"), Get<TextBox>(f, "txtEntryFrequency"));
+                string call, frequency, band, mode;
+                Entry(f, out call, out frequency, out band, out mode);
+                calls.Add(call + " " + frequency + " " + band + " " + mode);
+            }
+            Assert.Equal(new[] { "JA1ABC 14.0250 20 CW", "VK2ABC 14.1950 20 SSB", "JA1ABC 14.0250 20 CW" }, calls);
+            f.Dispose();
+        }
     }
 }
