@@ -165,6 +165,8 @@ namespace ZalleDor.Tests
                 Find<CheckBox>(fr, "chkEnabled").Checked = true;
                 Find<TextBox>(fr, "txtHost").Text = "127.0.0.1";
                 Find<TextBox>(fr, "txtPort").Text = port.ToString();
+                Find<CheckBox>(fr, "chkKeepAlive").Checked = true;
+                Find<TextBox>(fr, "txtKeepAliveMinutes").Text = "2";
                 CheckedListBox bands = Find<CheckedListBox>(fr, "clbBands");
                 foreach (string b in hiddenBands)
                 {
@@ -233,6 +235,14 @@ namespace ZalleDor.Tests
                     Call(user.Window, "btnSpotLast_MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
                     Pump(() => cluster.Received.Any(s => s.StartsWith("DX ")), 3000);
                     Assert.Contains("DX 14025.0 JA7XYZ", cluster.Received);
+
+                    // Keep-alive: a blank line after the set number of quiet minutes.
+                    MainWorker.telnetWorker.IncrementKeepAliveCounter();
+                    Thread.Sleep(300);
+                    Assert.DoesNotContain("", cluster.Received);
+                    MainWorker.telnetWorker.IncrementKeepAliveCounter();
+                    Pump(() => cluster.Received.Contains(""), 3000);
+                    Assert.Contains("", cluster.Received);
                 }
                 finally
                 {
@@ -436,6 +446,137 @@ namespace ZalleDor.Tests
             }
             Assert.Equal(new[] { "JA1ABC 14.0250 20 CW", "VK2ABC 14.1950 20 SSB", "JA1ABC 14.0250 20 CW" }, calls);
             f.Dispose();
+        }
+
+        [Fact]
+        public void ColumnHeadersItemSwitchesTheHeadersAndTheSettingIsKept()
+        {
+            Form1 f = FormWithSpots();
+            Variables.DisplayDXColumnHeaders = false;
+            ToolStripMenuItem item = Get<ToolStripMenuItem>(f, "displayDXColumnHeadersToolStripMenuItem1");
+            item.PerformClick();
+            Assert.True(item.Checked);
+            Assert.Equal(ColumnHeaderStyle.Nonclickable, Get<ListView>(f, "lvDXSpot").HeaderStyle);
+            MainWorker.SaveSettings("");
+            Variables.DisplayDXColumnHeaders = false;
+            MainWorker.OnStart();
+            Assert.True(Variables.DisplayDXColumnHeaders);
+            item.PerformClick();
+            Assert.Equal(ColumnHeaderStyle.None, Get<ListView>(f, "lvDXSpot").HeaderStyle);
+            f.Dispose();
+        }
+
+        [Fact]
+        public void BandMapListsTheCurrentBandByFrequencyAndWorksAClickedSpot()
+        {
+            Form1 f = FormWithSpots(Spot("W1AW", "14195.0", "VK2ABC"), Spot("W1AW", "7010.0", "ZS6XYZ"), Spot("W1AW", "14025.0", "JA1ABC"));
+            Variables.currentBand = "20";
+            Call(f, "bandMapToolStripMenuItem_Click", null, EventArgs.Empty);
+            frmBandMap map = Application.OpenForms.OfType<frmBandMap>().Single();
+            ListView lv = Get<ListView>(map, "lvBandMap");
+            Assert.Equal(new[] { "JA1ABC", "VK2ABC" }, lv.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+            Assert.Equal(Color.Red, lv.Items[0].ForeColor);
+
+            // A band change and a new spot show at the next refresh.
+            Variables.currentBand = "40";
+            Feed(f, Spot("W1AW", "7001.0", "PY2ABC"));
+            Call(map, "tmrRefresh_Tick", null, EventArgs.Empty);
+            Assert.Equal(new[] { "PY2ABC", "ZS6XYZ" }, lv.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text));
+
+            Variables.currentBand = "20";
+            Call(map, "tmrRefresh_Tick", null, EventArgs.Empty);
+            lv.Items[1].Selected = true;
+            Call(map, "lvBandMap_Click", lv, EventArgs.Empty);
+            string call, frequency, band, mode;
+            Entry(f, out call, out frequency, out band, out mode);
+            Assert.Equal(new[] { "VK2ABC", "14.1950", "20", "SSB" }, new[] { call, frequency, band, mode });
+            map.Close();
+            f.Dispose();
+        }
+
+        [Fact]
+        public void NotesListShowsTheNotesAndWorksOrDropsOne()
+        {
+            Form1 f = FormWithSpots(Spot("W1AW", "14025.0", "JA1ABC"));
+            MainWorker.NotesList.Clear();
+            CW.CallField = "JA1ABC";
+            MainWorker.AddNotesListItem();
+            frmNotesList notes = new frmNotesList { Owner = f };
+            notes.Show();
+            MainWorker.AddNotesListItem("DL5ABC", "21.2800");
+            ListView lv = Get<ListView>(notes, "lvNotes");
+            Assert.Equal(new[] { "DL5ABC 21.2800", "JA1ABC 14.0250" }, lv.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text));
+            Assert.True(MainWorker.NotesListFormDisplaying);
+
+            lv.Items[0].Selected = true;
+            Call(notes, "lvNotes_Click", lv, EventArgs.Empty);
+            string call, frequency, band, mode;
+            Entry(f, out call, out frequency, out band, out mode);
+            Assert.Equal(new[] { "DL5ABC", "21.2800", "15", "SSB" }, new[] { call, frequency, band, mode });
+
+            Call(notes, "btnDelete_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "JA1ABC|14.0250" }, MainWorker.NotesList);
+            Assert.Single(lv.Items);
+            notes.Close();
+            Assert.False(MainWorker.NotesListFormDisplaying);
+            f.Dispose();
+        }
+
+        [Fact]
+        public void SummaryGraphCountsTheSpotsOfEachBand()
+        {
+            Form1 f = FormWithSpots(Spot("W1AW", "14195.0", "VK2ABC"), Spot("W1AW", "7010.0", "ZS6XYZ"), Spot("W1AW", "14025.0", "JA1ABC", "pse"));
+            Call(f, "dXSpotsSummaryGraphToolStripMenuItem_Click", null, EventArgs.Empty);
+            frmDXSpotsSummaryGraph graph = Application.OpenForms.OfType<frmDXSpotsSummaryGraph>().Single();
+            Assert.Equal(new[] { "20 2 1", "40 1 1" }, frmDXSpotsSummaryGraph.CountByBand().Select(c => c.Key + " " + c.Value[0] + " " + c.Value[1]));
+            graph.Refresh();
+            graph.Close();
+            f.Dispose();
+        }
+
+        [Fact]
+        public void SpotsArePinnedOnAnOpenWorldMapAndPinsChangeAndExpire()
+        {
+            Form1 f = FormWithSpots(Spot("W1AW", "14025.0", "JA1ABC"));
+            Call(f, "spotMapToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.True(TelvalinExtensions.IsWorldMapActive);
+            WorldMap map = TelvalinExtensions.worldMap;
+            Feed(f, Spot("W1AW", "14195.0", "VK2ABC"), Spot("W1AW", "14010.0", "QQ1XYZ"));
+            System.Collections.IList markers = Get<System.Collections.IList>(map, "markers");
+            Assert.Single(markers);
+            Assert.Equal("VK2ABC 20 SSB NEW!", Get<string>(markers[0], "Text"));
+            // The country list keeps west positive (-132.33); the map takes east positive.
+            Assert.Equal(132.33, Get<double>(markers[0], "Longitude"), 2);
+            Assert.Equal(Color.Purple, Get<Color>(markers[0], "Colour"));
+
+            map.SetIcon("VK2ABC", "blue-pin.png");
+            Assert.Equal(Color.Blue, Get<Color>(markers[0], "Colour"));
+            map.AddMarker(10, 20, "K1ABC", true, 0, false, false, false, "red-pin.png", null, null, "14.0", "20", "CW", null);
+            map.Refresh();
+            Call(map, "tmrExpire_Tick", null, EventArgs.Empty);
+            Assert.Single(markers);
+            map.Close();
+            Assert.False(TelvalinExtensions.IsWorldMapActive);
+            f.Dispose();
+        }
+
+        [Fact]
+        public void GrayLineFollowsTheSunAndTellsWhetherItIsOpen()
+        {
+            PointF sun = SolarTerminatorForm.SubSolarPoint(new DateTime(2026, 3, 20, 12, 0, 0));
+            Assert.InRange(sun.Y, -1.0, 1.0);
+            Assert.InRange(sun.X, -3.0, 3.0);
+            PointF june = SolarTerminatorForm.SubSolarPoint(new DateTime(2026, 6, 21, 0, 0, 0));
+            Assert.InRange(june.Y, 23.0, 23.6);
+            Assert.InRange(Math.Abs(june.X), 177.0, 180.0);
+            Assert.True(SolarTerminatorForm.SunElevation(0, 0, sun) > 85);
+            Assert.True(SolarTerminatorForm.SunElevation(0, 180, sun) < -85);
+
+            SolarTerminatorForm form = new SolarTerminatorForm(null);
+            Assert.True(SolarTerminatorForm.IsActive);
+            form.Refresh();
+            form.Close();
+            Assert.False(SolarTerminatorForm.IsActive);
         }
     }
 }
