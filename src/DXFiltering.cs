@@ -36,6 +36,13 @@ namespace ZalleDor
         /// The separate spot window while it is open, otherwise null.
         /// </summary>
         public static Form SeparateDXForm = null;
+
+        /// <summary>
+        /// Bands ("20") and mode groups ("CW", "PH", "DIG") whose spots are not listed; set from
+        /// DXSpottingSettings.xml.
+        /// </summary>
+        public static List<string> HiddenBands = new List<string>();
+        public static List<string> HiddenModes = new List<string>();
         #endregion
 
         #region Band Map Click
@@ -45,6 +52,57 @@ namespace ZalleDor
         /// Raised after a spot was clicked on the band map and its call placed in the entry field.
         /// </summary>
         public static event CompletedClickingHandler CompletedClicking;
+
+        /// <summary>
+        /// Raised by the band map and the spot windows once they have filled the entry fields.
+        /// </summary>
+        public static void OnCompletedClicking()
+        {
+            if (CompletedClicking != null)
+            {
+                CompletedClicking();
+            }
+        }
+
+        /// <summary>
+        /// Works a spot clicked in the band map, the spot window or the notes list: call,
+        /// frequency, band and mode go to the entry fields (a spot without a mode gets the one of
+        /// its frequency), the rig is tuned where it is polled, and CompletedClicking lets the
+        /// main form finish the entry.
+        /// </summary>
+        public static void WorkSpot(TextBox txtCall, TextBox txtFrequency, ComboBox cboBand, ComboBox cboMode, string call, string frequency, string mode)
+        {
+            double freq = 0;
+            double.TryParse(frequency, out freq);
+            if (mode.Length == 0 && freq > 0)
+            {
+                mode = RigInterface.DetermineMode(freq, "SSB", ReturnSubSegmentModesOnDXSpots);
+                if (mode == "USB" || mode == "LSB")
+                {
+                    mode = "SSB";
+                }
+            }
+            string band = BandSectionStateLookup.BandFromFrequency(frequency);
+            txtCall.Text = call;
+            txtFrequency.Text = frequency;
+            cboBand.Text = band;
+            cboMode.Text = mode;
+            // The main form's band and mode change actions, run on CompletedClicking, take the
+            // band and mode from these.
+            if (band.Length > 0)
+            {
+                Variables.currentBand = band;
+            }
+            if (mode.Length > 0)
+            {
+                Variables.currentMode = RigInterface.PH_CWorDig(mode);
+            }
+            if (RigInterface.PollingRig && freq > 0)
+            {
+                RigInterface.ChangeFrequency(freq, true, false);
+            }
+            OnCompletedClicking();
+        }
         #endregion
 
         #region Spot Table
@@ -141,16 +199,95 @@ namespace ZalleDor
             counterSpot--;
         }
 
+        // The frequency (MHz) of the spot Ctrl+Shift+Z last went to, so the next press goes on
+        // from there while the entry is empty.
+        private static double lastJumpFrequency = 0;
+
+        /// <summary>
+        /// Goes to the spot above the frequency in the entry (or above the last spot gone to) on
+        /// the current band, wrapping round to the lowest, and works it as a band map click does.
+        /// With no spot on the band nothing changes.
+        /// </summary>
         public static void JumpToNextSpot(Form f, TextBox txtCall, TextBox txtFrequency)
         {
-            throw new NotImplementedException();
+            double current;
+            if (!double.TryParse(txtFrequency.Text, out current))
+            {
+                current = lastJumpFrequency;
+            }
+            int next = -1;
+            int lowest = -1;
+            double nextFreq = double.MaxValue;
+            double lowestFreq = double.MaxValue;
+            string call;
+            string frequency;
+            string mode;
+            lock (SpotLock)
+            {
+                for (int i = 0; i <= counterSpot; i++)
+                {
+                    double freq;
+                    if (Band[i] != Variables.currentBand || !double.TryParse(Frequency[i], out freq))
+                    {
+                        continue;
+                    }
+                    if (freq < lowestFreq)
+                    {
+                        lowest = i;
+                        lowestFreq = freq;
+                    }
+                    if (freq > current + 0.00005 && freq < nextFreq)
+                    {
+                        next = i;
+                        nextFreq = freq;
+                    }
+                }
+                if (next == -1)
+                {
+                    next = lowest;
+                    nextFreq = lowestFreq;
+                }
+                if (next == -1)
+                {
+                    return;
+                }
+                call = Call[next];
+                frequency = Frequency[next];
+                mode = Mode[next] ?? "";
+            }
+            lastJumpFrequency = nextFreq;
+            // The band and mode boxes of the form are worked as a band map click fills them.
+            Control[] band = f.Controls.Find("txtEntryBand", true);
+            Control[] modeBox = f.Controls.Find("txtEntryMode", true);
+            if (band.Length > 0 && modeBox.Length > 0)
+            {
+                WorkSpot(txtCall, txtFrequency, (ComboBox)band[0], (ComboBox)modeBox[0], call, frequency, mode);
+            }
         }
 
+        /// <summary>
+        /// Whether a spot is listed: not when its band or its mode group is filtered out, nor,
+        /// with BlockDuplicates, when the call is already in the log on that band and mode group.
+        /// The continent filter is applied before this, by the caller.
+        /// </summary>
         public static bool PassFilter(DateTime dxDateTimeUTC, string dxCall, string dxFrequency, string dxQTH, string dxStatus,
             string dxComments, string dxFrom, string dxPrefix, string dxDateTime2, string dxContinent, string dxBearing,
             string dxDistance, string dxCQZone, string dxITUZone, string dxBand, string dxMode)
         {
-            throw new NotImplementedException();
+            if (dxBand.Length > 0 && HiddenBands.Contains(dxBand))
+            {
+                return false;
+            }
+            string group = RigInterface.PH_CWorDig(dxMode);
+            if (group.Length > 0 && HiddenModes.Contains(group))
+            {
+                return false;
+            }
+            if (BlockDuplicates && QSOList.QSOlist.Find(c => c.fldCall.ToUpper() == dxCall.ToUpper() && c.fldBand == dxBand && RigInterface.PH_CWorDig(c.fldMode) == group) != null)
+            {
+                return false;
+            }
+            return true;
         }
         #endregion
 

@@ -503,7 +503,10 @@ namespace ZalleDor
 
         private void dXSpotsSummaryGraphToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            throw new NotImplementedException();
+            frmDXSpotsSummaryGraph fr = new frmDXSpotsSummaryGraph();
+            fr.Owner = this;
+            fr.Show();
+            txtEntryCall.Focus();
         }
 
         private void editFieldsDisplayedPositionAndTabOrderToolStripMenuItem_Click(object sender, EventArgs e)
@@ -764,6 +767,36 @@ namespace ZalleDor
             fileTimer.Enabled = true;
             this.Cursor = Cursors.Default;
             lblDialogue.Text = e.Error == null ? (string)e.Result : "";
+        }
+
+        #endregion
+
+        #region DX spotting
+
+        /// <summary>
+        /// Shows or hides the spot list's column headers. The setting is stored with the others
+        /// by SaveSettings and restored at the next start.
+        /// </summary>
+        private void displayDXColumnHeadersToolStripMenuItem1_Click(object sender, EventArgs e)
+        {
+            Variables.DisplayDXColumnHeaders = !Variables.DisplayDXColumnHeaders;
+            displayDXColumnHeadersToolStripMenuItem1.Checked = Variables.DisplayDXColumnHeaders;
+            lvDXSpot.HeaderStyle = Variables.DisplayDXColumnHeaders ? ColumnHeaderStyle.Nonclickable : ColumnHeaderStyle.None;
+            txtEntryCall.Focus();
+        }
+
+        /// <summary>
+        /// Opens the watch-list window for the spot TCPDataHasArrived left in ShowWatchListSafeCall
+        /// and ShowWatchListSafeDescription, on the UI thread and without taking the focus.
+        /// </summary>
+        private void tmrDisplayWatchListForm_Tick(object sender, EventArgs e)
+        {
+            tmrDisplayWatchListForm.Enabled = false;
+            frmWatchListFound frmwl = new frmWatchListFound(ShowWatchListSafeCall, ShowWatchListSafeDescription, txtEntryCall, false);
+            frmwl.Owner = this;
+            Control activeControl = this.ActiveControl;
+            FormFunctions.FormShowSafe(frmwl);
+            FormFunctions.SetNewControlFocus(this, activeControl);
         }
 
         #endregion
