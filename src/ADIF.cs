@@ -528,5 +528,179 @@ namespace ZalleDor
             return "<" + name + ":" + value.Length + ">" + value + " ";
         }
         #endregion
+
+        #region Import
+        /// <summary>
+        /// Adds every record of the ADIF file fileName to the log (File > Import ADIF) and gives
+        /// the number added. A record that cannot be read (no CALL, a field longer than the text
+        /// left, a date or time in no ADIF form) is left out and described in skipped, so the
+        /// others still go in.
+        /// </summary>
+        public static int ImportADIFFile(string fileName, List<string> skipped)
+        {
+            if (SubModetoModeList.SubModeToModelist.Count == 0)
+            {
+                LoadSubModeList();
+            }
+            string text = File.ReadAllText(fileName);
+            // Text before the first tag is a header only when it ends with <EOH>; a file that starts
+            // with a tag has none.
+            int start = text.IndexOf("<EOH>", StringComparison.OrdinalIgnoreCase);
+            start = start < 0 ? 0 : start + 5;
+
+            int added = 0;
+            int number = 0;
+            while (true)
+            {
+                int end = text.IndexOf("<EOR>", start, StringComparison.OrdinalIgnoreCase);
+                if (end < 0)
+                {
+                    break;
+                }
+                number++;
+                string problem;
+                VariablesQSORecord qso = ReadRecord(text.Substring(start, end - start), out problem);
+                start = end + 5;
+                if (qso == null)
+                {
+                    skipped.Add("Record " + number + ": " + problem);
+                    continue;
+                }
+                FinalCheckBeforeAdding(ref qso);
+                MainWorker.AddRecord(qso, 1);
+                added++;
+            }
+            return added;
+        }
+
+        /// <summary>
+        /// One record's &lt;FIELD:length[:type]&gt;value tags as a log record, or null with the reason
+        /// in problem. Fields the log has no place for are passed over.
+        /// </summary>
+        public static VariablesQSORecord ReadRecord(string record, out string problem)
+        {
+            VariablesQSORecord qso = new VariablesQSORecord();
+            string[] otherTitles = { Variables.UserOther1Title, Variables.UserOther2Title, Variables.UserOther3Title, Variables.UserOther4Title,
+                Variables.UserOther5Title, Variables.UserOther6Title, Variables.UserOther7Title, Variables.UserOther8Title };
+            string[] others = new string[8];
+            int p = 0;
+            while (true)
+            {
+                int open = record.IndexOf('<', p);
+                if (open < 0)
+                {
+                    break;
+                }
+                int close = record.IndexOf('>', open);
+                if (close < 0)
+                {
+                    problem = "a tag is not closed";
+                    return null;
+                }
+                string[] tag = record.Substring(open + 1, close - open - 1).Split(':');
+                int length;
+                if (tag.Length < 2 || !int.TryParse(tag[1], out length) || length < 0)
+                {
+                    problem = "the tag <" + string.Join(":", tag) + "> has no length";
+                    return null;
+                }
+                if (close + 1 + length > record.Length)
+                {
+                    problem = tag[0] + " is shorter than its length " + length;
+                    return null;
+                }
+                string value = record.Substring(close + 1, length).Trim();
+                p = close + 1 + length;
+
+                switch (tag[0].Trim().ToUpper())
+                {
+                    case "CALL": qso.fldCall = value.ToUpper(); break;
+                    case "QSO_DATE":
+                        if (value.Length != 8 || !long.TryParse(value, out _))
+                        {
+                            problem = "QSO_DATE " + value + " is not YYYYMMDD";
+                            return null;
+                        }
+                        qso.fldDateStr = RegularDateFormat(value);
+                        break;
+                    case "TIME_ON":
+                    case "TIME_OFF":
+                        if ((value.Length != 4 && value.Length != 6) || !int.TryParse(value, out _))
+                        {
+                            problem = tag[0].ToUpper() + " " + value + " is not HHMM or HHMMSS";
+                            return null;
+                        }
+                        if (tag[0].Trim().ToUpper() == "TIME_ON")
+                        {
+                            qso.fldTimeOnStr = RegularTimeFormat(value);
+                        }
+                        else
+                        {
+                            qso.fldTimeOffStr = RegularTimeFormat(value);
+                        }
+                        break;
+                    case "BAND": qso.fldBand = BandFormatForImport(value); break;
+                    // SUBMODE is the log's mode whichever comes first, as ExportADIFFile writes
+                    // the log's mode as SUBMODE.
+                    case "MODE": if (string.IsNullOrEmpty(qso.fldMode)) { qso.fldMode = value; } break;
+                    case "SUBMODE": qso.fldMode = value; break;
+                    case "FREQ": qso.fldFrequency = value; break;
+                    case "RST_SENT": qso.fldRstS = value; break;
+                    case "RST_RCVD": qso.fldRstR = value; break;
+                    case "NAME": qso.fldNameR = value; break;
+                    case "STATE": qso.fldState = value; break;
+                    case "CNTY": qso.fldCountyR = ProcessCountyForImport(value); break;
+                    case "COUNTRY": qso.fldCountryWorked = value; break;
+                    case "DXCC": qso.fldCountryDXCC = value; break;
+                    case "CONT": qso.fldContinent = value; break;
+                    case "CQZ": qso.fldCQZone = value; break;
+                    case "ITUZ": qso.fldITUZone = value; break;
+                    case "PFX": qso.fldPrefix = value; break;
+                    case "GRIDSQUARE": qso.fldGridR = value; break;
+                    case "IOTA": qso.fldIOTA = value; break;
+                    case "TEN_TEN": qso.fldTenTen = value; break;
+                    case "AGE": qso.fldAge = value; break;
+                    case "FISTS": qso.fldFists = value; break;
+                    case "COMMENT": qso.fldComments = value; break;
+                    case "QSL_SENT": qso.fldQSLS = value; break;
+                    case "QSL_RCVD": qso.fldQSLR = value; break;
+                    case "TX_PWR": qso.fldPower = value; break;
+                    case "PROP_MODE": qso.fldPropMode = value; break;
+                    case "SAT_NAME": qso.fldSatName = value; break;
+                    case "CONTEST_ID": qso.fldContestID = value; break;
+                    case "SRX_STRING": qso.fldSerialNoR = value; break;
+                    case "STX_STRING": qso.fldSerialNoS = value; break;
+                    case "PRECEDENCE": qso.fldPrecedence = value; break;
+                    case "CHECK": qso.fldCheck = value; break;
+                    case "CLASS": qso.fldClass = value; break;
+                    case "ARRL_SECT": qso.fldSection = value; break;
+                    case "OPERATOR": qso.fldOperator = value; break;
+                    case "MY_GRIDSQUARE": qso.fldGridS = value; break;
+                    case "MY_STATE": qso.fldSPC = value; break;
+                    case "MY_CNTY": qso.fldCountyS = ProcessCountyForImport(value); break;
+                    default:
+                        // A renamed Other field comes back under the ADIF name the export gave it.
+                        for (int i = 0; i < otherTitles.Length; i++)
+                        {
+                            if (!string.IsNullOrEmpty(otherTitles[i]) && otherTitles[i].Trim().Replace(' ', '_').ToUpper() == tag[0].Trim().ToUpper())
+                            {
+                                others[i] = value;
+                            }
+                        }
+                        break;
+                }
+            }
+            if (string.IsNullOrEmpty(qso.fldCall))
+            {
+                problem = "no CALL";
+                return null;
+            }
+            qso.fldOther1 = others[0]; qso.fldOther2 = others[1]; qso.fldOther3 = others[2]; qso.fldOther4 = others[3];
+            qso.fldOther5 = others[4]; qso.fldOther6 = others[5]; qso.fldOther7 = others[6]; qso.fldOther8 = others[7];
+            qso.fldModeContest = RigInterface.PH_CWorDig(qso.fldMode);
+            problem = "";
+            return qso;
+        }
+        #endregion
     }
 }

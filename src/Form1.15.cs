@@ -528,5 +528,50 @@ namespace ZalleDor
         }
 
         #endregion
+
+        #region Log files
+        /// <summary>
+        /// The ADIF import that mnuImportAdif_Click starts with the file name. The records go
+        /// into the log file here; the list is reloaded from it on completion, on the UI thread.
+        /// </summary>
+        private void BWADIFImport_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        {
+            System.Collections.Generic.List<string> skipped = new System.Collections.Generic.List<string>();
+            int added = ADIF.ImportADIFFile((string)e.Argument, skipped);
+            e.Result = new object[] { added, skipped };
+        }
+
+        private void BWADIFImport_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
+        {
+            this.Cursor = Cursors.Default;
+            if (e.Error != null)
+            {
+                lblDialogue.Text = "";
+                MessageBox.Show(e.Error.Message + "\r\n\r\nError importing the ADIF file.", "Error Importing ADIF", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                fileTimer.Enabled = true;
+                return;
+            }
+            int added = (int)((object[])e.Result)[0];
+            System.Collections.Generic.List<string> skipped = (System.Collections.Generic.List<string>)((object[])e.Result)[1];
+
+            MainWorker.OpenLogFile(MainWorker.userPathFile);
+            UpdateMultiplierListsOnLoad();
+            ColorSectionsWorkedOnLoad();
+            UpdateScoreLabels();
+            MainWorker.ListCallsInMainList(this, listView1, -1);
+            UpdateCountLabel();
+            TellTCPClientsAboutFileChange();
+            lblDialogue.Text = added.ToString() + " records imported.";
+
+            string report = added.ToString() + " records were imported into " + MainWorker.userPathFile + ".";
+            if (skipped.Count > 0)
+            {
+                report += "\r\n\r\n" + skipped.Count + " records could not be read and were not imported:\r\n\r\n" + string.Join("\r\n", skipped);
+            }
+            MessageBox.Show(report, "ADIF Import Complete.", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            fileTimer.Enabled = true;
+            txtEntryCall.Focus();
+        }
+        #endregion
     }
 }

@@ -942,7 +942,7 @@ namespace ZalleDor
                     // The in-memory list and the list view are emptied so nothing from the old log
                     // remains.
                     QSOList.QSOlist.Clear();
-                    listView1.Items.Clear();
+                    listView1.VirtualListSize = 0;
                     MainWorker.CreateNewAccessDatabase(MainWorker.userPathFile);
                     // Primary key counters restart at zero before the new file is opened.
                     MainWorker.LastLoadedPrimaryKey = 0;

@@ -54,7 +54,7 @@ namespace ZalleDor
                     MainWorker.userPathFile = saveFileDialog1.FileName;
                     AccessDatabaseManager.OpenAccessPersistentConnection(MainWorker.userPathFile);
                     QSOList.QSOlist.Clear();
-                    listView1.Items.Clear();
+                    listView1.VirtualListSize = 0;
                     MainWorker.CreateNewAccessDatabase(MainWorker.userPathFile);
                     // The new file is empty, so the last-loaded key counters restart at 0 and the
                     // first load reads everything.
@@ -126,7 +126,7 @@ namespace ZalleDor
                     MainWorker.userPathFile = openFileDialog1.FileName;
                     AccessDatabaseManager.OpenAccessPersistentConnection(MainWorker.userPathFile);
                     QSOList.QSOlist.Clear();
-                    listView1.Items.Clear();
+                    listView1.VirtualListSize = 0;
                     MainWorker.OpenLogFile(MainWorker.userPathFile);
                     UpdateMultiplierListsOnLoad();
                     ColorSectionsWorkedOnLoad();

@@ -2194,6 +2194,8 @@ namespace ZalleDor
             this.tmrTest.Tick += new EventHandler(this.tmrTest_Tick);
             this.backgroundWorker1.DoWork += new DoWorkEventHandler(this.backgroundWorker1_DoWork);
             this.backgroundWorker1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
+            this.BWADIFImport.DoWork += new DoWorkEventHandler(this.BWADIFImport_DoWork);
+            this.BWADIFImport.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWADIFImport_RunWorkerCompleted);
             // Form1
             this.ClientSize = new Size(1904, 1014);
             this.Font = new Font("Microsoft Sans Serif", 12F);
