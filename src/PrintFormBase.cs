@@ -125,10 +125,10 @@ namespace ZalleDor
         protected abstract void StoreOptions();
 
         /// <summary>
-        /// Draws one page inside bounds (hundredths of an inch), starting with records[first], and
-        /// gives the position of the first record left for the next page.
+        /// Draws one page inside bounds (points), starting with records[first], and gives the
+        /// position of the first record left for the next page.
         /// </summary>
-        protected abstract int DrawPage(Graphics g, Rectangle bounds, List<VariablesQSORecord> records, int first, int page);
+        protected abstract int DrawPage(Graphics g, RectangleF bounds, List<VariablesQSORecord> records, int first, int page);
 
         private void btnPrint_Click(object sender, EventArgs e)
         {
@@ -177,7 +177,11 @@ namespace ZalleDor
         private void doc_PrintPage(object sender, PrintPageEventArgs e)
         {
             pageNumber++;
-            nextRecord = DrawPage(e.Graphics, e.MarginBounds, records, nextRecord, pageNumber);
+            // Pages are drawn in points: the unit Mono's printer graphics draw in whatever unit
+            // they report, and one Windows honours too. The margins come in hundredths of an inch.
+            e.Graphics.PageUnit = GraphicsUnit.Point;
+            RectangleF bounds = new RectangleF(e.MarginBounds.X * 0.72f, e.MarginBounds.Y * 0.72f, e.MarginBounds.Width * 0.72f, e.MarginBounds.Height * 0.72f);
+            nextRecord = DrawPage(e.Graphics, bounds, records, nextRecord, pageNumber);
             e.HasMorePages = nextRecord < records.Count;
         }
 

@@ -19,14 +19,14 @@ namespace ZalleDor
         private NumericUpDown nudColumn;
         private CheckBox chkIncludeCall;
 
-        // Sheet layout in hundredths of an inch.
+        // Sheet layout in points (72 an inch).
         private const int Columns = 3;
         private const int Rows = 10;
-        private const int LabelWidth = 263;
-        private const int LabelHeight = 100;
-        private const int ColumnPitch = 275;
-        private const int SheetLeft = 19;
-        private const int SheetTop = 50;
+        private const int LabelWidth = 189;
+        private const int LabelHeight = 72;
+        private const int ColumnPitch = 198;
+        private const int SheetLeft = 14;
+        private const int SheetTop = 36;
 
         #endregion
 
@@ -68,7 +68,7 @@ namespace ZalleDor
         /// <summary>
         /// The sheet has fixed label positions, so the page's own margins are not used.
         /// </summary>
-        protected override int DrawPage(Graphics g, Rectangle bounds, List<VariablesQSORecord> records, int first, int page)
+        protected override int DrawPage(Graphics g, RectangleF bounds, List<VariablesQSORecord> records, int first, int page)
         {
             int slot = 0;
             if (page == 1)
@@ -84,7 +84,7 @@ namespace ZalleDor
                 {
                     text = q.fldCall + "\r\n" + text;
                 }
-                RectangleF label = new RectangleF(SheetLeft + (slot % Columns) * ColumnPitch + 10, SheetTop + (slot / Columns) * LabelHeight + 8, LabelWidth - 20, LabelHeight - 16);
+                RectangleF label = new RectangleF(SheetLeft + (slot % Columns) * ColumnPitch + 7, SheetTop + (slot / Columns) * LabelHeight + 6, LabelWidth - 14, LabelHeight - 12);
                 g.DrawString(text.Trim(), printFont, Brushes.Black, label);
             }
             return i;

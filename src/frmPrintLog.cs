@@ -16,8 +16,8 @@ namespace ZalleDor
         private CheckBox chkComments;
 
         private static readonly string[] headings = { "Date", "UTC", "Call", "Band", "Mode", "Sent", "Rcvd", "Name", "State", "Country" };
-        // Column widths in hundredths of an inch; the comments, when printed, take a second line.
-        private static readonly int[] widths = { 80, 45, 95, 45, 55, 40, 40, 110, 45, 100 };
+        // Column widths in points; the comments, when printed, take a second line.
+        private static readonly int[] widths = { 58, 32, 68, 32, 40, 29, 29, 79, 32, 72 };
 
         #endregion
 
@@ -52,7 +52,7 @@ namespace ZalleDor
             printComments = chkComments.Checked;
         }
 
-        protected override int DrawPage(Graphics g, Rectangle bounds, List<VariablesQSORecord> records, int first, int page)
+        protected override int DrawPage(Graphics g, RectangleF bounds, List<VariablesQSORecord> records, int first, int page)
         {
             float lineHeight = printFont.GetHeight(g) + 2;
             float y = bounds.Top;

@@ -17,9 +17,9 @@ namespace ZalleDor
         private TextBox txtComment;
 
         private static readonly string[] headings = { "To Radio", "Date", "UTC", "Band", "Mode", "RST" };
-        // Box widths in hundredths of an inch.
-        private static readonly int[] widths = { 130, 100, 70, 70, 80, 60 };
-        private const int StripHeight = 110;
+        // Box widths in points.
+        private static readonly int[] widths = { 94, 72, 50, 50, 58, 43 };
+        private const int StripHeight = 79;
 
         #endregion
 
@@ -49,7 +49,7 @@ namespace ZalleDor
             PrinterVariables.Comment = txtComment.Text.Trim();
         }
 
-        protected override int DrawPage(Graphics g, Rectangle bounds, List<VariablesQSORecord> records, int first, int page)
+        protected override int DrawPage(Graphics g, RectangleF bounds, List<VariablesQSORecord> records, int first, int page)
         {
             float lineHeight = printFont.GetHeight(g) + 4;
             int i = first;
