@@ -2217,6 +2217,8 @@ namespace ZalleDor
             this.BWSaveSortDate.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWSaveLog_RunWorkerCompleted);
             this.BWCheckForNewAnnouncement.DoWork += new DoWorkEventHandler(this.BWCheckForNewAnnouncement_DoWork);
             this.BWCheckForNewAnnouncement.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWCheckForNewAnnouncement_RunWorkerCompleted);
+            this.BWADIFImport.DoWork += new DoWorkEventHandler(this.BWADIFImport_DoWork);
+            this.BWADIFImport.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BWADIFImport_RunWorkerCompleted);
             // Form1
             this.ClientSize = new Size(1904, 1014);
             this.Font = new Font("Microsoft Sans Serif", 12F);
