@@ -5,7 +5,11 @@
  * Settings come from CWSettings.xml in the settings folder.
  */
 using System;
+using System.Collections.Generic;
 using System.IO.Ports;
+using System.Text;
+using System.Threading;
+using Timer = System.Windows.Forms.Timer;
 using System.Windows.Forms;
 
 namespace ZalleDor
@@ -48,6 +52,25 @@ namespace ZalleDor
         public static int TuningKeydownState = 0;
 
         private static string winkeyEchoText = "";
+
+        // Text waiting to be keyed on the DTR/RTS line, the thread keying it and the thread
+        // of the caller, on which CompletedSending is raised.
+        private static readonly StringBuilder sendText = new StringBuilder();
+        private static int keyingGeneration = 0;
+        private static SynchronizationContext senderContext = null;
+
+        // Dots and dashes of each character the keyer sends; others are skipped.
+        private static readonly Dictionary<char, string> morse = new Dictionary<char, string>
+        {
+            { 'A', ".-" }, { 'B', "-..." }, { 'C', "-.-." }, { 'D', "-.." }, { 'E', "." }, { 'F', "..-." },
+            { 'G', "--." }, { 'H', "...." }, { 'I', ".." }, { 'J', ".---" }, { 'K', "-.-" }, { 'L', ".-.." },
+            { 'M', "--" }, { 'N', "-." }, { 'O', "---" }, { 'P', ".--." }, { 'Q', "--.-" }, { 'R', ".-." },
+            { 'S', "..." }, { 'T', "-" }, { 'U', "..-" }, { 'V', "...-" }, { 'W', ".--" }, { 'X', "-..-" },
+            { 'Y', "-.--" }, { 'Z', "--.." }, { '0', "-----" }, { '1', ".----" }, { '2', "..---" },
+            { '3', "...--" }, { '4', "....-" }, { '5', "....." }, { '6', "-...." }, { '7', "--..." },
+            { '8', "---.." }, { '9', "----." }, { '/', "-..-." }, { '?', "..--.." }, { '.', ".-.-.-" },
+            { ',', "--..--" }, { '=', "-...-" }, { '+', ".-.-." }, { '-', "-....-" }
+        };
         #endregion
 
         #region Events
@@ -138,17 +161,164 @@ namespace ZalleDor
         #endregion
 
         #region Sending
-        public static void SendBuffer(string message, Label l)
+        /// <summary>
+        /// Fills the message macros: * the call in the entry, # the RST sent; ! (log the contact
+        /// when sent) is taken out.
+        /// </summary>
+        private static string FillMacros(string message)
         {
-            throw new NotImplementedException();
+            return message.Replace("!", "").Replace("*", CallField.Trim().ToUpper()).Replace("#", RSTSentField.Trim());
         }
 
         /// <summary>
-        /// Ends the message being sent: the buffer is dropped and a DTR/RTS key line released.
+        /// Sends a message, or keyboard characters, with the macros filled: on the DTR or RTS
+        /// line of the keying port (1, 2), through the Winkeyer (3), or as a rig command (4 and
+        /// messages beginning "RI:"). With DTR/RTS keying a message holding ! logs the contact
+        /// when it has been sent (CompletedSending); the Winkeyer's F-keys log it themselves.
+        /// </summary>
+        public static void SendBuffer(string message, Label l)
+        {
+            if ((message.Length > 2 && message.Substring(0, 3) == "RI:") || KeyingOption == 4)
+            {
+                APIProcessCWCommands(message);
+                return;
+            }
+            string text = FillMacros(message);
+            if (text.Length == 0)
+            {
+                return;
+            }
+            if (KeyingOption == 3)
+            {
+                if (Winkey.OpenWinkey())
+                {
+                    Winkey.SendText(text);
+                }
+                return;
+            }
+            if (KeyingOption != 1 && KeyingOption != 2)
+            {
+                return;
+            }
+            OpenPort();
+            if (!comPort.IsOpen)
+            {
+                return;
+            }
+            if (message.IndexOf("!") > -1)
+            {
+                NeedToEnterContact = true;
+            }
+            if (!keyboardSending)
+            {
+                l.Text = text;
+                l.Visible = true;
+            }
+            lock (sendText)
+            {
+                sendText.Append(text.ToUpper());
+                if (processingCWBuffer)
+                {
+                    return;
+                }
+                processingCWBuffer = true;
+            }
+            senderContext = SynchronizationContext.Current;
+            int generation = ++keyingGeneration;
+            new Thread(() => KeyBuffer(generation)) { IsBackground = true, Name = "CW" }.Start();
+        }
+
+        /// <summary>
+        /// Keys the waiting text character by character at WordsPerMinute (a dot is 1200/WPM ms)
+        /// until it is empty, then raises CompletedSending; a stop ends it without the event.
+        /// </summary>
+        private static void KeyBuffer(int generation)
+        {
+            try
+            {
+                while (true)
+                {
+                    char c;
+                    lock (sendText)
+                    {
+                        if (generation != keyingGeneration || !processingCWBuffer)
+                        {
+                            NeedToEnterContact = false;
+                            return;
+                        }
+                        if (sendText.Length == 0)
+                        {
+                            processingCWBuffer = false;
+                            break;
+                        }
+                        c = sendText[0];
+                        sendText.Remove(0, 1);
+                    }
+                    int unit = 1200 / WordsPerMinute;
+                    string code;
+                    if (c == ' ')
+                    {
+                        // With the gap after the last character this makes the 7-unit word space.
+                        Thread.Sleep(4 * unit);
+                    }
+                    else if (morse.TryGetValue(c, out code))
+                    {
+                        foreach (char element in code)
+                        {
+                            if (!processingCWBuffer)
+                            {
+                                break;
+                            }
+                            SetKeyLine(true);
+                            Thread.Sleep(element == '-' ? 3 * unit : unit);
+                            SetKeyLine(false);
+                            Thread.Sleep(unit);
+                        }
+                        Thread.Sleep(2 * unit);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                processingCWBuffer = false;
+                NeedToEnterContact = false;
+                MessageBox.Show("Error keying CW on port " + comPortName + ".\r\n\r\n" + ex.Message, "Error Sending CW", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                return;
+            }
+            if (senderContext != null)
+            {
+                senderContext.Post(delegate { CompletedSending?.Invoke(); }, null);
+            }
+            else
+            {
+                CompletedSending?.Invoke();
+            }
+        }
+
+        private static void SetKeyLine(bool down)
+        {
+            if (KeyingOption == 1)
+            {
+                comPort.DtrEnable = down;
+            }
+            else
+            {
+                comPort.RtsEnable = down;
+            }
+        }
+
+        /// <summary>
+        /// Ends the message being sent: the buffer is dropped, the Winkeyer's emptied and a
+        /// DTR/RTS key line released.
         /// </summary>
         public static void StopSendingNow()
         {
             processingCWBuffer = false;
+            lock (sendText)
+            {
+                sendText.Clear();
+            }
+            Winkey.ClearBuffer();
             if (comPort.IsOpen && (KeyingOption == 1 || KeyingOption == 2))
             {
                 try
@@ -163,9 +333,14 @@ namespace ZalleDor
             }
         }
 
+        /// <summary>
+        /// Sends a message to the rig's own keyer: the text after "RI:", macros filled, goes to
+        /// the rig as its command (e.g. "RI:KY * 5NN;" on a rig that keys text given by KY).
+        /// </summary>
         public static void APIProcessCWCommands(string message)
         {
-            throw new NotImplementedException();
+            string command = message.Length > 2 && message.Substring(0, 3) == "RI:" ? message.Substring(3) : message;
+            RigInterface.SendCustomCommand(FillMacros(command));
         }
 
         /// <summary>
@@ -224,9 +399,36 @@ namespace ZalleDor
             FormFunctions.SetTextToControl(f, l, winkeyEchoText, 0, true);
         }
 
+        /// <summary>
+        /// Ctrl+Shift+A: the first press holds the key down for tuning (DTR/RTS line or the
+        /// Winkeyer's key-immediate), the next lets it up.
+        /// </summary>
         public static void TuningKeyDown()
         {
-            throw new NotImplementedException();
+            bool down = TuningKeydownState == 0;
+            try
+            {
+                if (KeyingOption == 3)
+                {
+                    if (Winkey.OpenWinkey())
+                    {
+                        Winkey.KeyImmediate(down);
+                        TuningKeydownState = down ? 1 : 0;
+                    }
+                    return;
+                }
+                OpenPort();
+                if (comPort.IsOpen)
+                {
+                    SetKeyLine(down);
+                }
+                TuningKeydownState = down && comPort.IsOpen ? 1 : 0;
+            }
+            catch (Exception ex)
+            {
+                TuningKeydownState = 0;
+                MessageBox.Show("Error keying CW on port " + comPortName + ".\r\n\r\n" + ex.Message, "Error Sending CW", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            }
         }
         #endregion
 
@@ -237,6 +439,7 @@ namespace ZalleDor
         public static void CWSpeedSlower(int step)
         {
             WordsPerMinute = Math.Max(5, WordsPerMinute - step);
+            Winkey.SetSpeed(WordsPerMinute);
         }
 
         /// <summary>
@@ -245,6 +448,7 @@ namespace ZalleDor
         public static void CWSpeedFaster(int step)
         {
             WordsPerMinute = Math.Min(60, WordsPerMinute + step);
+            Winkey.SetSpeed(WordsPerMinute);
         }
         #endregion
     }

@@ -260,6 +260,20 @@ namespace ZalleDor
         }
 
         /// <summary>
+        /// Hands the rig a command of its own (the CW keyer's "RI:" messages). Beeps when there
+        /// is no rig.
+        /// </summary>
+        public static void SendCustomCommand(string command)
+        {
+            if (!PollingRig || rig == null)
+            {
+                SystemSounds.Beep.Play();
+                return;
+            }
+            rig.SendCustomCommand(command, 0, "");
+        }
+
+        /// <summary>
         /// Ctrl+arrow tuning: Right/Up/PageUp tune up, Left/Down/Next tune down by 100 Hz, 1 kHz
         /// and 10 kHz. Shift (fine) divides the step by ten.
         /// </summary>

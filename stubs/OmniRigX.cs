@@ -46,9 +46,17 @@ namespace OmniRigX
         public RigParamX Tx = RigParamX.PM_RX;
         public RigStatusX Status = RigStatusX.ST_ONLINE;
 
+        // Commands of the rig's own (CAT) language, as handed to it, in order.
+        public readonly System.Collections.Generic.List<string> CustomCommands = new System.Collections.Generic.List<string>();
+
         public string StatusStr
         {
             get { return Status == RigStatusX.ST_ONLINE ? "On-line" : "Rig is not on-line"; }
+        }
+
+        public void SendCustomCommand(object Command, int ReplyLength, object ReplyEnd)
+        {
+            CustomCommands.Add((string)Command);
         }
     }
 
