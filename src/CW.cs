@@ -297,6 +297,11 @@ namespace ZalleDor
 
         private static void SetKeyLine(bool down)
         {
+            // A port closed meanwhile (CW setup, mode change) has let its lines go.
+            if (!comPort.IsOpen)
+            {
+                return;
+            }
             if (KeyingOption == 1)
             {
                 comPort.DtrEnable = down;
