@@ -183,7 +183,8 @@ namespace ZalleDor
         /// </summary>
         public static void SendText(string text)
         {
-            busySeen = false;
+            // Text added while the keyer is busy ends when it next goes idle.
+            busySeen = (WKStatus & 0x04) != 0;
             byte[] data = System.Text.Encoding.ASCII.GetBytes(text.ToUpper());
             Write(data);
         }

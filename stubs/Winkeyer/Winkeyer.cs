@@ -28,6 +28,8 @@ class Winkeyer
     static int potMinimum = 5;
     static bool echo = false;
     static bool busy = false;
+    // Counts clear-buffer commands, so a character cut off by one is not echoed.
+    static int clears = 0;
 
     static void Main(string[] args)
     {
@@ -106,6 +108,12 @@ class Winkeyer
                 lock (sync)
                 {
                     waiting.Clear();
+                    clears++;
+                    if (busy)
+                    {
+                        busy = false;
+                        Send(0xC0);
+                    }
                 }
                 Log("CLEAR");
                 break;
@@ -130,31 +138,33 @@ class Winkeyer
         while (true)
         {
             char c = '\0';
+            int cleared;
             lock (sync)
             {
                 if (waiting.Count > 0)
                 {
                     c = waiting.Dequeue();
+                    if (!busy)
+                    {
+                        busy = true;
+                        Send(0xC4);
+                    }
                 }
-            }
-            if (c == '\0')
-            {
-                if (busy)
+                else if (busy)
                 {
                     busy = false;
                     Send(0xC0);
                 }
+                cleared = clears;
+            }
+            if (c == '\0')
+            {
                 TurnPot();
                 Thread.Sleep(50);
                 continue;
             }
-            if (!busy)
-            {
-                busy = true;
-                Send(0xC4);
-            }
             Thread.Sleep(10 * 1200 / Math.Max(5, speed));
-            if (echo)
+            if (echo && cleared == clears)
             {
                 Send((byte)c);
             }
