@@ -53,8 +53,8 @@ namespace ZalleDor
 
         private static string winkeyEchoText = "";
 
-        // Text waiting to be keyed on the DTR/RTS line, the thread keying it and the thread
-        // of the caller, on which CompletedSending is raised.
+        // Text waiting to be keyed on the DTR/RTS line, the number of the latest keying thread
+        // (an older one stops) and the caller's thread, on which CompletedSending is raised.
         private static readonly StringBuilder sendText = new StringBuilder();
         private static int keyingGeneration = 0;
         private static SynchronizationContext senderContext = null;
