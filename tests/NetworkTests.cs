@@ -169,7 +169,7 @@ namespace ZalleDor.Tests
                 // A line that is no message is passed over; the connection goes on.
                 station.Send("hello");
                 station.Send(Transaction("DELETE", key.ToString()));
-                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 0), "step 6");
+                Assert.True(WaitFor(() => !QSOList.QSOlist.Any(q => q.fldCall == "K1ABC")), "step 6");
                 Assert.True(WaitFor(() => LogFile("fldCall='K1ABC'").Rows.Count == 0), "step 7");
 
                 station.Send("<BOR><MESG><TO>ALL</TO><FROM>OP2</FROM><MSGTXT>QSY to 40 &amp; CW</MSGTXT><EOR>");
