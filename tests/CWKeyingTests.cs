@@ -95,8 +95,6 @@ namespace ZalleDor.Tests
         /// </summary>
         private Form1 form;
         private Timer closer;
-        // NewForm sets the WinForms context; the tests after these get back the one they had.
-        private readonly SynchronizationContext before = SynchronizationContext.Current;
 
         /// <summary>
         /// Whatever a test leaves (its form, the window closer, keyer windows) goes with it.
@@ -112,7 +110,6 @@ namespace ZalleDor.Tests
             CW.KeyingOption = 0;
             CW.RepeatOn = false;
             MainWorker.AllowDuplicates = false;
-            SynchronizationContext.SetSynchronizationContext(before);
         }
 
         private Form1 NewForm(int keying, List<string> seen)
