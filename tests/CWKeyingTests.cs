@@ -110,6 +110,14 @@ namespace ZalleDor.Tests
             CW.KeyingOption = 0;
             CW.RepeatOn = false;
             MainWorker.AllowDuplicates = false;
+            // Nothing keyed or waiting may reach the next test's form and log.
+            CW.StopSendingNow();
+            CW.NeedToEnterContact = false;
+            typeof(CW).GetField("CompletedSending", Any).SetValue(null, null);
+            foreach (string e in new[] { "CompletedWKSending", "WKEcho", "WKNewSpeedPot" })
+            {
+                typeof(Winkey).GetField(e, Any).SetValue(null, null);
+            }
         }
 
         private Form1 NewForm(int keying, List<string> seen)
