@@ -627,6 +627,8 @@ namespace ZalleDor
                 Backup.BackupNow();
                 // After Yes the timer stays off and the wait cursor stays on; only the No branch
                 // turns the timer back on here.
+                // Set before the worker starts, so no file timer tick reads the file being rewritten.
+                accessingDatabase = true;
                 BWSave.RunWorkerAsync();
             }
             else

@@ -79,6 +79,8 @@ namespace ZalleDor
                     // Create a new access database.
                     MainWorker.CreateNewAccessDatabase(MainWorker.userPathFile);
 
+                    // Set before the worker starts, so no file timer tick reads the file being rewritten.
+                    accessingDatabase = true;
                     BWSaveFileResetCounter.RunWorkerAsync(Val);
                 }
                 catch (Exception ex)
@@ -149,6 +151,8 @@ namespace ZalleDor
                         progressBar1.Visible = true;
 
                         N3FJPTCP.SortingOrDeleting = true;
+                        // Set before the worker starts, so no file timer tick reads the file being rewritten.
+                        accessingDatabase = true;
                         BWSaveSortDate.RunWorkerAsync();
                     }
                 }
