@@ -33,13 +33,15 @@ namespace ZalleDor.Tests
             f.LogTheContact();
 
             BackgroundWorker saver = Field<BackgroundWorker>(f, "backgroundWorker1");
-            for (int i = 0; i < 200 && saver.IsBusy; i++)
+            // The file timer may reload the list from the file while it is being saved, so the
+            // wait lasts until the contact is both saved and listed.
+            for (int i = 0; i < 400 && (saver.IsBusy || !QSOList.QSOlist.Exists(q => q.fldCall == "JA1XYZ")); i++)
             {
                 Thread.Sleep(25);
                 Application.DoEvents();
             }
 
-            VariablesQSORecord qso = QSOList.QSOlist[QSOList.QSOlist.Count - 1];
+            VariablesQSORecord qso = QSOList.QSOlist.Find(q => q.fldCall == "JA1XYZ");
             Assert.Equal("JA1XYZ", qso.fldCall);
             Assert.Equal("Japan", qso.fldCountryWorked);
             Assert.Equal("25", qso.fldCQZone);
