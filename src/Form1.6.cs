@@ -170,7 +170,8 @@ namespace ZalleDor
                     return;
                 }
 
-                if (accessingDatabase) { return; }
+                // Nor while any window rewrites the log file (SortingOrDeleting is shared).
+                if (accessingDatabase || N3FJPTCP.SortingOrDeleting) { return; }
 
                 if (!CW.processingCWBuffer)
                 {
@@ -629,6 +630,7 @@ namespace ZalleDor
                 // turns the timer back on here.
                 // Set before the worker starts, so no file timer tick reads the file being rewritten.
                 accessingDatabase = true;
+                N3FJPTCP.SortingOrDeleting = true;
                 BWSave.RunWorkerAsync();
             }
             else

@@ -81,6 +81,7 @@ namespace ZalleDor
 
                     // Set before the worker starts, so no file timer tick reads the file being rewritten.
                     accessingDatabase = true;
+                    N3FJPTCP.SortingOrDeleting = true;
                     BWSaveFileResetCounter.RunWorkerAsync(Val);
                 }
                 catch (Exception ex)
