@@ -437,6 +437,8 @@ namespace ZalleDor.Tests
         [Fact]
         public void PrintingTheLogAndLabelsGivesPagesHoldingTheContacts()
         {
+            // Without the stand-in printer the dialog would stay open after its message (.ci/run adds it).
+            Assert.NotEmpty(System.Drawing.Printing.PrinterSettings.InstalledPrinters);
             Form1 f = FiveContacts(out string folder);
             string[] before = PdfFiles();
             using (new User(Press("btnPrint")))

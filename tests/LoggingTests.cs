@@ -42,7 +42,7 @@ namespace ZalleDor.Tests
             }
 
             VariablesQSORecord qso = QSOList.QSOlist.Find(q => q.fldCall == "JA1XYZ");
-            Assert.Equal("JA1XYZ", qso.fldCall);
+            Assert.True(qso != null, Field<Label>(f, "lblDialogue").Text);
             Assert.Equal("Japan", qso.fldCountryWorked);
             Assert.Equal("25", qso.fldCQZone);
             DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, "SELECT fldCall, fldCountryWorked, fldRstS FROM tblContacts");

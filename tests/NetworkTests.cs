@@ -182,7 +182,7 @@ namespace ZalleDor.Tests
                 // The server's own contact goes to the station and into the server's log.
                 ((TextBox)Field(user.Window, "txtEntryCall")).Text = "JA1XYZ";
                 user.Window.LogTheContact();
-                Assert.True(station.Got("<FLDCALL>JA1XYZ</FLDCALL>"), "step 10");
+                Assert.True(station.Got("<FLDCALL>JA1XYZ</FLDCALL>"), "step 10: " + dialogue.Text);
                 Assert.True(WaitFor(() => LogFile("fldCall='JA1XYZ'").Rows.Count == 1), "step 11");
 
                 station.Send("<BOR><NTWK><CHECK>");
