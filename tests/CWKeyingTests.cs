@@ -133,7 +133,7 @@ namespace ZalleDor.Tests
             {
                 typeof(Winkey).GetField(e, Any).SetValue(null, null);
             }
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             Call(f, "SubscribeCWSendingComplete");
             QSOList.QSOlist.Clear();
             Variables.userCall = "W1AW";

@@ -236,7 +236,7 @@ namespace ZalleDor.Tests
         private static Form1 NewForm()
         {
             StartTests.FreshProfile();
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             QSOList.QSOlist.Clear();
             Variables.userCall = "W1AW";
             Variables.userLatitude = 41.71;

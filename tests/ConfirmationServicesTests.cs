@@ -130,7 +130,7 @@ namespace ZalleDor.Tests
             StartTests.FreshProfile();
             // A users list switched on makes the start ask to download it.
             LoTWUsers.LoTWUsersListEnabled = LoTWUsers.LoTWUsersCallTabEnabled = false;
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             IntPtr handle = f.Handle;
             Variables.userCall = "W1AW";
             LoTW.UploadOnEntry = eQSL.UploadOnEntry = QRZ.UploadOnEntry = ClubLog.UploadOnEntry = false;

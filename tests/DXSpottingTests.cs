@@ -263,7 +263,7 @@ namespace ZalleDor.Tests
         private static Form1 FormWithSpots(params string[] lines)
         {
             StartTests.FreshProfile();
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             ResetSpotting();
             Feed(f, lines);
             return f;

@@ -35,7 +35,7 @@ namespace ZalleDor.Tests
         private static Form1 FormWithLog(params string[] contacts)
         {
             StartTests.FreshProfile();
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             foreach (string c in contacts)
             {
                 string[] p = c.Split(' ');

@@ -21,7 +21,7 @@ namespace ZalleDor.Tests
         private static Form1 NewForm()
         {
             StartTests.FreshProfile();
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             QSOList.QSOlist.Clear();
             QSOListTemp.QSOlistTemp.Clear();
             Variables.userLatitude = 41.71;

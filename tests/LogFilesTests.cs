@@ -147,7 +147,7 @@ namespace ZalleDor.Tests
             string home = StartTests.FreshProfile();
             folder = Path.Combine(home, "files");
             Directory.CreateDirectory(folder);
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             Variables.userCall = "W1AW";
             Variables.userSection = "CT";
             QSOList.QSOlist.Clear();

@@ -20,7 +20,7 @@ namespace ZalleDor.Tests
         public void ContactTypedIntoTheEntryFieldsIsListedAndStored()
         {
             StartTests.FreshProfile();
-            Form1 f = new Form1();
+            Form1 f = StartTests.NewWindow();
             Variables.userCall = "W1AW";
             Variables.userLatitude = 41.71;
             Variables.userLongitude = 72.73;

@@ -25,6 +25,13 @@ namespace ZalleDor.Tests
         /// </summary>
         internal static string FreshProfile()
         {
+            // A window an earlier test left behind would go on ticking on the program's shared
+            // state, so a new profile starts with none.
+            foreach (Form1 left in windows)
+            {
+                left.Dispose();
+            }
+            windows.Clear();
             string home = Path.Combine(Path.GetTempPath(), "acl-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
@@ -32,6 +39,18 @@ namespace ZalleDor.Tests
             // key is emptied too, as a new profile has none.
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Telvalin\\ACLog", false);
             return home;
+        }
+
+        private static readonly List<Form1> windows = new List<Form1>();
+
+        /// <summary>
+        /// The main window as the tests make it; the next fresh profile disposes it.
+        /// </summary>
+        internal static Form1 NewWindow()
+        {
+            Form1 f = new Form1();
+            windows.Add(f);
+            return f;
         }
 
         [Fact]
@@ -74,7 +93,7 @@ namespace ZalleDor.Tests
 
             public UserAtStart()
             {
-                Window = new Form1();
+                Window = NewWindow();
                 looking.Tick += Answer;
                 looking.Start();
                 Window.Show();

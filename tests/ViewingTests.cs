@@ -31,7 +31,7 @@ namespace ZalleDor.Tests
         private static Form1 NewLog()
         {
             StartTests.FreshProfile();
-            return Fill(new Form1());
+            return Fill(StartTests.NewWindow());
         }
 
         /// <summary>
