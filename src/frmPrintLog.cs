@@ -16,8 +16,9 @@ namespace ZalleDor
         private CheckBox chkComments;
 
         private static readonly string[] headings = { "Date", "UTC", "Call", "Band", "Mode", "Sent", "Rcvd", "Name", "State", "Country" };
-        // Column widths in points; the comments, when printed, take a second line.
-        private static readonly int[] widths = { 58, 32, 68, 32, 40, 29, 29, 79, 32, 72 };
+        // Column widths in points, wide enough at 9 points for a full date, time and heading; the
+        // comments, when printed, take a second line.
+        private static readonly int[] widths = { 66, 36, 68, 34, 40, 30, 34, 70, 34, 56 };
 
         #endregion
 

@@ -448,6 +448,9 @@ namespace ZalleDor.Tests
             string printed = PrintedText(before);
             Assert.Contains("Log of W1AW", printed);
             Assert.All(Calls, c => Assert.Contains(c, printed));
+            // The columns are wide enough for a whole date and time.
+            Assert.Contains("2026/12/10", printed);
+            Assert.Contains("12:30", printed);
 
             before = PdfFiles();
             using (new User(Press("btnPrint", form => Get<NumericUpDown>(form, "nudRow").Value = 2)))
