@@ -29,6 +29,13 @@ namespace ZalleDor.Tests
             // state, so a new profile starts with none.
             foreach (Form1 left in windows)
             {
+                // A contact still being saved would land in the new profile's log.
+                System.ComponentModel.BackgroundWorker saver = (System.ComponentModel.BackgroundWorker)typeof(Form1).GetField("backgroundWorker1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(left);
+                for (int i = 0; i < 500 && saver.IsBusy; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
                 left.Dispose();
             }
             windows.Clear();
