@@ -366,7 +366,7 @@ namespace ZalleDor.Tests
                     Assert.Equal("PM95", qso.fldGridR);
                     Assert.Equal("Japan", qso.fldCountryWorked);
                     // Saved before the window goes, so the save does not land in the next test's log.
-                    Assert.True(WaitFor(() => !((System.ComponentModel.BackgroundWorker)Field(user.Window, "backgroundWorker1")).IsBusy && LogFile("fldCall='JA1XYZ'").Rows.Count == 1), "step 25");
+                    Assert.True(WaitFor(() => !((System.ComponentModel.BackgroundWorker)Field(user.Window, "backgroundWorker1")).IsBusy && LogFile("fldCall='JA1XYZ'").Rows.Count == 1), "step 25, saved");
                     window.Close();
                 }
                 finally
