@@ -723,9 +723,10 @@ namespace ZalleDor
             if (((Control.ModifierKeys & Keys.Control) != 0) && ((Control.ModifierKeys & Keys.Shift) != 0))
             {
                 // "Next" is the name Keys.ToString gives for Page Down, because Keys.Next and
-                // Keys.PageDown share a value. Holding Shift passes true to the tuning call, and
+                // Keys.PageDown share a value; Page Up, whose name is "PageUp" or "Prior" by
+                // runtime, is compared as a key. Holding Shift passes true to the tuning call, and
                 // the Ctrl-only branch passes false.
-                if (e.KeyCode.ToString() == "Up" || e.KeyCode.ToString() == "Down" || e.KeyCode.ToString() == "Left" || e.KeyCode.ToString() == "Right" || e.KeyCode.ToString() == "PageUp" || e.KeyCode.ToString() == "Next")
+                if (e.KeyCode.ToString() == "Up" || e.KeyCode.ToString() == "Down" || e.KeyCode.ToString() == "Left" || e.KeyCode.ToString() == "Right" || e.KeyCode == Keys.PageUp || e.KeyCode.ToString() == "Next")
                 {
                     if (!RigInterface.EnableCtrlKeyTuning)
                     {
@@ -799,7 +800,7 @@ namespace ZalleDor
             if ((Control.ModifierKeys & Keys.Control) != 0)
             {
 
-                if (e.KeyCode.ToString() == "Up" || e.KeyCode.ToString() == "Down" || e.KeyCode.ToString() == "Left" || e.KeyCode.ToString() == "Right" || e.KeyCode.ToString() == "PageUp" || e.KeyCode.ToString() == "Next")
+                if (e.KeyCode.ToString() == "Up" || e.KeyCode.ToString() == "Down" || e.KeyCode.ToString() == "Left" || e.KeyCode.ToString() == "Right" || e.KeyCode == Keys.PageUp || e.KeyCode.ToString() == "Next")
                 {
                     if (!RigInterface.EnableCtrlKeyTuning)
                     {

@@ -297,7 +297,7 @@ namespace ZalleDor
 
         /// <summary>
         /// Ctrl+arrow tuning: Right/Up/PageUp tune up, Left/Down/Next tune down by 100 Hz, 1 kHz
-        /// and 10 kHz. Shift (fine) divides the step by ten.
+        /// and 10 kHz (Mono names Page Up "Prior"). Shift (fine) divides the step by ten.
         /// </summary>
         public static void TuneVFOFromKeypress(string key, bool fine)
         {
@@ -321,6 +321,7 @@ namespace ZalleDor
                     step = -1000;
                     break;
                 case "PageUp":
+                case "Prior":
                     step = 10000;
                     break;
                 case "Next":
@@ -338,7 +339,8 @@ namespace ZalleDor
 
         /// <summary>
         /// Ctrl+X: moves control between OmniRig's Rig1 and Rig2. The entry's frequency, band and
-        /// mode are blanked so the next poll fills them from the other rig. Only the two OmniRig
+        /// mode are blanked so the next poll fills them from the other rig; the Band and Mode
+        /// labels keep the current band and mode, which that poll changes only when they differ. Only the two OmniRig
         /// rigs can be swapped; otherwise the user hears a beep and is told why.
         /// </summary>
         public static void SwapRigs(RigInterface rfi, ComboBox band, ComboBox mode, TextBox frequency, Label lblBand, Label lblMode, Label lblUserFrequency, Label lblDialogue)
@@ -354,8 +356,6 @@ namespace ZalleDor
             frequency.Text = "";
             band.Text = "";
             mode.Text = "";
-            lblBand.Text = "";
-            lblMode.Text = "";
             lblUserFrequency.Text = "";
             lblDialogue.Text = rfi.OpenPort() ? "Now controlling " + RigName + "." : RigName + " could not be opened.";
         }

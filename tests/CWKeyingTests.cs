@@ -405,25 +405,51 @@ namespace ZalleDor.Tests
         [Fact]
         public void PhoneSetupAndFKeysInPhoneModePlayThroughNAudioOrSayTheFileIsMissing()
         {
-            List<string> seen = new List<string>();
-            Form1 f = NewForm(0, seen);
-            Get<ToolStripMenuItem>(f, "phoneSetupToolStripMenuItem").PerformClick();
-            frmPhone setup = Application.OpenForms.OfType<frmPhone>().Single();
-            Find<TextBox>(setup, "txtF1").Text = Root + "src/dx.wav";
-            Find<TextBox>(setup, "txtF2").Text = "/tmp/no-such-message.wav";
-            Find<Button>(setup, "btnSave").PerformClick();
-            Assert.Equal(Root + "src/dx.wav", PhoneWaves.F1String);
+            using (Keyer keyer = new Keyer())
+            {
+                List<string> seen = new List<string>();
+                Form1 f = NewForm(0, seen);
+                // Half a second of sound, played through the sound device stand-in (stubs/Sound).
+                string wav = Path.Combine(Path.GetTempPath(), "cq-" + Guid.NewGuid().ToString("N") + ".wav");
+                using (NAudio.Wave.WaveFileWriter w = new NAudio.Wave.WaveFileWriter(wav, new NAudio.Wave.WaveFormat(8000, 8, 1)))
+                {
+                    w.Write(new byte[4000], 0, 4000);
+                }
+                Get<ToolStripMenuItem>(f, "phoneSetupToolStripMenuItem").PerformClick();
+                frmPhone setup = Application.OpenForms.OfType<frmPhone>().Single();
+                Find<ComboBox>(setup, "cboPort").Text = keyer.Pty;
+                Find<NumericUpDown>(setup, "numRepeat").Value = 0.5M;
+                Find<TextBox>(setup, "txtF1").Text = wav;
+                Find<TextBox>(setup, "txtF2").Text = "/tmp/no-such-message.wav";
+                Find<Button>(setup, "btnSave").PerformClick();
+                Assert.Equal(wav, PhoneWaves.F1String);
 
-            Variables.currentMode = "SSB";
-            Key(f, Keys.F2);
-            Assert.Equal("Voice file not found: /tmp/no-such-message.wav", Get<Label>(f, "lblSmallDialogue").Text);
-            Key(f, Keys.F1);
-            // No sound device here: NAudio's player fails and the code reports it.
-            Assert.True(Until(() => seen.Contains("Error Playing Voice File")));
-            Assert.False(PhoneWaves.PlayingAudioNow);
-            Assert.False(PhoneWaves.RepeatOn);
-            PhoneWaves.F1String = "";
-            PhoneWaves.F2String = "";
+                Variables.currentMode = "SSB";
+                Key(f, Keys.F2);
+                Assert.Equal("Voice file not found: /tmp/no-such-message.wav", Get<Label>(f, "lblSmallDialogue").Text);
+                System.IO.Ports.SerialPort ptt = (System.IO.Ports.SerialPort)typeof(PhoneWaves).GetField("comPort", Any).GetValue(null);
+                Stopwatch played = Stopwatch.StartNew();
+                Key(f, Keys.F1);
+                Assert.True(PhoneWaves.PlayingAudioNow);
+                Assert.True(ptt.RtsEnable && ptt.DtrEnable);
+                // The file plays to its end, then PTT is released and F1 plays again after its delay.
+                Assert.True(Until(() => !PhoneWaves.PlayingAudioNow));
+                Assert.InRange(played.ElapsedMilliseconds, 450, 2000);
+                Assert.False(ptt.RtsEnable || ptt.DtrEnable);
+                Assert.True(PhoneWaves.RepeatOn);
+                Assert.True(Until(() => PhoneWaves.PlayingAudioNow));
+                Assert.InRange(played.ElapsedMilliseconds, 950, 3000);
+                Key(f, Keys.Escape);
+                Assert.False(PhoneWaves.PlayingAudioNow);
+                Assert.False(PhoneWaves.RepeatOn);
+                Assert.False(ptt.RtsEnable);
+                Assert.DoesNotContain("Error Playing Voice File", seen);
+                PhoneWaves.ClosePort();
+                PhoneWaves.comPortName = null;
+                PhoneWaves.F1String = "";
+                PhoneWaves.F2String = "";
+                File.Delete(wav);
+            }
         }
     }
 }

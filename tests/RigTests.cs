@@ -10,6 +10,7 @@ namespace ZalleDor.Tests
     public class RigTests
     {
         private static readonly OmniRigX.RigX Rig1 = new OmniRigX.OmniRigX().Rig1;
+        private static readonly OmniRigX.RigX Rig2 = new OmniRigX.OmniRigX().Rig2;
 
         private static T Field<T>(object o, string name)
         {
@@ -91,9 +92,11 @@ namespace ZalleDor.Tests
                 RigInterface.TuneVFOFromKeypress("Up", false);
                 RigInterface.TuneVFOFromKeypress("Right", false);
                 RigInterface.TuneVFOFromKeypress("Next", true);
-                Assert.Equal(14025000 + 1000 + 100 - 1000, Rig1.Freq);
+                // Page Up by the name the runtime gives it ("Prior" under Mono).
+                RigInterface.TuneVFOFromKeypress(Keys.PageUp.ToString(), false);
+                Assert.Equal(14025000 + 1000 + 100 - 1000 + 10000, Rig1.Freq);
                 RigInterface.TuneVFOFromKeypress("Home", false);
-                Assert.Equal(14025100, Rig1.Freq);
+                Assert.Equal(14035100, Rig1.Freq);
 
                 RigInterface.SetRigToTransmit(true);
                 Assert.Equal(OmniRigX.RigParamX.PM_TX, Rig1.Tx);
@@ -113,9 +116,18 @@ namespace ZalleDor.Tests
                 Label dialogue = Field<Label>(f, "lblDialogue");
                 Action swap = () => RigInterface.SwapRigs(Field<RigInterface>(f, "RFI"), Field<ComboBox>(f, "txtEntryBand"), Field<ComboBox>(f, "txtEntryMode"),
                     Field<TextBox>(f, "txtEntryFrequency"), Field<Label>(f, "lblBand"), Field<Label>(f, "lblMode"), Field<Label>(f, "lblEntryUserFrequency"), dialogue);
+                // The other rig in the same mode and band: the labels still show them after its poll.
+                Rig1.Mode = Rig2.Mode = OmniRigX.RigParamX.PM_CW_U;
+                Rig2.Freq = 7025000;
+                Poll(f);
+                Func<string[]> labels = () => new[] { Field<Label>(f, "lblBand").Text, Field<Label>(f, "lblMode").Text };
+                string[] before = labels();
+                Assert.Equal("CW", before[1]);
                 swap();
                 Assert.Equal("OmniRig Rig2", RigInterface.RigName);
                 Assert.Equal("Now controlling OmniRig Rig2.", dialogue.Text);
+                Poll(f);
+                Assert.Equal(before, labels());
                 swap();
                 Assert.Equal("OmniRig Rig1", RigInterface.RigName);
 
