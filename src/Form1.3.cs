@@ -424,11 +424,11 @@ namespace ZalleDor
                     {
                         // The server broadcasts to its clients and a client sends to the server.
                         // The framed message is the same either way.
-                        NBaC.SendFromServerToClients("<BOR><NTWK><FROM>" + Dns.GetHostName() + "</FROM><TRANSACTION>ADD</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(qso) + "</XMLDATA><EOR>");
+                        NBaC.SendFromServerToClients("<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>ADD</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(qso) + "</XMLDATA><EOR>");
                     }
                     else
                     {
-                        NBaC.SendFromClientToServer("<BOR><NTWK><FROM>" + Dns.GetHostName() + "</FROM><TRANSACTION>ADD</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(qso) + "</XMLDATA><EOR>");
+                        NBaC.SendFromClientToServer("<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>ADD</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(qso) + "</XMLDATA><EOR>");
                     }
                 }
 

@@ -403,11 +403,11 @@ namespace ZalleDor
                         {
                             if (!NetworkLogging.TCPNetworkClient)
                             {
-                                NBaC.SendFromServerToClients("<BOR><NTWK><FROM>" + System.Net.Dns.GetHostName() + "</FROM><TRANSACTION>EDIT</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(row) + "</XMLDATA><EOR>");
+                                NBaC.SendFromServerToClients("<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>EDIT</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(row) + "</XMLDATA><EOR>");
                             }
                             else
                             {
-                                NBaC.SendFromClientToServer("<BOR><NTWK><FROM>" + System.Net.Dns.GetHostName() + "</FROM><TRANSACTION>EDIT</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(row) + "</XMLDATA><EOR>");
+                                NBaC.SendFromClientToServer("<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>EDIT</TRANSACTION><XMLDATA>" + NetworkLogging.CreateStringRecord(row) + "</XMLDATA><EOR>");
                             }
                         }
 
@@ -488,11 +488,11 @@ namespace ZalleDor
                         {
                             if (!NetworkLogging.TCPNetworkClient)
                             {
-                                NBaC.SendFromServerToClients("<BOR><NTWK><FROM>" + System.Net.Dns.GetHostName() + "</FROM><TRANSACTION>DELETE</TRANSACTION><XMLDATA>" + qRecord.ToString() + "</XMLDATA><EOR>");
+                                NBaC.SendFromServerToClients("<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>DELETE</TRANSACTION><XMLDATA>" + qRecord.ToString() + "</XMLDATA><EOR>");
                             }
                             else
                             {
-                                NBaC.SendFromClientToServer("<BOR><NTWK><FROM>" + System.Net.Dns.GetHostName() + "</FROM><TRANSACTION>DELETE</TRANSACTION><XMLDATA>" + qRecord.ToString() + "</XMLDATA><EOR>");
+                                NBaC.SendFromClientToServer("<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>DELETE</TRANSACTION><XMLDATA>" + qRecord.ToString() + "</XMLDATA><EOR>");
                             }
                         }
                     }

@@ -174,12 +174,18 @@ namespace ZalleDor
 
         private void ReadStation(TcpClient station)
         {
+            // The name the station last gave in its band status.
+            string name = null;
             try
             {
                 StreamReader reader = new StreamReader(station.GetStream(), Encoding.UTF8);
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
+                    if (line.StartsWith("<BOR><STAT>", StringComparison.Ordinal))
+                    {
+                        name = StringFunctions.ParseFieldInXMLRecord(line, "FROM");
+                    }
                     Process(line, station, false);
                 }
             }
@@ -192,6 +198,11 @@ namespace ZalleDor
                 connectedClients.Remove(station);
             }
             station.Close();
+            // A station that left is on no band: its row goes, here and at the other stations.
+            if (name != null && !stopping)
+            {
+                Process(StatusMessage(name, "", ""), null, true);
+            }
         }
 
         private void KeepConnectedToServer()
@@ -452,6 +463,12 @@ namespace ZalleDor
             lock (NetworkList.Networklist)
             {
                 VariablesNetworkRecord row = NetworkList.Networklist.Find(r => r.fldStationName == station);
+                // No band: the station left the network.
+                if (band.Length == 0)
+                {
+                    NetworkList.Networklist.Remove(row);
+                    return;
+                }
                 if (row == null)
                 {
                     row = new VariablesNetworkRecord { fldStationName = station };

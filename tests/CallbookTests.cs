@@ -492,6 +492,23 @@ namespace ZalleDor.Tests
             }
         }
 
+        [Fact]
+        public void LookUpUSAStatesLoadsTheSitesCallStateList()
+        {
+            using (WebStandIn web = new WebStandIn())
+            {
+                Form1 f = NewForm();
+                DXFiltering.DisplayUSAStatesDXSpots = false;
+                Click(f, "lookupUSAStatesToolStripMenuItem");
+                Assert.True(DXFiltering.DisplayUSAStatesDXSpots);
+                Assert.Equal(new[] { "CT", "IL", "" }, new[] { "K1ABC/4", "W9XYZ", "VE3ABC" }.Select(DXFiltering.GetStateFromCall));
+                Click(f, "lookupUSAStatesToolStripMenuItem");
+                // The list stays loaded; the tests after this one start without it.
+                DXFiltering.CallStateList.Clear();
+                f.Dispose();
+            }
+        }
+
         private static List<string> AnnouncementAtStart(Form1 f)
         {
             BackgroundWorker check = Get<BackgroundWorker>(f, "BWCheckForNewAnnouncement");

@@ -194,6 +194,15 @@ namespace ZalleDor.Tests
                     int clear = station.Lines.FindLastIndex(l => l.Contains(">CLEAR<"));
                     Assert.Contains("<FLDCALL>JA1XYZ</FLDCALL>", station.Lines[clear + 1]);
                 }
+
+                // A station that leaves goes from the list, and the stations still on are told.
+                using (Peer other = new Peer(new TcpClient("127.0.0.1", NetworkBandAndChat.ServicePort)))
+                {
+                    Assert.True(other.Got("<FROM>OP2</FROM><BAND>" + Variables.currentBand + "</BAND>"), "step 13b");
+                    station.Dispose();
+                    Assert.True(other.Got("<BOR><STAT><FROM>OP2</FROM><BAND></BAND>"), "step 13c");
+                    Assert.True(WaitFor(() => !NetworkList.Networklist.Any(r => r.fldStationName == "OP2")), "step 13d");
+                }
             }
             finally
             {
@@ -234,6 +243,8 @@ namespace ZalleDor.Tests
                 {
                     add = client.Lines.Last(l => l.Contains("<FLDCALL>JA1XYZ</FLDCALL>"));
                 }
+                // It carries the station's name, which the server's messages are addressed to.
+                Assert.StartsWith("<BOR><NTWK><FROM>OP2</FROM>", add);
                 client.Send(add);
                 Assert.True(WaitFor(() => QSOList.QSOlist.Any(q => q.fldCall == "JA1XYZ" && q.fldPrimaryKey == 2)), "step 19");
 

@@ -1,5 +1,5 @@
 #!/bin/bash
-# Stand-in data for the call books (Callbooks.cs) and for the country-file download (File >
+# Stand-in data for the call books (Callbooks.cs), the call-to-state list and the country-file download (File >
 # Download Country Files), prepared in a data folder of the web services stand-in. start.sh runs
 # it on data/; the tests run it on a copy.   Usage: callbook-data.sh SRCFOLDER DATAFOLDER
 set -e
@@ -27,3 +27,10 @@ for f in BandPlan.txt ModeList.txt SubModeList.txt countie.txt 13Colonies.txt Ro
         printf '# %s: none shipped yet\r\n' "$f" > "$DL/$f"
     fi
 done
+
+# Call to US state ("CALL|ST", read by DXFiltering.LoadCallStateListFile): the USA calls of
+# callbook.txt that give a state.
+CS="$DATA/www.contactlog.example/downloads"
+mkdir -p "$CS"
+awk -F'|' '$12 == "USA" && $9 != "" { print $1 "|" $9 }' "$DATA/callbook.txt" > "$CS/CallStateList.txt"
+touch -r "$DATA/callbook.txt" "$CS/CallStateList.txt"
