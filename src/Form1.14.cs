@@ -15,8 +15,15 @@ namespace ZalleDor
 
 		private void loadConfigurationToolStripMenuItem_Click(System.Object sender, System.EventArgs e)
 		{
-			MainWorker.SelectNewEntryFieldLayoutPath();
+			bool chosen = MainWorker.SelectNewEntryFieldLayoutPath();
 			CloseForm1Routine();
+			// As on a reset, the program ends only after CloseForm1Routine, whose DoEvents would
+			// take the quit message of an earlier Application.Exit under Mono.
+			if (chosen)
+			{
+				Dispose();
+				Application.Exit();
+			}
 		}
 
 		private void customizeYourConfigurationToolStripMenuItem_Click(object sender, EventArgs e)

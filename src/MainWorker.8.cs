@@ -369,10 +369,11 @@ namespace ZalleDor
   
 
         /// <summary>
-        /// Lets the user pick a layout file, stores its path and saves settings. It then closes the
-        /// application, because the layout is only read at the next start.
+        /// Lets the user pick a layout file, stores its path and saves settings. It returns true
+        /// once a file was chosen, and the caller then closes the application, because the layout
+        /// is only read at the next start.
         /// </summary>
-        public static void SelectNewEntryFieldLayoutPath()
+        public static bool SelectNewEntryFieldLayoutPath()
         {
             OpenFileDialog ofd = new OpenFileDialog();
 
@@ -426,9 +427,10 @@ namespace ZalleDor
                     // above is reported by the catch below and stops the exit.
                     SaveSettings("");
                     MessageBox.Show("Customized entry field layout file selected.\r\n\r\nPlease restart AC Log to load your selected settings.", "Please restart AC Log to Load Your Customized Settings.", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                    // Closes all forms once the current handlers return, so the new layout applies
-                    // only after a restart.
-                    Application.Exit();
+                    // The caller closes all forms once it has closed the program down (Mono loses
+                    // the quit of an earlier Application.Exit to its DoEvents), so the new layout
+                    // applies only after a restart.
+                    return true;
 
 
 
@@ -438,6 +440,7 @@ namespace ZalleDor
                     MessageBox.Show(ex.Message + "\r\n\r\nError opening file.");
                 }
             }
+            return false;
         }
 
         //This function determines if call sign will be

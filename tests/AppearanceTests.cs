@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -182,6 +183,61 @@ namespace ZalleDor.Tests
                     Assert.Equal(left, Field<TextBox>(next, "txtEntryNameR").Left);
                     Assert.Equal(tab, Field<TextBox>(next, "txtEntryNameR").TabIndex);
                 }
+            }
+        }
+
+        [Fact]
+        public void LoadConfigurationKeepsTheChosenLayoutAndEndsTheProgram()
+        {
+            StartTests.FreshProfile();
+            using (StartTests.UserAtStart user = new StartTests.UserAtStart())
+            {
+                Form1 f = user.Window;
+                // From here on the test answers the windows itself.
+                Field<Timer>(user, "looking").Stop();
+                string layout = MainWorker.userPathSettings + "/Contest.efl";
+                File.WriteAllText(layout, "<EntryFieldLayout><Group Name=\"Comments\" Visible=\"False\" TabIndex=\"20\" /></EntryFieldLayout>");
+                bool stuck = false;
+                using (Timer watchdog = new Timer { Interval = 30000 })
+                {
+                    // A loop still running then has lost its quit message; Mono's loop then ends
+                    // only once its context has no main form.
+                    watchdog.Tick += (s, e) =>
+                    {
+                        stuck = true;
+                        watchdog.Stop();
+                        object thread = typeof(Application).GetNestedType("MWFThread", BindingFlags.NonPublic).GetProperty("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null, null);
+                        ((ApplicationContext)thread.GetType().GetProperty("Context", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(thread, null)).MainForm = null;
+                        Application.ExitThread();
+                    };
+                    watchdog.Start();
+                    f.BeginInvoke((MethodInvoker)(() => Answering(open =>
+                    {
+                        if (open.Text == "Open")
+                        {
+                            open.Controls.Cast<Control>().Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = layout;
+                            ButtonOf(open, "Open").PerformClick();
+                            return false;
+                        }
+                        ButtonOf(open, "OK").PerformClick();
+                        return true;
+                    }, () => Field<ToolStripMenuItem>(f, "loadConfigurationToolStripMenuItem").PerformClick())));
+                    // The program's message loop, as Program.Main runs it.
+                    Application.Run(f);
+                }
+                Assert.False(stuck);
+                Assert.True(f.IsDisposed);
+            }
+            Variables.ApplicationClosing = false;
+            // The next start reads the chosen layout.
+            Variables.EntryFieldLayoutPath = "";
+            MainWorker.OnStart();
+            using (Form1 next = new Form1())
+            {
+                MobileControlGroupEngine fields = Field<MobileControlGroupEngine>(next, "mcge");
+                Assert.EndsWith("/Contest.efl", fields.DataFile);
+                fields.LoadSavedPositions();
+                Assert.False(fields.GetVisibility("Comments"));
             }
         }
 

@@ -44,6 +44,13 @@ namespace ZalleDor.Tests
                     File.Copy(file, to);
                 }
             }
+            // The country files the stand-in serves, which give LoTW's report each call's DXCC.
+            string countryFiles = Path.Combine(Data, "www.country-files.com", "fenvidex");
+            Directory.CreateDirectory(countryFiles);
+            foreach (string file in new[] { "arrlpre3.txt", "ADIFCnt.txt" })
+            {
+                File.Copy(Path.Combine(repo, "src", file), Path.Combine(countryFiles, file));
+            }
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -232,6 +239,7 @@ namespace ZalleDor.Tests
                 Assert.Equal(new[] { "Y", "L", "Y", "L" }, new[] { q.fldQSLR, q.fldQSLConfByR, q.fldQSLS, q.fldQSLConfByS });
             }
             Assert.Equal("JO62QM", Logged("DL1XYZ").fldGridR.ToUpper());
+            Assert.Equal(new[] { "291", "NJ", "230" }, new[] { Logged("K2ABC").fldCountryDXCC, Logged("K2ABC").fldState, Logged("DL1XYZ").fldCountryDXCC });
             VariablesQSORecord left = Logged("N3QRP");
             Assert.Equal("", left.fldQSLR + left.fldQSLConfByR + left.fldQSLConfByS);
             Assert.Equal("2026/12/18".Length, LoTW.LastDownloadDate.Length);

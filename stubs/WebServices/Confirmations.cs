@@ -128,12 +128,39 @@ namespace ZalleDor.WebServices
                     + Field("QSL_RCVD", theirs == null ? "N" : "Y"));
                 if (theirs != null)
                 {
-                    body.Append(Field("QSLRDATE", qslDate.Substring(0, 8)) + Field("GRIDSQUARE", Get(theirs, "MY_GRIDSQUARE")) + Field("STATE", Get(theirs, "MY_STATE")));
+                    // The DXCC before the state, as LoTW gives them: the program keeps a state only for
+                    // the DXCC entities that have states.
+                    body.Append(Field("QSLRDATE", qslDate.Substring(0, 8)) + Field("GRIDSQUARE", Get(theirs, "MY_GRIDSQUARE"))
+                        + Field("DXCC", Dxcc(Path.GetDirectoryName(folder), Get(mine, "CALL"))) + Field("STATE", Get(theirs, "MY_STATE")));
                 }
                 body.Append("<eor>\r\n\r\n");
             }
             Send(response, 200, "ARRL Logbook of the World Status Report\r\nGenerated at " + DateTime.UtcNow.ToString("u") + "\r\nfor " + q["login"] + "\r\n\r\n"
                 + Field("PROGRAMID", "LoTW") + Field("APP_LoTW_NUMREC", count.ToString()) + "\r\n<eoh>\r\n\r\n" + body + "<APP_LoTW_EOF>\r\n");
+        }
+
+        // The DXCC number of a call's country, from the country files the stand-in serves
+        // (www.country-files.com): the whole call's entry or its longest prefix in arrlpre3.txt, and
+        // that country's number in ADIFCnt.txt. "" when the files do not know the call.
+        private static string Dxcc(string dataFolder, string call)
+        {
+            string files = Path.Combine(dataFolder, "www.country-files.com", "fenvidex");
+            if (!File.Exists(Path.Combine(files, "arrlpre3.txt")) || !File.Exists(Path.Combine(files, "ADIFCnt.txt")))
+            {
+                return "";
+            }
+            string country = "";
+            int longest = 0;
+            foreach (string[] row in File.ReadLines(Path.Combine(files, "arrlpre3.txt"), Latin1).Where(l => !l.StartsWith("#")).Select(l => l.Split(',')))
+            {
+                if (row.Length > 1 && (row[0] == "=" + call || (call.StartsWith(row[0]) && row[0].Length > longest)))
+                {
+                    country = row[1];
+                    longest = row[0] == "=" + call ? int.MaxValue : row[0].Length;
+                }
+            }
+            string[] entity = File.ReadLines(Path.Combine(files, "ADIFCnt.txt"), Latin1).Select(l => l.Split(',')).FirstOrDefault(r => r.Skip(1).Contains(country));
+            return entity == null ? "" : entity[0];
         }
 
         // Each call that has uploaded, with its last upload.
