@@ -75,7 +75,8 @@ namespace ZalleDor.Tests
                 string certificates = Path.Combine(folder, "config", ".mono", "httplistener");
                 Directory.CreateDirectory(certificates);
                 string pem = Path.Combine(folder, "server");
-                Run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=stand-in -keyout \"" + pem + ".key\" -out \"" + pem + ".pem\"");
+                Run("bash", "\"" + Path.Combine(Root, "stubs", "WebServices", "server-key.sh") + "\" \"" + pem + ".key\"");
+                Run("openssl", "req -x509 -new -key \"" + pem + ".key\" -days 2 -subj /CN=stand-in -out \"" + pem + ".pem\"");
                 string cer = Path.Combine(certificates, httpsPort + ".cer");
                 Run("openssl", "x509 -in \"" + pem + ".pem\" -outform DER -out \"" + cer + "\"");
                 Run("openssl", "rsa -in \"" + pem + ".key\" -outform PVK -pvk-none -out \"" + Path.Combine(certificates, httpsPort + ".pvk") + "\"");

@@ -56,7 +56,8 @@ if [ ! -f "$CERTS/ca.crt" ]; then
 fi
 if [ ! -f "$CERTS/server.crt" ] || [ "$(cat "$CERTS/hosts.txt" 2>/dev/null)" != "$HOSTS" ]; then
     SAN="$(for h in $HOSTS; do printf "DNS:%s," "$h"; done)"
-    openssl req -newkey rsa:2048 -nodes -keyout "$CERTS/server.key" -out "$CERTS/server.csr" \
+    bash "$HERE/server-key.sh" "$CERTS/server.key"
+    openssl req -new -key "$CERTS/server.key" -out "$CERTS/server.csr" \
         -subj "/CN=ZalleDor web services stand-in" 2>/dev/null
     printf "subjectAltName=%s\nbasicConstraints=CA:FALSE\nkeyUsage=critical,digitalSignature,keyEncipherment\nextendedKeyUsage=serverAuth\n" \
         "${SAN%,}" > "$CERTS/server.ext"
