@@ -15,12 +15,12 @@ namespace ZalleDor
 
 		private void loadConfigurationToolStripMenuItem_Click(System.Object sender, System.EventArgs e)
 		{
-			bool chosen = MainWorker.SelectNewEntryFieldLayoutPath();
-			CloseForm1Routine();
-			// As on a reset, the program ends only after CloseForm1Routine, whose DoEvents would
-			// take the quit message of an earlier Application.Exit under Mono.
-			if (chosen)
+			// As on a reset, the program is closed down only once a file was chosen (Cancel leaves
+			// it running), and ends only after CloseForm1Routine, whose DoEvents would take the
+			// quit message of an earlier Application.Exit under Mono.
+			if (MainWorker.SelectNewEntryFieldLayoutPath())
 			{
+				CloseForm1Routine();
 				Dispose();
 				Application.Exit();
 			}

@@ -197,6 +197,9 @@ namespace ZalleDor.Tests
                 Field<Timer>(user, "looking").Stop();
                 string layout = MainWorker.userPathSettings + "/Contest.efl";
                 File.WriteAllText(layout, "<EntryFieldLayout><Group Name=\"Comments\" Visible=\"False\" TabIndex=\"20\" /></EntryFieldLayout>");
+                // Cancel in the file dialog leaves the program running: its clock still ticks.
+                Answering(open => { ButtonOf(open, "Cancel").PerformClick(); return true; }, () => Field<ToolStripMenuItem>(f, "loadConfigurationToolStripMenuItem").PerformClick());
+                Assert.True(Field<Timer>(f, "tmrSecond").Enabled);
                 bool stuck = false;
                 using (Timer watchdog = new Timer { Interval = 30000 })
                 {
