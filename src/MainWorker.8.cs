@@ -391,7 +391,7 @@ namespace ZalleDor
                     {
 
                         // The path is replaced only if the chosen file still exists. Otherwise
-                        // SaveSettings and the exit below still run with the old path.
+                        // SaveSettings and the caller's close-down and exit still run with the old path.
                         Variables.EntryFieldLayoutPath = ofd.FileName;
 
                        // Tests only the file name, upper-cased, so the match ignores case and
