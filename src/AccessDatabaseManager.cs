@@ -167,9 +167,10 @@ namespace ZalleDor
         /// <summary>
         /// Runs a query on its own connection and returns the rows as table 0 of a DataSet. When the
         /// query fails the user is told and the DataSet holds one empty table, so callers reading
-        /// Tables[0].Rows see no rows instead of failing a second time.
+        /// Tables[0].Rows see no rows instead of failing a second time. values fill the query's ?
+        /// placeholders in order.
         /// </summary>
-        public static DataSet GetDatasetResetCounter(string fileName, string sql)
+        public static DataSet GetDatasetResetCounter(string fileName, string sql, params object[] values)
         {
             DataSet ds = new DataSet();
             try
@@ -177,6 +178,10 @@ namespace ZalleDor
                 using (OleDbConnection connection = new OleDbConnection(ConnectionStringFor(fileName)))
                 using (OleDbDataAdapter adapter = new OleDbDataAdapter(sql, connection))
                 {
+                    foreach (object value in values)
+                    {
+                        adapter.SelectCommand.Parameters.AddWithValue("?", value);
+                    }
                     adapter.Fill(ds);
                 }
             }

@@ -62,8 +62,9 @@ namespace ZalleDor
                     ++countyCounter;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                System.Windows.Forms.MessageBox.Show("Error loading the county list.\r\n\r\n" + ex.Message + "\r\n\r\n" + filePath, "Error Loading County List", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
             }
         }
     }

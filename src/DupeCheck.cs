@@ -297,8 +297,8 @@ namespace ZalleDor
 
         public static string DetermineDuplicateInfoFromFile(string CallToCheck)
         {
-            string sql = "";
-            DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, sql);
+            string sql = "SELECT * FROM tblContacts WHERE fldCall = ?";
+            DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, sql, CallToCheck);
             string OtherInfoFllname = ds.Tables[0].Rows[0].ItemArray[3] + " at ";
             string OtherInfoDate = ds.Tables[0].Rows[0].ItemArray[16].ToString();
             string OtherInfoTime = ds.Tables[0].Rows[0].ItemArray[63].ToString();

@@ -18,12 +18,11 @@ namespace ZalleDor
                     double sLat1 = 0; //10th
                     double sLat2 = 0; //one
                     double sLat3 = 0; //100th
+                    // Character code minus 74 offsets the field letter from 'J', so 'J' gives 0 and
+                    // 'A' gives -90. This removes the need for a separate 90-degree shift.
+                    sLat1 = (Convert.ToInt32(cchar) - 74) * 10;
                     if (grid.Length > 3)
                     {
-                        // Character code minus 74 offsets the field letter from 'J', so 'J' gives
-                        // 0 and 'A' gives -90. This removes the need for a separate 90-degree
-                        // shift.
-                        sLat1 = (Convert.ToInt32(cchar) - 74) * 10;
                         sLat2 = Convert.ToDouble(Convert.ToInt32(grid.Substring(3, 1)));
                     }
                     // The subsquare letter is lowercase after case fixing, and each step is 1/24

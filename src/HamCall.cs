@@ -89,7 +89,7 @@ namespace ZalleDor
         {
             try
             {
-                byte[] byteData = WebData.GetWebDataBytes(Uri.EscapeUriString("http://hamcall.net/call?username=" + UserName + "&password=" + Password + "&rawlookup=1&callsign=" + callsign + "&program=ACLog"), "ISO-8859-1", true); // Bytes to memory stream
+                byte[] byteData = WebData.GetWebDataBytes("https://hamcall.net/call?username=" + Uri.EscapeDataString(UserName) + "&password=" + Uri.EscapeDataString(Password) + "&rawlookup=1&callsign=" + Uri.EscapeDataString(callsign) + "&program=ACLog", "ISO-8859-1", true); // Bytes to memory stream
 
                 string workingString = "";
 

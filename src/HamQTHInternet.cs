@@ -13,7 +13,7 @@ namespace ZalleDor
 
         public static string HamQTHIntKey = "";
 
-        public static string HamQTHIntURL = "http://www.hamqth.com";
+        public static string HamQTHIntURL = "https://www.hamqth.com";
 
         public static DateTime HamQTHKeyDate = new DateTime(2012, 2, 29);
 

@@ -165,7 +165,7 @@ namespace ZalleDor
                 locCurrentScreen = Screen.FromControl(f).WorkingArea;
                 // Widths are scaled to a 1920-wide screen, relative to the form's share of the
                 // screen. Width 150 on a form filling a 1920 screen saves 150. On a 960-wide form
-                // on that screen it saves 300.
+                // on that screen it saves 300, and on a form filling a 3840 screen it saves 75.
                 double bwidth = 1920.0 / locCurrentScreen.Width;
                 double cwidth = (double)f.Width / (double)locCurrentScreen.Width;
 
@@ -174,7 +174,7 @@ namespace ZalleDor
                 {
                     if (AdjustForResolution)
                     {
-                        double temp = (double)l.Columns[i].Width / (cwidth * bwidth);
+                        double temp = (double)l.Columns[i].Width * bwidth / cwidth;
                         int temp2 = (int)Math.Round(temp, 0, MidpointRounding.AwayFromZero);
                         myCustomSettings.UpdateUserPreferences(l.Columns[i].Index.ToString(), temp2.ToString());
                     }

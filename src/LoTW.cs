@@ -601,10 +601,13 @@ namespace ZalleDor
 					qso.fldMode = "";
 				if (qso.fldDateStr == null)
 					qso.fldDateStr = "";
+				// The list shows HH:MM and the county without its state, but the record keeps both as
+				// they are: an added one is already in QSOList and may be edited and saved later.
+				string timeOnShown = "";
 				if (qso.fldTimeOnStr == null)
 					qso.fldTimeOnStr = "";
 				else
-					qso.fldTimeOnStr = qso.fldTimeOnStr.Substring(0, 5);
+					timeOnShown = qso.fldTimeOnStr.Substring(0, 5);
 				if (qso.fldQSLR == null)
 					qso.fldQSLR = "";
 				if (qslRdate == null)
@@ -638,16 +641,12 @@ namespace ZalleDor
 				{
 					qso.fldCountyR = "";
 				}
-				else
-				{
-					qso.fldCountyR = ADIF.ProcessCountyForImport(qso.fldCountyR);
-				}
 
 			arr[0] = qso.fldCall;
 			arr[1] = qso.fldBand;
 			arr[2] = qso.fldMode;
 			arr[3] = qso.fldDateStr;
-			arr[4] = qso.fldTimeOnStr;
+			arr[4] = timeOnShown;
 			arr[5] = qso.fldQSLR;
 			arr[6] = qslRdate;
 			arr[7] = qso.fldCountryWorked;
@@ -656,7 +655,7 @@ namespace ZalleDor
 			arr[10] = qso.fldIOTA;
 			arr[11] = qso.fldGridR;
 			arr[12] = qso.fldState;
-			arr[13] = qso.fldCountyR;
+			arr[13] = ADIF.ProcessCountyForImport(qso.fldCountyR);
 
 			ListviewManager.AddItem(l, count, arr);
 		}

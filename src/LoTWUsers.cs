@@ -34,10 +34,12 @@ namespace ZalleDor
                 MainWorker.RetrieveWebsiteStoredSettings(true);
                 if (MainWorker.WebsiteStoredSettings.Length > 0) qLink = MainWorker.RetrieveWebsiteSettingsFunction("LOTWUSERLINK2", qLink);
 
-                System.Net.WebClient client = new System.Net.WebClient();
-                // The file is always written to the same shared path that OpenLoTWUserFile2 and
-                // CheckIfFileExists read.
-                client.DownloadFile(qLink, MainWorker.userPathShared + "\\LoTW_Users2.txt");
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                {
+                    // The file is always written to the same shared path that OpenLoTWUserFile2
+                    // and CheckIfFileExists read.
+                    client.DownloadFile(qLink, MainWorker.userPathShared + "\\LoTW_Users2.txt");
+                }
                 if (showMessage) MessageBox.Show("Success!  The LoTW user file has been successfully downloaded.", "LoTW User File Successfully Downloaded!");
                 OpenLoTWUserFile2();
             }
@@ -137,9 +139,10 @@ namespace ZalleDor
                     if (lotwsearchindex > -1)
                     {
                         // The label's previous text is kept after the LoTW note when it contains a
-                        // watch-list entry.
+                        // watch-list entry; a note already there for this call is replaced.
                         if (lDialogue.Text.IndexOf("Watch List") == -1) lDialogue.Text = ""; //don't want this to clear if it contains watch listed stations
-                        lDialogue.Text = Call + " LoTW user!   Last upload: " + LoTWUsersList[lotwsearchindex].fldDate + "   " + lDialogue.Text;
+                        string lotwNote = Call + " LoTW user!   Last upload: " + LoTWUsersList[lotwsearchindex].fldDate + "   ";
+                        lDialogue.Text = lotwNote + lDialogue.Text.Replace(lotwNote, "");
                     }
                 }
             }

@@ -81,9 +81,13 @@ namespace ZalleDor
                             // again. That second error falls through to the message below.
                             QRZTryNumber = 1;
                             QRZIntKey = "";
-                            return LookupCallsign(callsign, ref tfnameAndInitial, ref tLastName, ref tAddress1,
+                            bool retried = LookupCallsign(callsign, ref tfnameAndInitial, ref tLastName, ref tAddress1,
                                 ref tAddress2, ref tAddress3, ref tState, ref tZip, ref tCounty, ref tGrid, ref tLat, ref tLong, 
                                 ref tCountry, ref tBioLink, ref tImageLink, lbl);
+                            // Whatever the retry found, the next expired key is renewed silently
+                            // again.
+                            QRZTryNumber = 0;
+                            return retried;
                         }
                         // Both are reset so the next lookup starts fresh: it signs in again and is
                         // allowed one retry.

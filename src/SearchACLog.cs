@@ -694,8 +694,8 @@ namespace ZalleDor
         {
             // Returns true only when the last record's primary key equals the record count. With
             // keys 1..N in order that holds, so a key can then double as a position. An empty log
-            // has no last record to read.
-            if (QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldPrimaryKey == QSOList.QSOlist.Count)
+            // has no keys out of sequence.
+            if (QSOList.QSOlist.Count == 0 || QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldPrimaryKey == QSOList.QSOlist.Count)
             {
                 return true;
             }

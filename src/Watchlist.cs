@@ -40,9 +40,8 @@ namespace ZalleDor
                         VariablesWatchListRecords w = new VariablesWatchListRecords();
                         var data = StringFunctions.ParseCommaDelimitedData(l);
                         w.Call = data[0];
-                        // A line with only one field throws, so the catch stops loading and keeps
-                        // only the records read so far.
-                        w.Description = data[1];
+                        // A line with only the call keeps it with an empty description.
+                        w.Description = data.Count > 1 ? data[1] : "";
                         WatchList.WatchListRecords.WatchlistRecords.Add(w);
                     }
                 }

@@ -312,6 +312,8 @@ namespace ZalleDor
 
                 i = record.IndexOf(">", j) + 1;
                 string data = record.Substring(i, length);
+                // The next field is looked for after the value, which may itself hold a '<'.
+                i += length;
                 switch (field.ToUpper())
                 {
                     case "CALL":

@@ -397,7 +397,16 @@ namespace ZalleDor.Tests
         public void AWatchedCallAlertsThroughTheTimerAndMyCallSpottedIsTold()
         {
             Form1 f = FormWithSpots();
-            WatchList.AddWatchListItem("OH2BH", "Martti");
+            // A hand-edited line holding only a call is kept and the lines after it still load
+            // (an error window the load opens is closed).
+            File.WriteAllText(MainWorker.userPathSettings + "\\WatchList.txt", "\"K1ABC\"\r\n\"OH2BH\",\"Martti\"\r\n");
+            using (System.Windows.Forms.Timer close = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                close.Tick += delegate { foreach (Form w in Application.OpenForms.Cast<Form>().Where(w => !(w is Form1)).ToList()) { w.Close(); } };
+                close.Start();
+                WatchList.OpenWatchListFile();
+            }
+            Assert.Equal(new[] { "K1ABC ", "OH2BH Martti" }, WatchList.WatchListRecords.WatchlistRecords.Select(w => w.Call + " " + w.Description));
             TextWriter console = Console.Out;
             StringWriter spoken = new StringWriter();
             Console.SetOut(spoken);
@@ -424,6 +433,7 @@ namespace ZalleDor.Tests
             {
                 Console.SetOut(console);
                 WatchList.RemoveWatchListItem("OH2BH");
+                WatchList.RemoveWatchListItem("K1ABC");
                 Variables.userCall = "";
                 f.Dispose();
             }

@@ -429,6 +429,11 @@ namespace ZalleDor.Tests
                 Raise(lv, "OnColumnWidthChanged", new ColumnWidthChangedEventArgs(4));
                 QSOList.QSOlist.Clear();
                 typeof(Form1).GetMethod("CloseForm1Routine", Any).Invoke(user.Window, null);
+                // The width adjusted for the screen is the one the window would have on a
+                // 1920-wide screen it filled as much: 222 * 1920 / the window's width.
+                UserPreferencesGeneric adjusted = new UserPreferencesGeneric();
+                adjusted.LoadSettingsFile(MainWorker.userPathSettings + @"\MainListColumnWidth2.xml");
+                Assert.Equal(Math.Round(222 * 1920.0 / user.Window.Width, MidpointRounding.AwayFromZero).ToString(), adjusted.GetUserPerferences("4"));
             }
             Variables.ApplicationClosing = false;
             using (StartTests.UserAtStart user = new StartTests.UserAtStart())

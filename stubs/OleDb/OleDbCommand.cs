@@ -14,6 +14,7 @@ namespace System.Data.OleDb
         #region Fields
         internal SqliteCommand SqliteCommand { get; }
         internal OleDbConnection Connection { get; }
+        public OleDbParameterCollection Parameters { get; }
         #endregion
 
         #region Constructor
@@ -21,6 +22,7 @@ namespace System.Data.OleDb
         {
             Connection = connection;
             SqliteCommand = new SqliteCommand(TranslateAccessSql(cmdText), connection.SqliteConnection);
+            Parameters = new OleDbParameterCollection(SqliteCommand);
         }
         #endregion
 

@@ -22,6 +22,11 @@ namespace System.Data.OleDb
         }
         #endregion
 
+        public OleDbCommand SelectCommand
+        {
+            get { return selectCommand; }
+        }
+
         #region Fill
         /// <summary>
         /// Adds the result as the table named "Table", as OleDb does, and returns the row count.
