@@ -613,6 +613,10 @@ namespace ZalleDor
                 }
             catch (Exception error)
                 {
+                // The other functions refuse while these are set, so they are given back.
+                progressBar1.Visible = false;
+                N3FJPTCP.SortingOrDeleting = false;
+                fileTimer.Enabled = true;
                 MessageBox.Show(error.Message, "Error During Fill Fields Operation", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }

@@ -270,7 +270,7 @@ namespace ZalleDor
           bool found = false;
           for (int x = 0; x < txtEntryQSLConfByR.Text.Length; x++)
           {
-            if (qso.fldQSLConfByR.ToUpper().IndexOf(txtEntryQSLConfByR.Text.Substring(x, 1)) > -1)
+            if (qso.fldQSLConfByR.ToUpper().IndexOf(txtEntryQSLConfByR.Text.Substring(x, 1).ToUpper()) > -1)
             {
               found = true;
               break;
@@ -283,7 +283,7 @@ namespace ZalleDor
           bool found = false;
           for (int x = 0; x < txtEntryQSLConfByS.Text.Length; x++)
           {
-            if (qso.fldQSLConfByS.ToUpper().IndexOf(txtEntryQSLConfByS.Text.Substring(x, 1)) > -1)
+            if (qso.fldQSLConfByS.ToUpper().IndexOf(txtEntryQSLConfByS.Text.Substring(x, 1).ToUpper()) > -1)
             {
               found = true;
               break;

@@ -325,8 +325,11 @@ namespace ZalleDor
 				DateTime time1 = Convert.ToDateTime("1099/01/01");
 				DateTime time2 = Convert.ToDateTime("2199/01/01");
 
-				DateTime.TryParse(date1, out time1);
-				DateTime.TryParse(date2, out time2);
+				// A date that does not read matches nothing.
+				if (!DateTime.TryParse(date1, out time1) || !DateTime.TryParse(date2, out time2))
+				{
+					return false;
+				}
 
 				double i = time1.Subtract(time2).TotalSeconds;
 
@@ -670,7 +673,7 @@ namespace ZalleDor
 					{
 						QSOListTemp.QSOlistTemp.Add(QSOList.QSOlist[i]);
 					}
-					else if (option == 8 && (QSOList.QSOlist[i].fldContestID.ToUpper() == ContestID))
+					else if (option == 8 && ((QSOList.QSOlist[i].fldContestID ?? "").ToUpper() == ContestID))
 					{
 						QSOListTemp.QSOlistTemp.Add(QSOList.QSOlist[i]);
 					}
@@ -686,7 +689,11 @@ namespace ZalleDor
 				fileTimer.Enabled = true;
 				txtEntryCall.Focus();
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				fileTimer.Enabled = true;
+				MessageBox.Show(ex.Message, "Error Listing QSOs", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+			}
 		}
 
 		private void allQSOsUnconfirmedSentToolStripMenuItem_Click(object sender, EventArgs e)

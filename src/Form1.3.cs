@@ -375,8 +375,11 @@ namespace ZalleDor
                 qso.fldTenTen = txtEntry1010.Text.Trim();
                 qso.fldTransmitterID = "";
 
-                qsoDate = DateTime.UtcNow;
-                DateTime.TryParse(txtEntryDate.Text, out qsoDate);
+                // A blank or unreadable date box logs today's UTC date.
+                if (!DateTime.TryParse(txtEntryDate.Text, out qsoDate))
+                {
+                    qsoDate = DateTime.UtcNow;
+                }
                 qso.fldDateStr = StringFunctions.DateSlashEnsure(qsoDate.ToString("yyyy/MM/dd"));
                 qso.fldTimeOnStr = txtEntryTimeOn.Text.Trim();
                 // Time off is filled only when it is blank and the option is on. It is written
@@ -410,7 +413,10 @@ namespace ZalleDor
                 // to the other stations below.
                 if (!NetworkLogging.TCPNetworkLogging)
                 {
-                    QSOList.QSOlist.Add(qso);
+                    lock (QSOList.QSOlist)
+                    {
+                        QSOList.QSOlist.Add(qso);
+                    }
                     MainWorker.ListCallsInMainList(this, listView1, -1);
                     UpdateCountLabel();
                     Application.DoEvents();

@@ -783,9 +783,10 @@ namespace ZalleDor
                     AccessDatabaseManager.CloseMDBConnection();
                     strOutputFilename = saveFileDialog1.FileName;
 
-                    // Copying onto the log currently in use is refused.
+                    // Copying onto the log currently in use is refused; the log stays watched.
                     if (strOutputFilename == MainWorker.userPathFile)
                     {
+                        fileTimer.Enabled = true;
                         MessageBox.Show("You have selected the same file name and file location as the file currently in use."
                             + "  To perform a Save As, a different file name or location from the one currently in use is required.\r\n\r\nRemember, your current log file is saved every time you enter a contact.  No other action is required to save your current data.\r\n\r\nUse the Save As function to create a duplicate file with a different name or location.", "Identical File Name and Path Selected", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         return;

@@ -247,7 +247,10 @@ namespace ZalleDor
                 }
             }
             catch
-            { }
+            {
+                // A reload that failed part-way is tried again on a later tick.
+                fileTimer.Enabled = true;
+            }
         }
 
         private void copyListedItemsToClipboardToolStripMenuItem_Click(object sender, EventArgs e)

@@ -311,11 +311,11 @@ namespace ZalleDor
                     // Passing true flips the longitude sign before the bearing is worked out, so a
                     // returned 77.5 is used as -77.5.
                     CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
-                    // These fields are parsed from the raw strings, with no decimal-separator
-                    // replacement and no sign flip, unlike GetInfoFromCall.LastRetrievedLong. A
-                    // string that does not parse sets the field to 0.
-                    double.TryParse(Lat, out N3FJPTCP.LatFromCallbookLookup);
-                    double.TryParse(Lon, out N3FJPTCP.LongFromCallbookLookup);
+                    // These fields are parsed from the raw strings, with a '.' or ',' decimal mark
+                    // whatever the culture and no sign flip, unlike GetInfoFromCall.LastRetrievedLong.
+                    // A string that does not parse sets the field to 0.
+                    N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
+                    N3FJPTCP.LongFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lon);
                 }
             }
         }
@@ -379,8 +379,8 @@ namespace ZalleDor
                         txtEntryComments.Text + S2;
                     }
                     CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
-                    double.TryParse(Lat, out N3FJPTCP.LatFromCallbookLookup);
-                    double.TryParse(Lon, out N3FJPTCP.LongFromCallbookLookup);
+                    N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
+                    N3FJPTCP.LongFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lon);
                 }
             }
         }
@@ -447,8 +447,8 @@ namespace ZalleDor
                             txtEntryComments.Text + S3;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
-                        double.TryParse(Lat, out N3FJPTCP.LatFromCallbookLookup);
-                        double.TryParse(Lon, out N3FJPTCP.LongFromCallbookLookup);
+                        N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
+                        N3FJPTCP.LongFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lon);
                         if (QRZInternet.GetBioPage == true)
                         {
                             // A bio window opens when either URL has more than one character.
@@ -487,7 +487,8 @@ namespace ZalleDor
                 string Country = "";
                 string State = "";
                 string ZipCode = "";
-                string County = "";
+                // HamDB returns no county, so one already entered stays.
+                string County = txtEntryCountyR.Text;
                 string Grid = "";
                 string Lat = "";
                 string Lon = "";
@@ -527,8 +528,8 @@ namespace ZalleDor
                             txtEntryComments.Text + S3;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
-                        double.TryParse(Lat, out N3FJPTCP.LatFromCallbookLookup);
-                        double.TryParse(Lon, out N3FJPTCP.LongFromCallbookLookup);
+                        N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
+                        N3FJPTCP.LongFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lon);
                     }
                 }
             }
@@ -544,7 +545,8 @@ namespace ZalleDor
                 string Country = "";
                 string State = "";
                 string ZipCode = "";
-                string County = "";
+                // Callook returns no county, so one already entered stays.
+                string County = txtEntryCountyR.Text;
                 string Grid = "";
                 string Lat = "";
                 string Lon = "";
@@ -583,8 +585,8 @@ namespace ZalleDor
                             txtEntryComments.Text + S3;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
-                        double.TryParse(Lat, out N3FJPTCP.LatFromCallbookLookup);
-                        double.TryParse(Lon, out N3FJPTCP.LongFromCallbookLookup);
+                        N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
+                        N3FJPTCP.LongFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lon);
                     }
                 }
             }
@@ -637,8 +639,8 @@ namespace ZalleDor
                             txtEntryComments.Text + S3;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
-                        double.TryParse(Lat, out N3FJPTCP.LatFromCallbookLookup);
-                        double.TryParse(Lon, out N3FJPTCP.LongFromCallbookLookup);
+                        N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
+                        N3FJPTCP.LongFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lon);
                     }
                 }
             }

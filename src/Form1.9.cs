@@ -138,7 +138,8 @@ namespace ZalleDor
                     MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, OrderByStatement);
 
                     // The rebuild starts only when the ordered query returned as many records as
-                    // the loaded list. Otherwise the database is not recreated.
+                    // the loaded list. Otherwise the database is not recreated, the user is told
+                    // and the log is left as it was.
                     if (QSOListTemp.QSOlistTemp.Count == QSOList.QSOlist.Count)
                     {
                         // Close connection in case user has synced his logs and only wants to use the new location going forward.
@@ -155,6 +156,12 @@ namespace ZalleDor
                         // Set before the worker starts, so no file timer tick reads the file being rewritten.
                         accessingDatabase = true;
                         BWSaveSortDate.RunWorkerAsync();
+                    }
+                    else
+                    {
+                        this.Cursor = Cursors.Default;
+                        fileTimer.Enabled = true;
+                        MessageBox.Show("The log file holds " + QSOListTemp.QSOlistTemp.Count + " records but " + QSOList.QSOlist.Count + " are loaded, so the log was not sorted.  Please try again in a moment.", "Sort Log on Date", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                 }
                 catch (Exception ex)
@@ -266,8 +273,13 @@ namespace ZalleDor
                 FormFunctions.SetTimerEnableSafe(this, fileTimer, true);
                 accessingDatabase = false;
             }
-            catch
+            catch (Exception ex)
             {
+                // The timer and the busy flag are given back, or the log would never be read
+                // again and the sort would refuse for good.
+                FormFunctions.SetTimerEnableSafe(this, fileTimer, true);
+                accessingDatabase = false;
+                MessageBox.Show(ex.Message + "\r\n\r\nError listing the log after saving the contact.", "Error Listing Log", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
         private void listView1_MouseDown(object sender, MouseEventArgs e)

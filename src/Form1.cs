@@ -564,7 +564,8 @@ namespace ZalleDor
 				{
 					while(accessingDatabase || progressBar1.Visible)
 					{
-						//Wait until completion of lists
+						//Wait until completion of lists, giving the core back meanwhile
+						System.Threading.Thread.Sleep(10);
 					}
 
 					if(Transaction=="ADD")

@@ -57,6 +57,8 @@ namespace ZalleDor.Tests
         internal sealed class WebStandIn : IDisposable
         {
             public readonly string Data;
+            // The request lines that went out as plain http, not through an https tunnel.
+            public readonly List<string> PlainRequests = new List<string>();
             private readonly string folder = Path.Combine(Path.GetTempPath(), "web-" + Guid.NewGuid().ToString("N"));
             private readonly Process server;
             private readonly TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
@@ -151,6 +153,13 @@ namespace ZalleDor.Tests
                             head.Add((byte)b);
                         }
                         bool tunnel = Encoding.ASCII.GetString(head.ToArray()).StartsWith("CONNECT ");
+                        if (!tunnel)
+                        {
+                            lock (PlainRequests)
+                            {
+                                PlainRequests.Add(Encoding.ASCII.GetString(head.ToArray()).Split('\r')[0]);
+                            }
+                        }
                         using (TcpClient upstream = new TcpClient("127.0.0.1", tunnel ? httpsPort : httpPort))
                         {
                             NetworkStream u = upstream.GetStream();
@@ -327,7 +336,7 @@ namespace ZalleDor.Tests
         [Fact]
         public void HamQthAndHamCallChosenWithAnAccountFillTheEntry()
         {
-            using (new WebStandIn())
+            using (WebStandIn web = new WebStandIn())
             {
                 Form1 f = NewForm();
                 Answering(() => Click(f, "hamQTHInternetLookupToolStripMenuItem"), Account("K1TEST", "hamqthpass"));
@@ -342,6 +351,14 @@ namespace ZalleDor.Tests
                 Assert.Equal("4321", Get<TextBox>(f, "txtEntryFists").Text);
                 // Outside the USA state and county are dropped.
                 Assert.Equal("Pierre|||FN03hp|", LookUp(f, "VE3ABC"));
+
+                // A password holding &, + and # reaches the service whole, and no password goes
+                // out over plain http.
+                File.AppendAllText(Path.Combine(web.Data, "callbook-accounts.txt"), "hamcall|K2TEST|a&b+c#d\n");
+                HamCall.UserName = "K2TEST";
+                HamCall.Password = "a&b+c#d";
+                Assert.Empty(Answering(() => Assert.Equal("Mary|IL|Cook|EN61fv|", LookUp(f, "W9XYZ"))));
+                Assert.DoesNotContain(web.PlainRequests, r => r.Contains("pass") || r.Contains("K2TEST"));
                 f.Dispose();
             }
         }
@@ -405,6 +422,11 @@ namespace ZalleDor.Tests
                 Assert.True(Variables.PlaceRetrievedAddressInCommentsField);
                 Assert.Equal("John|CT||FN31pr|John Q Public - 12 Elm Street - Hartford, CT  06103", LookUp(f, "K1ABC"));
                 Assert.Equal("||||", LookUp(f, "G4ABC"));
+                // HamDB and Callook give no county, so one typed before the lookup stays.
+                Get<Control>(f, "txtEntryCountyR").Text = "Hartford";
+                Get<TextBox>(f, "txtEntryCall").Text = "K1ABC";
+                f.txtEntryCall_Leave(f, EventArgs.Empty);
+                Assert.Equal("Hartford", Get<Control>(f, "txtEntryCountyR").Text);
 
                 Click(f, "callookFreeToolStripMenuItem");
                 Assert.True(CalLook.CalLookEnabled);
@@ -412,6 +434,10 @@ namespace ZalleDor.Tests
                 Assert.Equal("MARY|IL||EN61fv|MARY SMITH JR - 400 Lake Avenue - Chicago, IL  60601", LookUp(f, "W9XYZ"));
                 // Callook holds USA licences only.
                 Assert.Equal("||||", LookUp(f, "VE3ABC"));
+                Get<Control>(f, "txtEntryCountyR").Text = "Cook";
+                Get<TextBox>(f, "txtEntryCall").Text = "W9XYZ";
+                f.txtEntryCall_Leave(f, EventArgs.Empty);
+                Assert.Equal("Cook", Get<Control>(f, "txtEntryCountyR").Text);
 
                 Click(f, "aCLogCalldataToolStripMenuItem");
                 Click(f, "placeRetrievedAddessInCommentsFieldToolStripMenuItem");

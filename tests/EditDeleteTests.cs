@@ -308,6 +308,17 @@ namespace ZalleDor.Tests
             Assert.Equal(new[] { "1 K2BB", "2 K4DD", "3 K3CC", "4 K1AA" }, Loaded());
             Assert.False(Get<ProgressBar>(f, "progressBar1").Visible);
             Assert.False(N3FJPTCP.SortingOrDeleting);
+
+            // A contact another copy wrote that is not loaded yet: the log is left as it is, the
+            // user is told and the file is watched again.
+            MainWorker.AddRecord(new VariablesQSORecord { fldCall = "K5EE", fldDateStr = "2026/11/01", fldTimeOnStr = "08:00", fldBand = "20", fldMode = "SSB" }, 0);
+            using (User user = new User(Press("OK"), Press("OK")))
+            {
+                RunAndWait(f, Get<ToolStripMenuItem>(f, "sortLogOnDateToolStripMenuItem").PerformClick);
+                Assert.Equal(new[] { "Sort Log on Date", "Sort Log on Date" }, user.Seen);
+            }
+            Assert.Equal("5 K5EE", FileRows().Last());
+            Assert.True(Get<System.Windows.Forms.Timer>(f, "fileTimer").Enabled);
             f.Dispose();
         }
     }

@@ -307,6 +307,8 @@ namespace ZalleDor.Tests
                 Click(f, "archiveLogToolStripMenuItem");
                 Assert.StartsWith("Identical File Name and Path Selected|", user.Messages.Last());
             }
+            // The log stays watched for contacts other copies add.
+            Assert.True(((System.Windows.Forms.Timer)typeof(Form1).GetField("fileTimer", Any).GetValue(f)).Enabled);
             f.Dispose();
         }
 
