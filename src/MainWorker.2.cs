@@ -647,6 +647,10 @@ namespace ZalleDor
                 Variables.userCountry = CommonSettingsManager.GetUserPerferences("UserCountry", "");
                 Variables.userCQZone = CommonSettingsManager.GetUserPerferences("UserCQZone", "");
                 Variables.userITUZone = CommonSettingsManager.GetUserPerferences("UserITUZone", "");
+                Variables.userCounty = CommonSettingsManager.GetUserPerferences("UserCounty", "");
+                Variables.userGrid = CommonSettingsManager.GetUserPerferences("UserGrid", "");
+                Variables.userName = CommonSettingsManager.GetUserPerferences("UserName", "");
+                Variables.userSection = CommonSettingsManager.GetUserPerferences("UserSection", "");
 
                 // byte.TryParse accepts whole numbers from 0 to 255. For example, 1 parses to 1,
                 // while 256, -1 or True all fail and store 0 in VoiceNavigationEnabled.

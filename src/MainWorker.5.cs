@@ -240,71 +240,72 @@ namespace ZalleDor
             {
                 // Locks are taken as SpinLock first and then the list, the same order
                 // UpdateLogFile uses. Keeping that order prevents the two from deadlocking each
-                // other.
+                // other. Both are held until the list is filled again, so no other thread sees or
+                // changes it half-loaded.
                 lock (QSOList.QSOlist)
                 {
                     QSOList.QSOlist.Clear();
-                }
-            }
 
-            if (ApplicationPath.FileExists(ConnectionString))
-            {
-                // The fldCall index is created only when it is missing, so later opens skip the
-                // CREATE INDEX.
-                if (AccessDatabaseManager.DetermineIfIndexExists(userPathFile, "tblContacts", "Index_fldCall") == false)
-                {
-                    AccessDatabaseManager.AddIndexToFieldInFile(userPathFile, "CREATE INDEX Index_fldCall ON tblContacts (fldCall)");
-                }
-
-                // Ordering by key makes the last row read the highest key, which UpdateLogFile
-                // relies on as its starting point.
-                string sCommand = "select * from tblcontacts" + " order by fldPrimaryKey";
-                DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, sCommand);
-                try
-                {
-                    // The totals are zeroed before UpdateScoreTotals adds each row again; without
-                    // this step, reopening the log would count every contact twice.
-                    CCounter = 0;
-                    CWContactCount = 0;
-                    PHContactCount = 0;
-                    DIGContactCount = 0;
-                    TotalContactPoints = 0;
-                    DeductedPoints = 0;
-                    LastLoadedPrimaryKey = 0;
-                    LastLoadedPrimaryKeyNumberIncrement = 0;
-
-                    // With an empty table the counters and LastLoadedPrimaryKey all stay 0.
-                    if (ds.Tables[0].Rows.Count > 0)
+                    if (ApplicationPath.FileExists(ConnectionString))
                     {
-                        foreach (DataRow Row in ds.Tables[0].Rows)
+                        // The fldCall index is created only when it is missing, so later opens skip the
+                        // CREATE INDEX.
+                        if (AccessDatabaseManager.DetermineIfIndexExists(userPathFile, "tblContacts", "Index_fldCall") == false)
                         {
-                            VariablesQSORecord qso = new VariablesQSORecord();
-                            lock (qso)
-                            {
-                                PopulateListQSORecordFromDatarow(Row, qso);
-                            }
-
-                            QSOList.QSOlist.Add(qso);
-
-                            UpdateScoreTotals(qso);
-                            // After the loop this holds the highest key. For example, rows keyed
-                            // 3, 7 and 12 leave it at 12 and set CCounter to 3.
-                            LastLoadedPrimaryKey = qso.fldPrimaryKey;
-
+                            AccessDatabaseManager.AddIndexToFieldInFile(userPathFile, "CREATE INDEX Index_fldCall ON tblContacts (fldCall)");
                         }
-                        CCounter = QSOList.QSOlist.Count;
-                        LastLoadedPrimaryKeyNumberIncrement = LastLoadedPrimaryKey;
+
+                        // Ordering by key makes the last row read the highest key, which UpdateLogFile
+                        // relies on as its starting point.
+                        string sCommand = "select * from tblcontacts" + " order by fldPrimaryKey";
+                        DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, sCommand);
+                        try
+                        {
+                            // The totals are zeroed before UpdateScoreTotals adds each row again; without
+                            // this step, reopening the log would count every contact twice.
+                            CCounter = 0;
+                            CWContactCount = 0;
+                            PHContactCount = 0;
+                            DIGContactCount = 0;
+                            TotalContactPoints = 0;
+                            DeductedPoints = 0;
+                            LastLoadedPrimaryKey = 0;
+                            LastLoadedPrimaryKeyNumberIncrement = 0;
+
+                            // With an empty table the counters and LastLoadedPrimaryKey all stay 0.
+                            if (ds.Tables[0].Rows.Count > 0)
+                            {
+                                foreach (DataRow Row in ds.Tables[0].Rows)
+                                {
+                                    VariablesQSORecord qso = new VariablesQSORecord();
+                                    lock (qso)
+                                    {
+                                        PopulateListQSORecordFromDatarow(Row, qso);
+                                    }
+
+                                    QSOList.QSOlist.Add(qso);
+
+                                    UpdateScoreTotals(qso);
+                                    // After the loop this holds the highest key. For example, rows keyed
+                                    // 3, 7 and 12 leave it at 12 and set CCounter to 3.
+                                    LastLoadedPrimaryKey = qso.fldPrimaryKey;
+
+                                }
+                                CCounter = QSOList.QSOlist.Count;
+                                LastLoadedPrimaryKeyNumberIncrement = LastLoadedPrimaryKey;
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            // An exception part-way through, such as a cast failure in
+                            // PopulateListQSORecordFromDatarow, leaves the rows read so far in the list
+                            // and their points already added to the totals.
+                            MessageBox.Show(ex.Message);
+                        }
+
+
                     }
                 }
-                catch (Exception ex)
-                {
-                    // An exception part-way through, such as a cast failure in
-                    // PopulateListQSORecordFromDatarow, leaves the rows read so far in the list
-                    // and their points already added to the totals.
-                    MessageBox.Show(ex.Message);
-                }
-
-
             }
         }
 
@@ -341,11 +342,12 @@ namespace ZalleDor
                         DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, sCommand);
                         try
                         {
-                            LastLoadedPrimaryKey = 0;
-                            LastLoadedPrimaryKeyNumberIncrement = 0;
-
+                            // With no newer rows the last loaded key stays, so the next update
+                            // does not drop and reload the whole list.
                             if (ds.Tables[0].Rows.Count > 0)
                             {
+                                LastLoadedPrimaryKey = 0;
+                                LastLoadedPrimaryKeyNumberIncrement = 0;
                                 foreach (DataRow Row in ds.Tables[0].Rows)
                                 {
                                     VariablesQSORecord qso = new VariablesQSORecord();

@@ -836,7 +836,7 @@ namespace ZalleDor
             foreach (VariablesQSORecord qso in QSOList.QSOlist)
             {
                 // Compare only the first 4 characters of the grid.
-                string gridStringToTest = qso.fldGridR;
+                string gridStringToTest = qso.fldGridR ?? "";
                 if (gridStringToTest.Length > 4) 
                 {
                     gridStringToTest = gridStringToTest.Substring(0,4);

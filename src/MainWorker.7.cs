@@ -154,7 +154,13 @@ namespace ZalleDor
         private static void SaveLogBackground()
         {
             int counter = 0;
-            foreach (VariablesQSORecord o in QSOList.QSOlist)
+            // A copy is written, so contacts the form adds meanwhile cannot end the loop.
+            VariablesQSORecord[] records;
+            lock (QSOList.QSOlist)
+            {
+                records = QSOList.QSOlist.ToArray();
+            }
+            foreach (VariablesQSORecord o in records)
             {
                 AddRecord(o, 1);
                 counter++;

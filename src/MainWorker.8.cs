@@ -494,8 +494,7 @@ namespace ZalleDor
                     // The control's text is kept so it can be restored after the wait message.
                     string txt = c.Text;
                     c.Text = "Still saving previous QSO.  Check file permissions, security protection software and network if problem persists.";
-                    // Lets the wait message paint before the loop below runs. That loop processes
-                    // no window messages, so the form stays frozen for up to 15 seconds.
+                    // Lets the wait message paint before the loop below runs.
                     Application.DoEvents();
                     double waitTime = 15000; //milliseconds
                     Stopwatch stopwatch = new Stopwatch();
@@ -504,7 +503,10 @@ namespace ZalleDor
                     // first.
                     do
                     {
-                        // bw.IsBusy is true but leave the loop after waitTime
+                        // bw.IsBusy is true but leave the loop after waitTime. The worker's
+                        // completion comes as a window message, so messages are handled meanwhile.
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
                     }
                     while (stopwatch.ElapsedMilliseconds < waitTime && bw.IsBusy == true);
                     stopwatch.Stop();

@@ -311,13 +311,13 @@ namespace ZalleDor
                 copyTo = userPathSettings + "\\POTAConfig.efl";
                 if (ApplicationPath.FileExists(copyFrom) == true && ApplicationPath.FileExists(copyTo) == false)
                 {
-                    // Any exception in this block lands in the empty catch below, so the files
-                    // after the failing one are not copied and the user is not told.
                     ApplicationPath.CopyFile(copyFrom, copyTo);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                // The files after the failing one are not copied, so the user is told.
+                MessageBox.Show("Error copying program files to your settings folder.\r\n\r\n" + ex.Message, "Error Copying Program Files", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
         /// <summary>

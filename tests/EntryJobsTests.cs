@@ -272,6 +272,8 @@ namespace ZalleDor.Tests
             Call(f, "PopulaterMasterSectionList");
             VariablesQSORecord worked = Qso("W1AW", "20", "CW");
             worked.fldSection = "EMA";
+            // A contact that came without a grid square.
+            worked.fldGridR = null;
             QSOList.QSOlist.Add(worked);
             Label ema = Get<Label>(f, "lblSecEMA");
 

@@ -1,6 +1,9 @@
 using System;
 using System.ComponentModel;
 using System.Data;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -30,9 +33,21 @@ namespace ZalleDor.Tests
             f.ActiveControl = Field<TextBox>(f, "txtEntryDate");
             f.txtEntryCall_Leave(f, EventArgs.Empty);
             Field<TextBox>(f, "txtEntryRSTS").Text = "599";
+            // A blank date box logs today's UTC date.
+            Field<TextBox>(f, "txtEntryDate").Text = "";
             f.LogTheContact();
 
             BackgroundWorker saver = Field<BackgroundWorker>(f, "backgroundWorker1");
+            // The check on a save still running waits only until the save has ended: its end
+            // comes as a window message, which the wait handles (a window it opens is closed).
+            Stopwatch waited = Stopwatch.StartNew();
+            using (System.Windows.Forms.Timer no = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                no.Tick += delegate { foreach (Form w in Application.OpenForms.Cast<Form>().Where(w => !(w is Form1)).ToList()) { w.Close(); } };
+                no.Start();
+                Assert.False(MainWorker.CheckStatusOfSavingThread(saver, Field<Label>(f, "lblDialogue")));
+            }
+            Assert.True(waited.ElapsedMilliseconds < 10000, waited.ElapsedMilliseconds + " ms");
             // The file timer may reload the list from the file while it is being saved, so the
             // wait lasts until the contact is both saved and listed.
             for (int i = 0; i < 400 && (saver.IsBusy || !QSOList.QSOlist.Exists(q => q.fldCall == "JA1XYZ")); i++)
@@ -45,10 +60,13 @@ namespace ZalleDor.Tests
             Assert.True(qso != null, Field<Label>(f, "lblDialogue").Text);
             Assert.Equal("Japan", qso.fldCountryWorked);
             Assert.Equal("25", qso.fldCQZone);
+            Assert.Equal(DateTime.UtcNow.ToString("yyyy'/'MM'/'dd", CultureInfo.InvariantCulture), qso.fldDateStr);
             DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, "SELECT fldCall, fldCountryWorked, fldRstS FROM tblContacts");
             Assert.Single(ds.Tables[0].Rows);
             Assert.Equal("Japan", ds.Tables[0].Rows[0]["fldCountryWorked"]);
             Assert.Equal("599", ds.Tables[0].Rows[0]["fldRstS"]);
+            // The duplicate note read from the file names the contact and its record.
+            Assert.Matches(@"^Duplicate!  JA1XYZ at \d+/\d\d \d+:\d\d on 20 \S*, Rec# 1$", DupeCheck.DetermineDuplicateInfoFromFile("JA1XYZ"));
             f.Dispose();
         }
 

@@ -279,10 +279,20 @@ namespace ZalleDor.Tests
                 QSOList.QSOlist.Clear();
                 MainWorker.CCounter = 0;
                 // The other copy writes to the same file.
-                MainWorker.AddRecord(new VariablesQSORecord { fldCall = "VE3XYZ", fldBand = "40", fldMode = "CW", fldDateStr = "2026/12/18", fldTimeOnStr = "13:00" }, 0);
+                MainWorker.AddRecord(new VariablesQSORecord { fldCall = "VE3XYZ", fldBand = "40", fldMode = "CW", fldModeContest = "CW", fldDateStr = "2026/12/18", fldTimeOnStr = "13:00" }, 0);
                 user.Window.fileTimer_Tick(null, EventArgs.Empty);
                 Assert.Contains(QSOList.QSOlist, q => q.fldCall == "VE3XYZ");
                 Assert.Equal(1, MainWorker.CCounter);
+
+                // An update reads a second contact on its own; the updates after it find nothing
+                // new and change nothing, so no contact is counted twice.
+                MainWorker.AddRecord(new VariablesQSORecord { fldCall = "VE7ABC", fldBand = "20", fldMode = "CW", fldModeContest = "CW", fldDateStr = "2026/12/18", fldTimeOnStr = "13:05" }, 0);
+                for (int i = 0; i < 3; i++)
+                {
+                    MainWorker.UpdateLogFile(MainWorker.userPathFile);
+                }
+                Assert.Equal(new[] { "VE3XYZ", "VE7ABC" }, QSOList.QSOlist.Select(q => q.fldCall));
+                Assert.Equal(2, MainWorker.CWContactCount);
             }
         }
 
