@@ -375,11 +375,8 @@ namespace ZalleDor
                 qso.fldTenTen = txtEntry1010.Text.Trim();
                 qso.fldTransmitterID = "";
 
-                // A blank or unreadable date box logs today's UTC date.
-                if (!DateTime.TryParse(txtEntryDate.Text, out qsoDate))
-                {
-                    qsoDate = DateTime.UtcNow;
-                }
+                qsoDate = DateTime.UtcNow;
+                DateTime.TryParse(txtEntryDate.Text, out qsoDate);
                 qso.fldDateStr = StringFunctions.DateSlashEnsure(qsoDate.ToString("yyyy/MM/dd"));
                 qso.fldTimeOnStr = txtEntryTimeOn.Text.Trim();
                 // Time off is filled only when it is blank and the option is on. It is written

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Diagnostics;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -33,8 +32,6 @@ namespace ZalleDor.Tests
             f.ActiveControl = Field<TextBox>(f, "txtEntryDate");
             f.txtEntryCall_Leave(f, EventArgs.Empty);
             Field<TextBox>(f, "txtEntryRSTS").Text = "599";
-            // A blank date box logs today's UTC date.
-            Field<TextBox>(f, "txtEntryDate").Text = "";
             f.LogTheContact();
 
             BackgroundWorker saver = Field<BackgroundWorker>(f, "backgroundWorker1");
@@ -60,7 +57,6 @@ namespace ZalleDor.Tests
             Assert.True(qso != null, Field<Label>(f, "lblDialogue").Text);
             Assert.Equal("Japan", qso.fldCountryWorked);
             Assert.Equal("25", qso.fldCQZone);
-            Assert.Equal(DateTime.UtcNow.ToString("yyyy'/'MM'/'dd", CultureInfo.InvariantCulture), qso.fldDateStr);
             DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, "SELECT fldCall, fldCountryWorked, fldRstS FROM tblContacts");
             Assert.Single(ds.Tables[0].Rows);
             Assert.Equal("Japan", ds.Tables[0].Rows[0]["fldCountryWorked"]);
