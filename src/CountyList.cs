@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 
 
 namespace ZalleDor
@@ -64,7 +65,7 @@ namespace ZalleDor
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show("Error loading the county list.\r\n\r\n" + ex.Message + "\r\n\r\n" + filePath, "Error Loading County List", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                MessageBox.Show("Error loading the county list.\r\n\r\n" + ex.Message + "\r\n\r\n" + filePath, "Error Loading County List", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
         }
     }

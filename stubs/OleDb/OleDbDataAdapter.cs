@@ -13,6 +13,11 @@ namespace System.Data.OleDb
     {
         #region Fields
         private readonly OleDbCommand selectCommand;
+
+        public OleDbCommand SelectCommand
+        {
+            get { return selectCommand; }
+        }
         #endregion
 
         #region Constructor
@@ -21,11 +26,6 @@ namespace System.Data.OleDb
             selectCommand = new OleDbCommand(selectCommandText, selectConnection);
         }
         #endregion
-
-        public OleDbCommand SelectCommand
-        {
-            get { return selectCommand; }
-        }
 
         #region Fill
         /// <summary>
