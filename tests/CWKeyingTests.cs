@@ -12,7 +12,7 @@ using Timer = System.Windows.Forms.Timer;
 namespace ZalleDor.Tests
 {
     /// <summary>
-    /// The CW keying and voice keyer jobs of issue 13, started through Form1's own handlers on a
+    /// The CW keying and voice keyer jobs, started through Form1's own handlers on a
     /// form that is built but not shown. The Winkeyer is the stand-in of stubs/Winkeyer on a
     /// pseudo-terminal; its log shows what the program told it. DTR keying runs on a
     /// pseudo-terminal too, with the modem-line stand-in the test project preloads.

@@ -18,7 +18,7 @@ using Xunit;
 namespace ZalleDor.Tests
 {
     /// <summary>
-    /// Call-book lookups, downloads and announcements (issue 9), against the web services stand-in
+    /// Call-book lookups, downloads and announcements, against the web services stand-in
     /// run as its own process on free ports. The program's addresses stay as they are: a proxy set
     /// in this process hands every request to the stand-in, which is how the tests reach it
     /// without touching /etc/hosts.

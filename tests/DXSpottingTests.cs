@@ -15,7 +15,7 @@ using Xunit;
 namespace ZalleDor.Tests
 {
     /// <summary>
-    /// DX spotting (issue 11): the cluster connection from the setup window to the listed spots,
+    /// DX spotting: the cluster connection from the setup window to the listed spots,
     /// working, posting and alerting, then the rules they rest on, then the windows that show
     /// the spots. A small cluster is played here by a TcpListener on a free port.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace ZalleDor.Tests
 {
     /// <summary>
-    /// Issue 6: selecting, editing, deleting and reworking logged contacts, each started through
+    /// Selecting, editing, deleting and reworking logged contacts, each started through
     /// Form1's own handler or menu item, with the dialogs it opens answered as a user would.
     /// </summary>
     [Collection("Program")]

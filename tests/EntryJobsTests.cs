@@ -6,7 +6,7 @@ using Xunit;
 namespace ZalleDor.Tests
 {
     /// <summary>
-    /// The entry jobs of issue 3, each started the way the program wires it: a menu item's
+    /// The entry jobs, each started the way the program wires it: a menu item's
     /// PerformClick, or a control's own event raised through its protected On... method, so
     /// the designer's wiring is part of what is tested. The form is built but never shown.
     /// </summary>

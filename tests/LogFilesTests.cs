@@ -12,7 +12,7 @@ using Xunit;
 namespace ZalleDor.Tests
 {
     /// <summary>
-    /// The Files menu of issue 8: log files, backups, ADIF, Cabrillo and printing, each started
+    /// The Files menu: log files, backups, ADIF, Cabrillo and printing, each started
     /// from its menu item with the dialogs it opens answered as a user would.
     /// </summary>
     [Collection("Program")]
@@ -140,7 +140,7 @@ namespace ZalleDor.Tests
         private static readonly string[] Calls = { "K1ABC", "W2XYZ", "N3LL", "JA1AA", "DL1ZZ" };
 
         /// <summary>
-        /// A main window on a fresh profile with the five contacts of the issue in its log, listed.
+        /// A main window on a fresh profile with the five contacts of Calls in its log, listed.
         /// </summary>
         private static Form1 FiveContacts(out string folder)
         {

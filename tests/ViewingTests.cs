@@ -10,7 +10,7 @@ using Xunit;
 namespace ZalleDor.Tests
 {
     /// <summary>
-    /// The viewing, search, QSL-mark, statistics and award jobs of issue 7, each started from its
+    /// The viewing, search, QSL-mark, statistics and award jobs, each started from its
     /// menu item, button or control event on a log of twelve contacts stored in the log file and
     /// read back as the program loads it. The dialogs they open are answered from a timer.
     /// </summary>
