@@ -39,9 +39,9 @@ namespace ZalleDor.Tests
                 Pty = dir + "/wk";
                 log = dir + "/wk.log";
                 Run("bash", "\"" + Root + "stubs/Winkeyer/start.sh\" " + Pty + " " + log);
-                UserPreferencesGeneric pm = new UserPreferencesGeneric();
-                pm.UpdateUserPreferences("COMPORT", Pty);
-                pm.SaveSettingsFile(dir + "/WinkeySettings.xml");
+                UserPreferencesGeneric settings = new UserPreferencesGeneric();
+                settings.UpdateUserPreferences("COMPORT", Pty);
+                settings.SaveSettingsFile(dir + "/WinkeySettings.xml");
                 Winkey.LoadWinkeySettings(dir + "/WinkeySettings.xml");
             }
 
@@ -88,11 +88,6 @@ namespace ZalleDor.Tests
             return condition();
         }
 
-        /// <summary>
-        /// A Form1 on a fresh profile in CW mode, subscribed to the keyer events as its start
-        /// does (earlier forms' subscriptions dropped), with the given keying and an empty log.
-        /// Windows it opens (message boxes) are closed and their titles listed in seen.
-        /// </summary>
         private Form1 form;
         private Timer closer;
 
@@ -120,15 +115,17 @@ namespace ZalleDor.Tests
             }
         }
 
+        /// <summary>
+        /// A Form1 on a fresh profile in CW mode, subscribed to the keyer events as its start
+        /// does (earlier forms' subscriptions dropped), with the given keying and an empty log.
+        /// Windows it opens (message boxes) are closed and their titles listed in seen.
+        /// </summary>
         private Form1 NewForm(int keying, List<string> seen)
         {
             StartTests.FreshProfile();
             // As on the program's UI thread, so events posted by the keying thread run here.
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            foreach (string e in new[] { "CompletedSending" })
-            {
-                typeof(CW).GetField(e, Any).SetValue(null, null);
-            }
+            typeof(CW).GetField("CompletedSending", Any).SetValue(null, null);
             foreach (string e in new[] { "CompletedWKSending", "WKEcho", "WKNewSpeedPot" })
             {
                 typeof(Winkey).GetField(e, Any).SetValue(null, null);

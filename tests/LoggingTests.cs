@@ -38,10 +38,10 @@ namespace ZalleDor.Tests
             // The check on a save still running waits only until the save has ended: its end
             // comes as a window message, which the wait handles (a window it opens is closed).
             Stopwatch waited = Stopwatch.StartNew();
-            using (System.Windows.Forms.Timer no = new System.Windows.Forms.Timer { Interval = 100 })
+            using (System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 })
             {
-                no.Tick += delegate { foreach (Form w in Application.OpenForms.Cast<Form>().Where(w => !(w is Form1)).ToList()) { w.Close(); } };
-                no.Start();
+                closer.Tick += delegate { foreach (Form w in Application.OpenForms.Cast<Form>().Where(w => !(w is Form1)).ToList()) { w.Close(); } };
+                closer.Start();
                 Assert.False(MainWorker.CheckStatusOfSavingThread(saver, Field<Label>(f, "lblDialogue")));
             }
             Assert.True(waited.ElapsedMilliseconds < 10000, waited.ElapsedMilliseconds + " ms");
