@@ -75,7 +75,7 @@ namespace ZalleDor.Tests
         }
 
         /// <summary>
-        /// The log file's rows in key order, as "key call".
+        /// The log file's rows in key order, as "key call", or the key and the columns given.
         /// </summary>
         private static string[] FileRows(string columns = "fldCall")
         {

@@ -408,7 +408,8 @@ namespace ZalleDor.Tests
         }
 
         /// <summary>
-        /// The PDF folder of the stand-in printer: cups-pdf writes into the job owner's home.
+        /// The text of the first PDF the stand-in printer made that is not among those before, or
+        /// "" when none comes; cups-pdf writes them into the job owner's home.
         /// </summary>
         private static string PrintedText(string[] before)
         {
