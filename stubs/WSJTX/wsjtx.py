@@ -44,7 +44,7 @@ def status(dial_hz, mode):
 
 def decode(now, snr, dt, df, message):
     ms = ((now.hour * 60 + now.minute) * 60 + now.second) * 1000
-    return header(2) + struct.pack(">?Iid I".replace(" ", ""), True, ms, snr, dt, df) + text("~") + text(message) \
+    return header(2) + struct.pack(">?IidI", True, ms, snr, dt, df) + text("~") + text(message) \
         + struct.pack(">??", False, False)
 
 

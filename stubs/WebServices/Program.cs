@@ -1,6 +1,6 @@
 /*
  * Stand-in for the web services the program calls (web site settings, country files, program
- * list, and later the callbooks and confirmation services). The machine has no network, so this
+ * list, call books, confirmation services and status posts). The machine has no network, so this
  * small server answers those requests on 127.0.0.1: start.sh points the host names at it in
  * /etc/hosts. It listens for http and https and hands every request to FileSite.
  *

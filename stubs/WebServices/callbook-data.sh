@@ -23,7 +23,7 @@ for f in BandPlan.txt ModeList.txt SubModeList.txt countie.txt 13Colonies.txt Ro
     if [ -f "$SRC/$f" ]; then
         cp -p "$SRC/$f" "$DL/"
     elif [ ! -f "$DL/$f" ]; then
-        # The download stops at the first file missing, so one src/ does not ship yet is served empty.
+        # The download stops at the first file missing, so one that src/ lacks is served empty.
         printf '# %s: none shipped yet\r\n' "$f" > "$DL/$f"
     fi
 done
