@@ -194,9 +194,9 @@ namespace ZalleDor
 		//  and decifer them.
 		public void DXDataFromServer(string t)
 		{
-			// Spots relayed by the network are used only when DX data source 1 is selected. At
-			// 212, source 0 passes spots on to other clients, so spots that came from the server
-			// are never sent out again.
+			// Spots relayed by the network are used only when DX data source 1 is selected. In
+			// TCPDataHasArrived, source 0 passes spots on to other clients, so spots that came from
+			// the server are never sent out again.
 			if(MainWorker.telnetWorker.TelnetEnabled() && MainWorker.telnetWorker.TelnetDXDataSource()==1)
 			{
 			    TCPDataHasArrived(t);
@@ -248,13 +248,13 @@ namespace ZalleDor
 
 					VariablesDXSpotRecordACLog DXSpotRecordWorkAC_Log= new VariablesDXSpotRecordACLog();
 					
-					DXSpotRecordWorkAC_Log.dxCall=t.Substring(26,13).ToUpper().Trim().ToString();
+					DXSpotRecordWorkAC_Log.dxCall=t.Substring(26,13).ToUpper().Trim();
 					
 					if(t.Length>69)
 						{DXSpotRecordWorkAC_Log.dxComments=t.Substring(39,31).Trim();}
 					
 					// A line of 78 or more characters goes through both branches, so the
-					// 8-character time at 237 replaces the 5-character one.
+					// 8-character time replaces the 5-character one.
 					if(t.Length>74)
 						{DXSpotRecordWorkAC_Log.dxDateTime2=t.Substring(70,5).Trim();}
 					
@@ -458,7 +458,7 @@ namespace ZalleDor
 					// The two lists are kept to 100 spots. DXSpotslist appends at the end, so
 					// index 0 is the oldest. The list view gets new spots at the top, so index 99
 					// is the oldest. With 100 spots showing, the list grows to 101 and drops its
-					// first entry, and the view drops item 99 and then gets the new one at 435.
+					// first entry, and the view drops item 99 and then gets the new one at the top.
 					// Both end at 100.
 					DXSpotsListACLog.DXSpotslist.Add(DXSpotRecordWorkAC_Log);
 					if(lvDXSpot.Items.Count>99)
@@ -732,14 +732,12 @@ namespace ZalleDor
 
 						FormFunctions.SetTimerEnableSafe(this,tmrTCPCheckRequest,false);
 
-						string RecordToDelete=data;
-
 						int qRecordint=-1;
 
 						// If the text is not a number, TryParse sets qRecordint to 0, so the -1
 						// default never survives. A key not found removes nothing, but the list is
 						// still refreshed.
-						int.TryParse(RecordToDelete,out qRecordint);
+						int.TryParse(data,out qRecordint);
 						
 						VariablesQSORecord FindQSO=new VariablesQSORecord();
 						
@@ -776,9 +774,7 @@ namespace ZalleDor
 
 						if(NetworkLogging.TCPNetworkClient==false)
 						{
-							string temp = "delete from tblcontacts where fldPrimaryKey=" + qRecordint;
-
-							AccessDatabaseManager.SendSQLCommandResetCounter(MainWorker.userPathFile,temp);
+							AccessDatabaseManager.SendSQLCommandResetCounter(MainWorker.userPathFile,"delete from tblcontacts where fldPrimaryKey=" + qRecordint);
 						}
 
 						UpdateCountLabel(); //  total remaining records.
