@@ -429,12 +429,11 @@ namespace ZalleDor
             {
                 // A null Source adds nothing to the concatenation, and TargetSite may be null,
                 // which is why it uses ?.
-                string mydetails = "Message: " + ex.Message
+                return "Message: " + ex.Message
                     + "\r\nSource: " + ex.Source
                     + "\r\nStackTrace: " + ex.StackTrace
                     + "\r\nTargetSite: " + ex.TargetSite?.ToString()
                     + "\r\n\r\n" + GetExceptionDetailsForm1(ex.InnerException);
-                return mydetails;
             }
             else return "";
         }
