@@ -165,9 +165,8 @@ namespace ZalleDor
                     // scanned, so entry fields inside containers are not hooked.
                     if (control.Name.Substring(0, 8) == "txtEntry" || control.Name == "lblDialogue")
                     {
-                        Control entryControl = control;
-                        entryControls.Add(entryControl);
-                        entryControl.TextChanged += new EventHandler(N3FJPTCPControlChange);
+                        entryControls.Add(control);
+                        control.TextChanged += new EventHandler(N3FJPTCPControlChange);
                     }
                 }
                 // Band and mode labels report changes but are not part of the entry control list.
@@ -607,7 +606,7 @@ namespace ZalleDor
         {
             // Backspace (8) passes through untouched, skipping both capitalising and the generic
             // handler.
-            if ((int)e.KeyChar == 8)
+            if (e.KeyChar == 8)
                 return;
             StringFunctions.CapitalForce(e);
             ThisFormTxtEntryKeypressGeneric(sender, e);
