@@ -405,9 +405,9 @@ namespace ZalleDor
 				if (txtEntryCall.TextLength == 3)
 				{
 					int result = 0;
-					bool flag = int.TryParse(txtEntryCall.Text.Substring(1, 1), out result);
-					bool flag2 = int.TryParse(txtEntryCall.Text.Substring(2, 1), out result);
-					if (!flag && !flag2 && txtEntryCall.Text.Substring(1, 1) != "/" && txtEntryCall.Text.Substring(2, 1) != "/")
+					bool secondIsDigit = int.TryParse(txtEntryCall.Text.Substring(1, 1), out result);
+					bool thirdIsDigit = int.TryParse(txtEntryCall.Text.Substring(2, 1), out result);
+					if (!secondIsDigit && !thirdIsDigit && txtEntryCall.Text.Substring(1, 1) != "/" && txtEntryCall.Text.Substring(2, 1) != "/")
 					{
 						SystemSounds.Beep.Play();
 						lblDialogue.Text = "The second or third character isn't numeric!";
