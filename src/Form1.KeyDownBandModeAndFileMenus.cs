@@ -43,7 +43,7 @@ namespace ZalleDor
 
             // Escape (key value 27) or a pending F1 loop resets the dialogue label colors and, in
             // phone mode, stops audio.
-            if (e.KeyValue == 27 || LastFKeyPressedWasF1ForLoopTracking)
+            if (e.KeyCode == Keys.Escape || LastFKeyPressedWasF1ForLoopTracking)
             {
                 // Dark mode keeps its own label colors.
                 if (Variables.DarkModeEnabled == false)
@@ -75,7 +75,7 @@ namespace ZalleDor
                         }
                         // PhoneEscCheck is set only when Escape arrives while phone audio plays or
                         // repeats.
-                        if (e.KeyValue == 27)
+                        if (e.KeyCode == Keys.Escape)
                         {
                             PhoneEscCheck = true;
                         }
@@ -855,11 +855,10 @@ namespace ZalleDor
                 Backup.BackupNow();
                 lblDialogue.Text = "Importing ADIF Data, please wait...";
                 Application.DoEvents();
-                string strInputFilename = openFileDialog1.FileName;
 
                 // The import runs on a background worker. This handler leaves the file timer off
                 // and the wait cursor set, and does not restore them.
-                BWADIFImport.RunWorkerAsync(strInputFilename);  // (Using a BGW method for the ADIF import)
+                BWADIFImport.RunWorkerAsync(openFileDialog1.FileName);  // (Using a BGW method for the ADIF import)
             }
         }
         private void mnuExportADIF_Click(object sender, EventArgs e)
