@@ -473,8 +473,7 @@ namespace ZalleDor
                         // client to server.
                         if (!NetworkLogging.TCPNetworkLogging)
                         {
-                            string s = "delete from tblcontacts where fldPrimaryKey=" + qRecord.ToString();
-                            AccessDatabaseManager.SendSQLCommandResetCounter(MainWorker.userPathFile, s);
+                            AccessDatabaseManager.SendSQLCommandResetCounter(MainWorker.userPathFile, "delete from tblcontacts where fldPrimaryKey=" + qRecord.ToString());
 
                             VariablesQSORecord row = new VariablesQSORecord();
                             row = QSOList.QSOlist.Find(delegate(VariablesQSORecord c) { return c.fldPrimaryKey == qRecord; });
