@@ -320,8 +320,7 @@ namespace ZalleDor
                 lblDialogue.Text = "Searching...";
                 // DoEvents lets "Searching..." paint before the search blocks the UI thread.
                 Application.DoEvents();
-                bool search = fr.IncludePartials;
-                SearchACLog.ListPrevousContactsIncludingPartials(call.ToUpper(), listView1, search);
+                SearchACLog.ListPrevousContactsIncludingPartials(call.ToUpper(), listView1, fr.IncludePartials);
                 lblDialogue.Text = "Search Complete!";
             }
             UpdateCountLabel();
@@ -438,12 +437,11 @@ namespace ZalleDor
                 if (Variables.NewAlertSetting == 0) return "";
                 if (dx.dxComments == null) return "";
                 string com = dx.dxComments.ToUpper();
-                string ind = "";
                 // Spots whose comments ask for a spot or a contact (NEED, SPOT, POST, PSE, PLEASE)
                 // get an empty status, so they never trigger sound or speech.
                 if (com.IndexOf("NEED") > -1 || com.IndexOf("SPOT") > -1 || com.IndexOf("POST") > -1 || com.IndexOf("PSE") > -1 || com.IndexOf("PLEASE") > -1)
                 {
-                    return ind;
+                    return "";
                 }
                 if (dx.dxQTH == null || dx.dxQTH.Length == 0) return "";
 
@@ -881,7 +879,7 @@ namespace ZalleDor
             // The refresh timer is paused while the input box is open and restarted on every path.
             fileTimer.Enabled = false;
             // Integer division truncates, so a 7500 ms interval is shown as "7".
-            string x = (fileTimer.Interval / 1000).ToString("N0");
+            string secondsText = (fileTimer.Interval / 1000).ToString("N0");
             System.Media.SystemSounds.Asterisk.Play();
             InputBox.Display("Refresh Rate", "The refresh rate determines how often your log file is checked to see if another client has updated it.  If so, the new data is loaded." +
                 "\r\n\r\nYour log file is also checked for new entries from all clients and updated each time you enter a contact." +
@@ -890,15 +888,15 @@ namespace ZalleDor
                 "\r\n\r\nHigh refresh rates require more overhead and increase network traffic, so select a longer duration if you notice a lag on your system." +
                 "\r\n\r\nA 60 second refresh rate is fine in most cases." +
                 "\r\n\r\nPlease enter your desired refresh rate interval in seconds (between 60 and 5).",
-            ref x);
-            int z = 0;
-            int.TryParse(x, out z);
+            ref secondsText);
+            int seconds = 0;
+            int.TryParse(secondsText, out seconds);
             // Zero or non-numeric input leaves everything unchanged. Values from 5 to 60 seconds
             // are applied, so "30" gives 30000 ms. Other positive values keep the old interval,
             // but RefreshRate is still written with it.
-            if (z > 0)
+            if (seconds > 0)
             {
-                if (z > 4 && z < 61) fileTimer.Interval = z * 1000;
+                if (seconds > 4 && seconds < 61) fileTimer.Interval = seconds * 1000;
                 MainWorker.RefreshRate = fileTimer.Interval;
             }
             fileTimer.Enabled = true;
