@@ -293,19 +293,19 @@ namespace ZalleDor
                     txtEntry1010.Text = TenTen;
                     txtEntryIOTA.Text = Iota;
                     txtEntryFists.Text = Fists;
-                    string S1 = Fname + " " + Lname + " " + Nickname + " " + Suffix;
-                    S1 = S1.Trim();
+                    string fullName = Fname + " " + Lname + " " + Nickname + " " + Suffix;
+                    fullName = fullName.Trim();
                     // Nothing is added to Comments when name, address, city, state and zip are all
                     // empty.
-                    if (S1.Length > 0 || Address.Length > 0 || City.Length > 0 || State.Length > 0 || Zip.Length > 0)
+                    if (fullName.Length > 0 || Address.Length > 0 || City.Length > 0 || State.Length > 0 || Zip.Length > 0)
                     {
-                        string S2 = (S1 + " - " + Address + " - " + City + ", " + State + "  " + Zip).Trim();
+                        string addressLine = (fullName + " - " + Address + " - " + City + ", " + State + "  " + Zip).Trim();
                         // The address line is appended only if Comments does not already contain
                         // it, so repeating the lookup for the same call does not add it twice.
-                        if (txtEntryComments.Text.IndexOf(S2) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
+                        if (txtEntryComments.Text.IndexOf(addressLine) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
                         {
                             txtEntryComments.Text =
-                            txtEntryComments.Text + S2;
+                            txtEntryComments.Text + addressLine;
                         }
                     }
                     // Passing true flips the longitude sign before the bearing is worked out, so a
@@ -371,12 +371,12 @@ namespace ZalleDor
                     if (txtEntry1010.TextLength == 0) txtEntry1010.Text = TenTen;
                     txtEntryIOTA.Text = Iota;
                     txtEntryFists.Text = Fists;
-                    string S1 = Fname + " " + Lname + " " + Nickname + " " + Suffix;
-                    string S2 = (S1 + " - " + Address + " - " + City + ", " + State + "  " + Zip).Trim();
-                    if (txtEntryComments.Text.IndexOf(S2) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
+                    string fullName = Fname + " " + Lname + " " + Nickname + " " + Suffix;
+                    string addressLine = (fullName + " - " + Address + " - " + City + ", " + State + "  " + Zip).Trim();
+                    if (txtEntryComments.Text.IndexOf(addressLine) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
                     {
                         txtEntryComments.Text =
-                        txtEntryComments.Text + S2;
+                        txtEntryComments.Text + addressLine;
                     }
                     CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
                     N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
@@ -428,23 +428,23 @@ namespace ZalleDor
                         txtEntryState.Text = State;
                         txtEntryCountyR.Text = County;
                         txtEntryGrid.Text = GridSquare;
-                        string S1 = Fname;
+                        string firstName = Fname;
                         // Drops a trailing one-letter token from the first name, so "JOHN Q"
                         // becomes "JOHN". Names of two characters or fewer are left as they are.
-                        if (S1.Length > 2)
+                        if (firstName.Length > 2)
                         {
-                            if (S1.Substring(S1.Length - 2, 1) == " ")
+                            if (firstName.Substring(firstName.Length - 2, 1) == " ")
                             {
-                                S1 = S1.Substring(0, S1.Length - 2);
+                                firstName = firstName.Substring(0, firstName.Length - 2);
                             }
                         }
-                        if (txtEntryNameR.TextLength == 0) txtEntryNameR.Text = S1;
-                        string S2 = Fname + " " + Lname;
-                        string S3 = (S2 + " - " + Addr1 + " - " + Addr2 + ", " + State + "  " + Zip).Trim();
-                        if (txtEntryComments.Text.IndexOf(S3) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
+                        if (txtEntryNameR.TextLength == 0) txtEntryNameR.Text = firstName;
+                        string fullName = Fname + " " + Lname;
+                        string addressLine = (fullName + " - " + Addr1 + " - " + Addr2 + ", " + State + "  " + Zip).Trim();
+                        if (txtEntryComments.Text.IndexOf(addressLine) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
                         {
                             txtEntryComments.Text =
-                            txtEntryComments.Text + S3;
+                            txtEntryComments.Text + addressLine;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
                         N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
@@ -521,11 +521,11 @@ namespace ZalleDor
                     // stay.
                     if (Address.Length > 0)
                     {
-                        string S3 = (FullName + " - " + Address + " - " + City + ", " + State + "  " + ZipCode).Trim();
-                        if (txtEntryComments.Text.IndexOf(S3) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
+                        string addressLine = (FullName + " - " + Address + " - " + City + ", " + State + "  " + ZipCode).Trim();
+                        if (txtEntryComments.Text.IndexOf(addressLine) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
                         {
                             txtEntryComments.Text =
-                            txtEntryComments.Text + S3;
+                            txtEntryComments.Text + addressLine;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
                         N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
@@ -578,11 +578,11 @@ namespace ZalleDor
                     // address came back.
                     if (Address.Length > 0)
                     {
-                        string S3 = (FullName + " - " + Address + " - " + City + ", " + State + "  " + ZipCode).Trim();
-                        if (txtEntryComments.Text.IndexOf(S3) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
+                        string addressLine = (FullName + " - " + Address + " - " + City + ", " + State + "  " + ZipCode).Trim();
+                        if (txtEntryComments.Text.IndexOf(addressLine) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
                         {
                             txtEntryComments.Text =
-                            txtEntryComments.Text + S3;
+                            txtEntryComments.Text + addressLine;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
                         N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
@@ -632,11 +632,11 @@ namespace ZalleDor
                         txtEntryCountyR.Text = County;
                         txtEntryGrid.Text = Grid;
                         if (txtEntryNameR.TextLength == 0) txtEntryNameR.Text = Name;
-                        string S3 = (FullName + " - " + Address + " - " + City + ", " + State + "  " + ZipCode).Trim();
-                        if (txtEntryComments.Text.IndexOf(S3) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
+                        string addressLine = (FullName + " - " + Address + " - " + City + ", " + State + "  " + ZipCode).Trim();
+                        if (txtEntryComments.Text.IndexOf(addressLine) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
                         {
                             txtEntryComments.Text =
-                            txtEntryComments.Text + S3;
+                            txtEntryComments.Text + addressLine;
                         }
                         CalculateBearingDistanceFromCallbookLookup(Lat, Lon, true);
                         N3FJPTCP.LatFromCallbookLookup = StringFunctions.TryParseStringToDouble(Lat);
@@ -685,17 +685,17 @@ namespace ZalleDor
                     txtEntryState.Text = StateLookup;
                     // The grid goes into the comment line rather than the grid box, and the
                     // country takes the place of the zip.
-                    string S1 = (FNameLookup + " " +
+                    string nameAndGrid = (FNameLookup + " " +
                         LNameLookup + " " +
                         NickNameLookup + " " +
                         SuffixLookup + " " +
                         GridLookUp).Trim();
-                    string S2 = (S1 + " - " + AddressLookup + " - " + CityLookup + ", " +
+                    string addressLine = (nameAndGrid + " - " + AddressLookup + " - " + CityLookup + ", " +
                         StateLookup + "  " + CountryLookup).Trim();
-                    if (txtEntryComments.Text.IndexOf(S2) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
+                    if (txtEntryComments.Text.IndexOf(addressLine) == -1 && Variables.PlaceRetrievedAddressInCommentsField == true)
                     {
                         txtEntryComments.Text =
-                        (txtEntryComments.Text + S2);
+                        (txtEntryComments.Text + addressLine);
                     }
                 }
             }
@@ -741,15 +741,15 @@ namespace ZalleDor
                 // Needs at least one QSO. The last entry in the list is the one copied.
                 if (QSOList.QSOlist.Count > 0)
                 {
-                    string S1 = QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldCall +
+                    string lastContact = QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldCall +
                         ", " + QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldCountryWorked +
                         ", " + QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldFrequency +
                         ", " + QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldBand +
                         " " + QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldMode + "!";
                     // Clipboard failures are caught below, and the dialogue line is then left
                     // unchanged.
-                    System.Windows.Forms.Clipboard.SetText(S1);
-                    lblDialogue.Text = "Copied to Windows Clipboard:  " + S1;
+                    System.Windows.Forms.Clipboard.SetText(lastContact);
+                    lblDialogue.Text = "Copied to Windows Clipboard:  " + lastContact;
                 }
             }
             catch { }
