@@ -130,7 +130,7 @@ namespace ZalleDor
                 //This IF is new and is part of the "On Deck CW Message Logic" piece.  The cursor has to be in the Call Entry box for 
                 //this FKey logic to trigger if the OnDeckOn variable is false (meaning the Auxilliary function buttons are NOT loaded into the
                 //CW Fkeys area.
-                if (this.ActiveControl.Name != "lvDXSpot" && this.ActiveControl.Name != "listView1")  // new logic on 3-8-19
+                if (this.ActiveControl.Name != "lvDXSpot" && this.ActiveControl.Name != "listView1")
                 {
                     // This runs in CW mode, or in any mode when no F-key strings are loaded, and
                     // never while focus is on lvDXSpot or listView1. Up and Down are marked
