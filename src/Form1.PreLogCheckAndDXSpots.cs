@@ -166,14 +166,14 @@ namespace ZalleDor
             };
         }
 
-        private string LookupFullSectionName(string q)
+        private string LookupFullSectionName(string abbreviation)
         {
             // This is a linear search over the first SectionCounter entries. An unknown
             // abbreviation returns an empty string.
             int i=0;
             while (i < MainWorker.SectionCounter)
             {
-                if (LookupSectionAbbreviation[i]==q)
+                if (LookupSectionAbbreviation[i]==abbreviation)
                 {
                     return LookupSectionName[i];
                 }
