@@ -27,7 +27,7 @@ namespace ZalleDor
                     }
                     // The subsquare letter is lowercase after case fixing, and each step is 1/24
                     // degree. For example, 'm' gives 12/24 = 0.5.
-                    if (grid.Length > 5) sLat3 = (double)((Convert.ToInt32(Convert.ToChar(grid.Substring(5, 1))) - 97) / 24.0);
+                    if (grid.Length > 5) sLat3 = (Convert.ToInt32(Convert.ToChar(grid.Substring(5, 1))) - 97) / 24.0;
                     return sLat1 + sLat2 + sLat3;
                 }
                 else return -999;
@@ -56,7 +56,7 @@ namespace ZalleDor
                     sLong1 = Convert.ToDouble(Convert.ToInt32(grid.Substring(2, 1)));
                     sLong1 = sLong1 * 20 / 10;
                 }
-                if (grid.Length > 4) sLong2 = (double)((Convert.ToInt32(Convert.ToChar(grid.Substring(4, 1))) - 97) * 2 / 24.0);
+                if (grid.Length > 4) sLong2 = (Convert.ToInt32(Convert.ToChar(grid.Substring(4, 1))) - 97) * 2 / 24.0;
                 return sLong3 - sLong1 - sLong2;
             }
             else return -999;
@@ -76,7 +76,7 @@ namespace ZalleDor
                 double latpos2 = Convert.ToDouble(Convert.ToInt32(grid.Substring(3, 1)));
                 // Adding half a subsquare (1/48 degree) moves the point from the south-west corner
                 // to the centre.
-                double latpos3 = (double)((Convert.ToChar(grid.Substring(5, 1)) - 97) / 24.0) + 0.020833333333333333; //adjustment for more accuracy
+                double latpos3 = (Convert.ToChar(grid.Substring(5, 1)) - 97) / 24.0 + 0.020833333333333333; //adjustment for more accuracy
                 latpos3 = latpos3 - 90;
                 lat = latpos1 + latpos2 + latpos3;
                 return lat;
@@ -113,20 +113,20 @@ namespace ZalleDor
                 // into the cell below it.
                 if (qLong % 1 == 0) qLong = qLong - 0.001;
                 if (qLat % 1 == 0) qLat = qLat - 0.001;
-                int sLat1 = 0, sLat2 = 0, sLat3 = 0;
+                int sLat1 = 0, sLong2 = 0, sLat3 = 0;
                 // Longitude is expected east-negative, the same convention as
                 // ConvertGridToLongitude. The letter is 'J' (74) plus the 20-degree field offset.
-                double asdsd = Math.Floor(qLong / 20.0 * -1);
-                int sLong = Convert.ToInt32(asdsd) + 74;
-                asdsd = Math.Floor(qLat / 10.00);
-                sLat1 = Convert.ToInt32(asdsd) + 74;
-                asdsd = (Math.Ceiling(qLong / 20) * 20 - qLong) / 2;
-                sLat2 = (int)Math.Abs(asdsd);
-                double asdsd2 = (qLat / 10.00);
-                asdsd = Math.Floor(qLat / 10.00);
-                sLat3 = (int)((asdsd2 - asdsd) * 10);
+                double gridPart = Math.Floor(qLong / 20.0 * -1);
+                int sLong = Convert.ToInt32(gridPart) + 74;
+                gridPart = Math.Floor(qLat / 10.00);
+                sLat1 = Convert.ToInt32(gridPart) + 74;
+                gridPart = (Math.Ceiling(qLong / 20) * 20 - qLong) / 2;
+                sLong2 = (int)Math.Abs(gridPart);
+                double latTens = (qLat / 10.00);
+                gridPart = Math.Floor(qLat / 10.00);
+                sLat3 = (int)((latTens - gridPart) * 10);
                 // Builds a four-character locator only, with no subsquare.
-                return Char.ConvertFromUtf32(Convert.ToInt32(sLong)) + Char.ConvertFromUtf32(Convert.ToInt32(sLat1)) + sLat2.ToString() + sLat3.ToString();
+                return Char.ConvertFromUtf32(sLong) + Char.ConvertFromUtf32(sLat1) + sLong2.ToString() + sLat3.ToString();
             }
             catch { return "";}
         }
