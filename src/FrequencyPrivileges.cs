@@ -12,31 +12,31 @@ internal class FrequencyPrivileges
             // plan and date in place.
             FrequencyPrivilegeList.FrequencyprivilegeList.Clear();
 
-            var xx = FileFunctions.ReadAsciiFile(filePath, true);
+            var lines = FileFunctions.ReadAsciiFile(filePath, true);
 
             int cnt = 0;
 
-            foreach (string x in xx)
+            foreach (string line in lines)
             {
                 try
                 {
-                    var xa = StringFunctions.ParseCommaDelimitedData(x);
+                    var fields = StringFunctions.ParseCommaDelimitedData(line);
 
                     // cnt rises only after a line parses without throwing, so if the first line
                     // fails, the next readable line is taken as the date.
                     if (cnt == 0)
                     {
-                        LastUpdatedDate = xa[0];
+                        LastUpdatedDate = fields[0];
                     }
                     else
                     {
                         VariablesFrequencyList addRecord = new()
                         {
-                            fldBand             = xa[0],
-                            fldLicenseClass     = xa[1],
-                            fldModePhCwAll      = xa[2],
-                            fldLowerLimit       = StringFunctions.TryParseStringToDouble(xa[3]),
-                            fldUpperLimit       = StringFunctions.TryParseStringToDouble(xa[4])
+                            fldBand             = fields[0],
+                            fldLicenseClass     = fields[1],
+                            fldModePhCwAll      = fields[2],
+                            fldLowerLimit       = StringFunctions.TryParseStringToDouble(fields[3]),
+                            fldUpperLimit       = StringFunctions.TryParseStringToDouble(fields[4])
                         };
 
                         FrequencyPrivilegeList.FrequencyprivilegeList.Add(addRecord);
