@@ -83,8 +83,7 @@ namespace ZalleDor
                                 QSOList.QSOlist[q].fldQSLS = "Y";
                             }
 
-                            VariablesQSORecord r = new VariablesQSORecord();
-                            r = QSOList.QSOlist[q];
+                            VariablesQSORecord r = QSOList.QSOlist[q];
                             // Counts only the records that are rewritten. The label can end below
                             // listToUpload.Count, for example "Updating 3 of 10".
                             i += 1;

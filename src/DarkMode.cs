@@ -170,8 +170,7 @@ namespace ZalleDor
                                             // The height is measured from the label name, not its
                                             // text, so it follows the font height rather than the
                                             // text shown.
-                                            Size sz = TextRenderer.MeasureText(l.Name, l.Font);
-                                            l.Height = sz.Height;
+                                            l.Height = TextRenderer.MeasureText(l.Name, l.Font).Height;
                                         }
                                     }
                                 }

@@ -21,7 +21,7 @@ namespace ZalleDor
         {
             if (HamQTHInternetEnabled)
             {
-                HamQTHKeyDate = Convert.ToDateTime(System.DateTime.Now);
+                HamQTHKeyDate = System.DateTime.Now;
 
                 string webData = WebData.GetWebDataString(HamQTHIntURL + "/xml.php?u=" + UserName + "&p=" + Uri.EscapeDataString(Password), "ISO-8859-1", true, 200000, false, "");
 
@@ -51,7 +51,7 @@ namespace ZalleDor
             // Check for entry and connectivity
             if (HamQTHInternetEnabled && callsign.Length > 2)
             {
-                TimeSpan elapsedSinceLogin = Convert.ToDateTime(System.DateTime.Now) - HamQTHKeyDate;
+                TimeSpan elapsedSinceLogin = System.DateTime.Now - HamQTHKeyDate;
                 int minTimeSpan = elapsedSinceLogin.Minutes + (elapsedSinceLogin.Hours * 60) + (elapsedSinceLogin.Days * 24 * 60);
 
                 if (HamQTHIntKey.Length == 0 || minTimeSpan > 59)

@@ -63,8 +63,7 @@ namespace ZalleDor
                 if (ApplicationPath.FileExists(qLoTWUsersFile))
                 {
                     if (LoTWUsersList != null) LoTWUsersList.Clear();
-                    List<string> storedDataString = new List<string>();
-                    storedDataString = FileFunctions.ReadAsciiFile(qLoTWUsersFile, true);
+                    List<string> storedDataString = FileFunctions.ReadAsciiFile(qLoTWUsersFile, true);
 
 
                     for (int i = 0; i < storedDataString.Count; ++i)
@@ -74,8 +73,8 @@ namespace ZalleDor
                         string[] myStrings = storedDataString[i].Split(',');
 
                         LoTWUserDetail locLoTWUser = new LoTWUserDetail();
-                        locLoTWUser.fldCall = myStrings[0].ToString();
-                        locLoTWUser.fldDate = myStrings[1].ToString();
+                        locLoTWUser.fldCall = myStrings[0];
+                        locLoTWUser.fldDate = myStrings[1];
                         LoTWUsersList.Add(locLoTWUser);
                     }
 
