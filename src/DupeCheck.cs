@@ -297,9 +297,8 @@ namespace ZalleDor
 
         public static string DetermineDuplicateInfoFromFile(string CallToCheck)
         {
-            string sql = "SELECT * FROM tblContacts WHERE fldCall = ?";
-            DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, sql, CallToCheck);
-            string OtherInfoFllname = ds.Tables[0].Rows[0].ItemArray[3] + " at ";
+            DataSet ds = AccessDatabaseManager.GetDatasetResetCounter(MainWorker.userPathFile, "SELECT * FROM tblContacts WHERE fldCall = ?", CallToCheck);
+            string OtherInfoCall = ds.Tables[0].Rows[0].ItemArray[3] + " at ";
             string OtherInfoDate = ds.Tables[0].Rows[0].ItemArray[16].ToString();
             string OtherInfoTime = ds.Tables[0].Rows[0].ItemArray[63].ToString();
 
@@ -314,7 +313,7 @@ namespace ZalleDor
             string OtherInfoOnAndMode = ds.Tables[0].Rows[0].ItemArray[2] + " " + ds.Tables[0].Rows[0].ItemArray[29];
             int OtherInforecord = Convert.ToInt32(ds.Tables[0].Rows[0].ItemArray[65]);
 
-            string sResult = "Duplicate!" + "  " + OtherInfoFllname + OtherInfoDate + " on " + OtherInfoOnAndMode + ", Rec# " + OtherInforecord;
+            string sResult = "Duplicate!" + "  " + OtherInfoCall + OtherInfoDate + " on " + OtherInfoOnAndMode + ", Rec# " + OtherInforecord;
             ds.Dispose();
             return sResult;
         }
@@ -387,7 +386,7 @@ namespace ZalleDor
                     {
                         if (qso.fldCall == CallToCheck)
                         {
-                            string OtherInfoFllname = qso.fldCall + " at ";
+                            string OtherInfoCall = qso.fldCall + " at ";
                             string OtherInfoDate = qso.fldDateStr;
                             string OtherInfoTime = qso.fldTimeOnStr;
 
@@ -402,7 +401,7 @@ namespace ZalleDor
                             string OtherInfoOnAndMode = qso.fldBand + " " + qso.fldModeContest;
                             int record = qso.fldPrimaryKey;
 
-                            result = "Duplicate!" + "  " + OtherInfoFllname + OtherInfoDate + " on " + OtherInfoOnAndMode + ", Rec# " + record;
+                            result = "Duplicate!" + "  " + OtherInfoCall + OtherInfoDate + " on " + OtherInfoOnAndMode + ", Rec# " + record;
 
                             return result;
                         }
