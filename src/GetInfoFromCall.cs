@@ -35,7 +35,6 @@ namespace ZalleDor
                 if (sCQ.Length == 1) sCQ = "0" + sCQ;
                 if (CQz.Text.Length == 0 || UpDateWithoutAskingEvenIfValueExists) CQz.Text = sCQ;
                 if (AskBeforeUpdating && CQz.Text != sCQ && MessageBox.Show("The CQ Zone field is currently " + CQz.Text + ".  " + call + " is mapped to " + sCQ + ".\r\n\r\nWould you like to update the CQ Zone field to the new value?", "CQ Zone Field Discrepancy", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) CQz.Text = sCQ;
-                sCQ = "";
                 sCQ = CountryList.countryITUZone[qCounter];
                 if (sCQ.Length == 1) sCQ = "0" + sCQ;
                 if (ITUz.Text.Length == 0 || UpDateWithoutAskingEvenIfValueExists) ITUz.Text = sCQ;
@@ -93,10 +92,9 @@ namespace ZalleDor
                 CountryList.CountryLookup(call, CountryList.countryPrefix, CountryList.countryCounter, ref qCounter, ref qPrefixFieldLen, ref qFoundPrefix);
                 if (qFoundPrefix == 1)
                 {
-                    string sCQ = "";
-                    sCQ = CountryList.countryITUZone[qCounter];
-                    if (sCQ.Length == 1) sCQ = "0" + sCQ;
-                    return sCQ;
+                    string sITU = CountryList.countryITUZone[qCounter];
+                    if (sITU.Length == 1) sITU = "0" + sITU;
+                    return sITU;
                 }
                 else return "";
             }
@@ -118,8 +116,7 @@ namespace ZalleDor
                 CountryList.CountryLookup(call, CountryList.countryPrefix, CountryList.countryCounter, ref qCounter, ref qPrefixFieldLen, ref qFoundPrefix);
                 if (qFoundPrefix == 1)
                 {
-                    string sCQ = "";
-                    sCQ = CountryList.countryCQZone[qCounter];
+                    string sCQ = CountryList.countryCQZone[qCounter];
                     if (sCQ.Length == 1) sCQ = "0" + sCQ;
                     return sCQ;
                 }
