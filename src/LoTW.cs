@@ -52,7 +52,7 @@ namespace ZalleDor
 
 		}
 
-		public static void DownloadLoTW(TextBox t, TextBox count, ListView l, string URL, bool DisplayRayData)
+		public static void DownloadLoTW(TextBox t, TextBox count, ListView l, string URL, bool DisplayRawData)
 		{
 			CommaDecimalSeparator = StringFunctions.CheckIfCommaForDecimalFormat();
 
@@ -92,7 +92,7 @@ namespace ZalleDor
 			double d = swLoTW.ElapsedMilliseconds / 1000;
 			t.AppendText("LoTW Data received... (LoTW Server response time = " + d.ToString("n0") + " seconds).\r\n\r\n");
 
-			if (DisplayRayData)
+			if (DisplayRawData)
 				t.AppendText(sReceived + "\r\n\r\n");
 
 			Application.DoEvents();
