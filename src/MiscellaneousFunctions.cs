@@ -38,16 +38,16 @@ namespace ZalleDor
             {
                 return;
             }
-            int j = 0;
-            int counter = 0;
+            int index = 0;
+            int prefixLength = 0;
             byte found = 0;
-            CountryList.CountryLookup(call, CountryList.countryPrefix, CountryList.countryCounter, ref j, ref counter, ref found);
+            CountryList.CountryLookup(call, CountryList.countryPrefix, CountryList.countryCounter, ref index, ref prefixLength, ref found);
             if (found != 1)
             {
                 return;
             }
             // The country list keeps longitudes west-positive; the map takes them east-positive.
-            TelvalinExtensions.worldMap.AddMarker(CountryList.countryLatitude[j], CountryList.countryLongitude[j] * -1, call, true,
+            TelvalinExtensions.worldMap.AddMarker(CountryList.countryLatitude[index], CountryList.countryLongitude[index] * -1, call, true,
                 CalcMilliseconds(Variables.WorldMapPurplePinMinutesDuration), false, false, true, "purple-pin.png", null, qth, frequency, band, mode, status);
         }
     }
