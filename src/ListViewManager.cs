@@ -136,8 +136,7 @@ namespace ZalleDor
                     for (int i = 0; i < l.Columns.Count; i++)
                     {
                         int sIndex = -1;
-                        string sSetting = "";
-                        sSetting = myCustomSettings.GetUserPerferences(i.ToString(), "");
+                        string sSetting = myCustomSettings.GetUserPerferences(i.ToString(), "");
                         if (sSetting.Length > 0)
                         {
                             // If parsing fails, sIndex is set to 0, so an unreadable value moves
@@ -167,14 +166,14 @@ namespace ZalleDor
                 // screen. Width 150 on a form filling a 1920 screen saves 150. On a 960-wide form
                 // on that screen it saves 300, and on a form filling a 3840 screen it saves 75.
                 double bwidth = 1920.0 / locCurrentScreen.Width;
-                double cwidth = (double)f.Width / (double)locCurrentScreen.Width;
+                double cwidth = (double)f.Width / locCurrentScreen.Width;
 
                 UserPreferencesGeneric myCustomSettings = new UserPreferencesGeneric();
                 for (int i = 0; i < l.Columns.Count; i++)
                 {
                     if (AdjustForResolution)
                     {
-                        double temp = (double)l.Columns[i].Width * bwidth / cwidth;
+                        double temp = l.Columns[i].Width * bwidth / cwidth;
                         int temp2 = (int)Math.Round(temp, 0, MidpointRounding.AwayFromZero);
                         myCustomSettings.UpdateUserPreferences(l.Columns[i].Index.ToString(), temp2.ToString());
                     }
@@ -202,8 +201,7 @@ namespace ZalleDor
                     myCustomSettings.LoadSettingsFile(path);
                     for (int i = 0; i < l.Columns.Count; i++)
                     {
-                        string sSetting = "";
-                        sSetting = myCustomSettings.GetUserPerferences(i.ToString(), "");
+                        string sSetting = myCustomSettings.GetUserPerferences(i.ToString(), "");
                         if (sSetting.Length > 0)
                         {
                             int sIndex = 0;
