@@ -89,8 +89,8 @@ namespace ZalleDor
 
 			// Integer division truncates before the value is converted to double, so 1999 ms shows
 			// as 1 second.
-			double d = swLoTW.ElapsedMilliseconds / 1000;
-			t.AppendText("LoTW Data received... (LoTW Server response time = " + d.ToString("n0") + " seconds).\r\n\r\n");
+			double seconds = swLoTW.ElapsedMilliseconds / 1000;
+			t.AppendText("LoTW Data received... (LoTW Server response time = " + seconds.ToString("n0") + " seconds).\r\n\r\n");
 
 			if (DisplayRawData)
 				t.AppendText(sReceived + "\r\n\r\n");
@@ -253,9 +253,9 @@ namespace ZalleDor
 					return;
 				}
 
-				int space;
-				space = record.IndexOf(":", start);
-				if (-1 == space)
+				int colon;
+				colon = record.IndexOf(":", start);
+				if (-1 == colon)
 				{
 					DetermineAddorUpdate(QSOinProcess, t, QSLRDATE, l);
 					Exit = true;
@@ -263,7 +263,7 @@ namespace ZalleDor
 				}
 
 				string fieldName;
-				fieldName = record.Substring(start + 1, space - start - 1);
+				fieldName = record.Substring(start + 1, colon - start - 1);
 				string sNumber = "";
 
 				int iContentLength = 0;
@@ -272,7 +272,7 @@ namespace ZalleDor
 				// The field length is read as the run of digits right after ':'. A type suffix
 				// such as "<QSO_DATE:8:D>" stops at the second ':', so the length is still 8.
 				// Digits that are missing or do not parse give a length of 0 and an empty value.
-				for (int iLoop = space + 1; iLoop < record.Length; iLoop++)
+				for (int iLoop = colon + 1; iLoop < record.Length; iLoop++)
 				{       //  Find the length field
 					str = record.Substring(iLoop, 1);
 					if (!int.TryParse(str, out k))
@@ -285,7 +285,7 @@ namespace ZalleDor
 				// The value starts right after the next '>' and is exactly iContentLength
 				// characters long. If a value runs past the end of the record, Substring throws.
 				// That exception is caught in ProcessADIFImport and ends the whole import.
-				StartPoint = record.IndexOf(">", space) + 1;
+				StartPoint = record.IndexOf(">", colon) + 1;
 				string fieldContent = record.Substring(StartPoint, iContentLength);
 
 				fieldName = fieldName.ToUpper();
