@@ -52,9 +52,9 @@ namespace ZalleDor
             if (HamQTHInternetEnabled && callsign.Length > 2)
             {
                 TimeSpan elapsedSinceLogin = System.DateTime.Now - HamQTHKeyDate;
-                int minTimeSpan = elapsedSinceLogin.Minutes + (elapsedSinceLogin.Hours * 60) + (elapsedSinceLogin.Days * 24 * 60);
+                int minutesSinceLogin = elapsedSinceLogin.Minutes + (elapsedSinceLogin.Hours * 60) + (elapsedSinceLogin.Days * 24 * 60);
 
-                if (HamQTHIntKey.Length == 0 || minTimeSpan > 59)
+                if (HamQTHIntKey.Length == 0 || minutesSinceLogin > 59)
                     GetHamQTHKey(); // Grab a new session ID.
             
                 if (HamQTHIntKey.Length > 0) // If there is a session id
