@@ -729,7 +729,7 @@ namespace ZalleDor
                 if (txtEntryCall.TextLength > 0)
                 {
                     //listing any previous contacts in list view (if user prefers)
-                    if (Variables.ListPreviousMatchesOnCallTab) { SearchACLog.ListPrevousContacts(txtEntryCall.Text, listView1); }
+                    if (Variables.ListPreviousMatchesOnCallTab) { SearchACLog.ListPreviousContacts(txtEntryCall.Text, listView1); }
 
                     UpdateCountLabel();
 

@@ -320,7 +320,7 @@ namespace ZalleDor
                 lblDialogue.Text = "Searching...";
                 // DoEvents lets "Searching..." paint before the search blocks the UI thread.
                 Application.DoEvents();
-                SearchACLog.ListPrevousContactsIncludingPartials(call.ToUpper(), listView1, fr.IncludePartials);
+                SearchACLog.ListPreviousContactsIncludingPartials(call.ToUpper(), listView1, fr.IncludePartials);
                 lblDialogue.Text = "Search Complete!";
             }
             UpdateCountLabel();

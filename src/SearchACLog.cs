@@ -17,7 +17,7 @@ namespace ZalleDor
         // ************
         // Searches
         // ************
-        public static void ListPrevousContacts(string CallToCheck, ListView l )
+        public static void ListPreviousContacts(string CallToCheck, ListView l )
         {
             // The whole search is skipped unless the user enabled matching on this tab; each tab
             // search below has its own setting.
@@ -45,7 +45,7 @@ namespace ZalleDor
             }
         }
 
-        public static void ListPrevousContactsIncludingPartials(string CallToCheck, ListView l, bool IncludePartials = true)      // 4/1/21 new search features
+        public static void ListPreviousContactsIncludingPartials(string CallToCheck, ListView l, bool IncludePartials = true)
         {
                 if (CallToCheck.Length > 0)
                 {
@@ -352,7 +352,6 @@ namespace ZalleDor
             }
         }
 
-        // 2.27.25 - per issue #208
         public static void ListOnTabLighthouse(string ValueToCheck, ListView l)
         {
             if (Variables.ListPreviousMatchesOnLighthouseTab)
@@ -689,7 +688,6 @@ namespace ZalleDor
             }
         }
 
-        // 12.31.21
         public static bool CheckForSequencePrimaryKeyAndQSOListCount()
         {
             // Returns true only when the last record's primary key equals the record count. With

@@ -274,7 +274,7 @@ namespace ZalleDor.Tests
 
             Variables.ListPreviousMatchesOnCallTab = false;
             Click(f, "listPreviousContactsToolStripMenuItem");
-            SearchACLog.ListPrevousContacts("K1ABC", Get<ListView>(f, "listView1"));
+            SearchACLog.ListPreviousContacts("K1ABC", Get<ListView>(f, "listView1"));
             Assert.Equal("K1ABC K1ABC", Sorted(f));
             Variables.ListPreviousMatchesOnStateTab = false;
             Variables.ListPreviousMatchesOnCallTab = false;
