@@ -25,11 +25,11 @@ namespace ZalleDor
             {
                 // The file is read from the shared user path, not the settings path used by the
                 // watch list.
-                string stareListFile = MainWorker.userPathShared + @"\states.txt";
+                string stateListFile = MainWorker.userPathShared + @"\states.txt";
 
-                if (ApplicationPath.FileExists(stareListFile))
+                if (ApplicationPath.FileExists(stateListFile))
                 {
-                    foreach (string l in FileFunctions.ReadAsciiFile(stareListFile, true))
+                    foreach (string l in FileFunctions.ReadAsciiFile(stateListFile, true))
                     {
                         VariablesStateRecords r = new VariablesStateRecords();
                         var data = StringFunctions.ParseCommaDelimitedData(l);
