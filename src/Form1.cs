@@ -319,9 +319,9 @@ namespace ZalleDor
 
 					if(WatchListHit.Length>0)
 					{
-					    // For WatchiListAudioAlert, 0 beeps and 2 speaks. The needed-spot sound
+					    // For WatchListAudioAlert, 0 beeps and 2 speaks. The needed-spot sound
 					    // plays for any value except 1, as long as the telnet setting allows it.
-					    if(WatchList.WatchiListAudioAlert==0)
+					    if(WatchList.WatchListAudioAlert==0)
 						{
 							System.Media.SystemSounds.Beep.Play();
 						}
@@ -334,7 +334,7 @@ namespace ZalleDor
 							
 						FormFunctions.SetTextToControl(this,lblDialogue,WatchListDescription,0,true);
 
-						if(MainWorker.telnetWorker.PlayNeededSpotAudio() && WatchList.WatchiListAudioAlert!=1)
+						if(MainWorker.telnetWorker.PlayNeededSpotAudio() && WatchList.WatchListAudioAlert!=1)
 						{
 							MainWorker.PlayNeededSpotSound();
 						}
@@ -349,7 +349,7 @@ namespace ZalleDor
 							FormFunctions.SetTimerEnableSafe(this, tmrDisplayWatchListForm, true);
 						}
 
-					    if(WatchList.WatchiListAudioAlert==2)
+					    if(WatchList.WatchListAudioAlert==2)
 						{
 						    SpeakText toSpeak=new SpeakText();
 						    toSpeak.SpeakASynchronously(DXSpotRecordWorkAC_Log.dxCall + ", " +WatchListHit + ", " + DXSpotRecordWorkAC_Log.dxBand + ", " + DXSpotRecordWorkAC_Log.dxMode );

@@ -295,13 +295,10 @@ namespace ZalleDor
                 PreferencesManager.UpdateUserPreferences("Other7AllCaps", Variables.Other7AllCaps.ToString());
                 PreferencesManager.UpdateUserPreferences("Other8AllCaps", Variables.Other8AllCaps.ToString());
 
-                // The audio alert value is read from WSJTWorker-style odd spelling
-                // WatchiListAudioAlert on WatchList but stored under the key WatchListAudioAlert;
-                // the key, not the field name, is what the file holds.
                 PreferencesManager.UpdateUserPreferences("ShowWatchListFormOnDXSpot", WatchList.ShowWatchListFormOnDXSpot.ToString());
                 PreferencesManager.UpdateUserPreferences("ShowWatchListFormOnCallTab", WatchList.ShowWatchListFormOnCallTab.ToString());
                 PreferencesManager.UpdateUserPreferences("WatchListFoundDuration", WatchList.WatchListFoundDuration.ToString());
-                PreferencesManager.UpdateUserPreferences("WatchListAudioAlert", WatchList.WatchiListAudioAlert.ToString());
+                PreferencesManager.UpdateUserPreferences("WatchListAudioAlert", WatchList.WatchListAudioAlert.ToString());
                 PreferencesManager.UpdateUserPreferences("WatchListCallTabAudioAlert", WatchList.WatchListCallTabAudioAlert.ToString());
                 PreferencesManager.UpdateUserPreferences("BearingAsCompassPoint", Variables.BearingAsCompassPoint.ToString());
                 PreferencesManager.UpdateUserPreferences("ShowBandMapOnStart", Variables.ShowBandMapOnStart.ToString());

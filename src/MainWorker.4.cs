@@ -286,7 +286,7 @@ namespace ZalleDor
                     int.TryParse(userPreferences.GetUserPerferences("WatchListFoundDuration", "30"), out WatchList.WatchListFoundDuration);
                     // Both audio alert settings are bytes, so a non-number or a value outside 0 to
                     // 255 gives 0.
-                    byte.TryParse(userPreferences.GetUserPerferences("WatchListAudioAlert"), out WatchList.WatchiListAudioAlert);
+                    byte.TryParse(userPreferences.GetUserPerferences("WatchListAudioAlert"), out WatchList.WatchListAudioAlert);
                     byte.TryParse(userPreferences.GetUserPerferences("WatchListCallTabAudioAlert", "0"), out WatchList.WatchListCallTabAudioAlert);
 
                     bool.TryParse(userPreferences.GetUserPerferences("BearingAsCompassPoint"), out Variables.BearingAsCompassPoint);

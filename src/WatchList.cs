@@ -10,7 +10,7 @@ namespace ZalleDor
     {
         public static bool ShowWatchListFormOnDXSpot = true;
         public static bool ShowWatchListFormOnCallTab = true;
-        public static byte WatchiListAudioAlert = 2;
+        public static byte WatchListAudioAlert = 2;
         public static byte WatchListCallTabAudioAlert = 0;
         public static int WatchListFoundDuration = 30;
 

@@ -36,7 +36,7 @@ namespace ZalleDor
             chkShowOnDXSpot.Checked = WatchList.ShowWatchListFormOnDXSpot;
             chkShowOnCallTab.Checked = WatchList.ShowWatchListFormOnCallTab;
             txtDuration.Text = WatchList.WatchListFoundDuration.ToString();
-            cboSpotAlert.SelectedIndex = Math.Min((int)WatchList.WatchiListAudioAlert, 2);
+            cboSpotAlert.SelectedIndex = Math.Min((int)WatchList.WatchListAudioAlert, 2);
             cboCallTabAlert.SelectedIndex = Math.Min((int)WatchList.WatchListCallTabAudioAlert, 2);
             ListItems();
         }
@@ -211,7 +211,7 @@ namespace ZalleDor
             WatchList.ShowWatchListFormOnDXSpot = chkShowOnDXSpot.Checked;
             WatchList.ShowWatchListFormOnCallTab = chkShowOnCallTab.Checked;
             WatchList.WatchListFoundDuration = duration;
-            WatchList.WatchiListAudioAlert = (byte)cboSpotAlert.SelectedIndex;
+            WatchList.WatchListAudioAlert = (byte)cboSpotAlert.SelectedIndex;
             WatchList.WatchListCallTabAudioAlert = (byte)cboCallTabAlert.SelectedIndex;
             try
             {

@@ -91,7 +91,7 @@ namespace ZalleDor.Tests
             DXFiltering.PauseDXSpotsScrolling = false;
             Variables.NewAlertSetting = 1;
             Variables.currentBand = "20";
-            WatchList.WatchiListAudioAlert = 2;
+            WatchList.WatchListAudioAlert = 2;
             WatchList.ShowWatchListFormOnDXSpot = true;
             WatchList.WatchListFoundDuration = 0;
         }
