@@ -41,14 +41,14 @@ namespace ZalleDor
                     {
                         string data = CreateADIFeQSLRecord(r, comment);
 
-                        string QTHNickname1 = "";
+                        string nicknameField = "";
                         if (QTHNickname.Length > 0)
-                            QTHNickname1 = Uri.EscapeUriString("<EQSL_QTHNickName:" + QTHNickname.Length + ">" + QTHNickname);
+                            nicknameField = Uri.EscapeUriString("<EQSL_QTHNickName:" + QTHNickname.Length + ">" + QTHNickname);
 
                         string S = WebData.GetWebDataString("https://www.eqsl.cc/qslcard/importADIF.cfm?ADIFData=" +
 
                             Uri.EscapeUriString("<EQSL_USER:" + UserName.Length + ">" + UserName +
-                            "<EQSL_PSWD:" + Password.Length + ">") + Uri.EscapeDataString(Password) + QTHNickname1 + " <EOH>" +
+                            "<EQSL_PSWD:" + Password.Length + ">") + Uri.EscapeDataString(Password) + nicknameField + " <EOH>" +
 
                             Uri.EscapeDataString(data), "ISO-8859-1", true, 200000, false, "");
 
@@ -344,13 +344,13 @@ namespace ZalleDor
             }
         }
 
-        private static bool DateTimeCompare(VariablesQSORecord qso, string c)
+        private static bool DateTimeCompare(VariablesQSORecord qso, string logDateTimeText)
         {
-            DateTime eQSLDateTime = Convert.ToDateTime("1099/01/01");
-            DateTime dateTime2 = Convert.ToDateTime("1199/01/01");
-            DateTime.TryParse(c, out eQSLDateTime);
-            DateTime.TryParse(qso.fldDateStr + " " + qso.fldTimeOnStr, out dateTime2);
-            double timeDifference = eQSLDateTime.Subtract(dateTime2).TotalMinutes;
+            DateTime logDateTime = Convert.ToDateTime("1099/01/01");
+            DateTime eQSLDateTime = Convert.ToDateTime("1199/01/01");
+            DateTime.TryParse(logDateTimeText, out logDateTime);
+            DateTime.TryParse(qso.fldDateStr + " " + qso.fldTimeOnStr, out eQSLDateTime);
+            double timeDifference = logDateTime.Subtract(eQSLDateTime).TotalMinutes;
             if (timeDifference <= TimeWindow && timeDifference >= (TimeWindow * -1)) return true; else return false;
         }
 
