@@ -6,8 +6,8 @@
  * CreateStringRecord writes and CreateQSORecord reads back.
  */
 
-// Form1.StartLogAndClose imports this namespace; the other files that use NetworkLogging do not,
-// so it is made visible to every file of the program here.
+// Some of Form1's files import this namespace; the other files that use NetworkLogging do not, so
+// it is made visible to every file of the program here.
 global using ZalleDor.NetworkLogg;
 
 using System;
