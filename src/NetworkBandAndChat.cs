@@ -21,7 +21,7 @@ namespace ZalleDor
         #region Delegates and Events
         public delegate void NewMessageHandler(string message, string messageTo, string messageFrom);
         public delegate void NewBandOverlapHandler(string messageFrom);
-        public delegate void NewDXSpotHandler(string t);
+        public delegate void NewDXSpotHandler(string spotLine);
         public delegate void NewNetworkTransactionHandler(string transactionFrom, string transaction, string data);
 
         /// <summary>
@@ -313,9 +313,9 @@ namespace ZalleDor
         /// <summary>
         /// A cluster line this station received goes to the other stations, through the server.
         /// </summary>
-        public void DistributeDXToOtherClients(string t)
+        public void DistributeDXToOtherClients(string spotLine)
         {
-            SendFromClientToServer("<BOR><DXSP>" + t + "<EOR>");
+            SendFromClientToServer("<BOR><DXSP>" + spotLine + "<EOR>");
         }
 
         /// <summary>
