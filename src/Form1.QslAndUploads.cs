@@ -180,7 +180,7 @@ namespace ZalleDor
                 ColorSectionsWorkedOnLoad();
                 UpdateScoreLabels();
                 // Only the LoTW path reindexes after a reload.
-                WSJTWorker.Reindex(); //_0917
+                WSJTWorker.Reindex();
                 }
             MainWorker.ListCallsInMainList(this, listView1, -1);
             UpdateCountLabel();
@@ -275,7 +275,6 @@ namespace ZalleDor
             {
             fileTimer.Enabled = false;
             ADIF.listToExport.Clear();
-            string test = "";
             // The loop walks from the bottom of the list view up, so the export list holds the
             // selected records in reverse display order.
             for (int i = (listView1.Items.Count - 1); i > -1; i--)
@@ -284,12 +283,11 @@ namespace ZalleDor
                     {
                     // The first column holds the primary key; int.Parse throws on text that is not
                     // a number.
-                    test = listView1.Items[i].SubItems[0].Text;
-                    int qRecord = int.Parse(test);
+                    int qRecord = int.Parse(listView1.Items[i].SubItems[0].Text);
                     VariablesQSORecord r = QSOList.QSOlist.Find(delegate(VariablesQSORecord c) { return c.fldPrimaryKey == qRecord; });
                     // The export list takes positions in QSOlist, not primary keys. When Find
                     // returns null, IndexOf gives -1 and the row is skipped.
-                    int recordNumToAdd = QSOList.QSOlist.IndexOf(r); //0916
+                    int recordNumToAdd = QSOList.QSOlist.IndexOf(r);
                     if (recordNumToAdd > -1)
                         {
                         ADIF.listToExport.Add(recordNumToAdd);
@@ -306,7 +304,7 @@ namespace ZalleDor
             frmWatchListEdit frmWatchListEdit = new frmWatchListEdit();
             frmWatchListEdit.ShowDialog();
             // The watch list dialog may change entries, so the reindex runs after it closes.
-            WSJTWorker.Reindex(); //_0917
+            WSJTWorker.Reindex();
             }
         private bool CheckForSequenceOkay()
             {
@@ -366,7 +364,7 @@ namespace ZalleDor
             // changed.
             Backup.BackupNow();
             this.Cursor = Cursors.WaitCursor;
-            int qRecord = 0; //0916
+            int qRecord = 0;
             for (int i = 0; i < collectedIndexes.Count; i++)
                 {
                 // The item text is the record's primary key, not its position in QSOlist;
@@ -439,7 +437,7 @@ namespace ZalleDor
 
             Backup.BackupNow();
             this.Cursor = Cursors.WaitCursor;
-            int qRecord = 0; //0916
+            int qRecord = 0;
             for (int i = 0; i < collectedIndexes.Count; i++)
                 {
                 qRecord = int.Parse(listView1.Items[collectedIndexes[i]].Text);
@@ -511,7 +509,6 @@ namespace ZalleDor
                         // exceeds Maximum.
                         progressBar1.Value = i;
                         int record = SearchList.Searchlist[i].PrimaryKey;
-                        //0916
                         r = QSOList.QSOlist.Find(delegate(VariablesQSORecord c) { return c.fldPrimaryKey == record; });
                         if (r != null)
                             {
@@ -722,17 +719,16 @@ namespace ZalleDor
                 }
             UpdateCountLabel();
             }
-        private void CheckForCountryNewLabel()//_0918
+        private void CheckForCountryNewLabel()
             {
             Label msgLabel = lblNewCountry;
             // The label is hidden first. It is touched again only when there is no earlier contact
             // under the chosen setting, or when there are contacts but none has fldQSLR "Y".
             msgLabel.Visible = false;
 
-            //0916
             if (txtEntryCountryWorked.Visible && txtEntryCountryWorked.Text.Length > 0)
                 {
-                string matchString = txtEntryCountryWorked.Text.ToUpper(); //0934
+                string matchString = txtEntryCountryWorked.Text.ToUpper();
                 // Setting 4 matches country, band and mode group, setting 3 matches country and
                 // mode group, setting 2 matches country and band, and setting 1 matches country
                 // only. Any other value leaves the label hidden.
@@ -817,7 +813,6 @@ namespace ZalleDor
                 ActiveControl.Name != "txtEntryCall" &&
                 ActiveControl.Name != "lvDXSpot")
                 {
-                //0916
                 SearchACLog.ListOnTabState(txtEntryState.Text, listView1);
                 }
             UpdateCountLabel();
@@ -836,7 +831,6 @@ namespace ZalleDor
                 ActiveControl.Name != "txtEntryCall" &&
                 ActiveControl.Name != "lvDXSpot")
                 {
-                //0916
                 SearchACLog.ListOnTabCounty(txtEntryState.Text, txtEntryCountyR.Text, listView1);
                 }
             UpdateCountLabel();
@@ -849,7 +843,6 @@ namespace ZalleDor
                 ActiveControl.Name != "txtEntryCall" &&
                 ActiveControl.Name != "lvDXSpot")
                 {
-                //0916
                 SearchACLog.ListOnTabTenTen(txtEntry1010.Text, listView1);
                 }
             UpdateCountLabel();
@@ -862,7 +855,6 @@ namespace ZalleDor
                 ActiveControl.Name != "txtEntryCall" &&
                 ActiveControl.Name != "lvDXSpot")
                 {
-                //0916
                 SearchACLog.ListOnTabGrid(txtEntryGrid.Text, listView1);
                 }
             UpdateCountLabel();
@@ -875,7 +867,6 @@ namespace ZalleDor
                 ActiveControl.Name != "txtEntryCall" &&
                 ActiveControl.Name != "lvDXSpot")
                 {
-                //0916
                 SearchACLog.ListOnTabContinent(txtEntryContinent.Text, listView1);
                 }
             UpdateCountLabel();
