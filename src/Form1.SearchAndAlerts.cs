@@ -200,9 +200,9 @@ namespace ZalleDor
 
       // These values are read after the blanking above, so the filters below see the cleared
       // values.
-      string tb = txtEntryBand.Text;
-      string tm = txtEntryMode.Text;
-      string tf = txtEntryFrequency.Text;
+      string band = txtEntryBand.Text;
+      string mode = txtEntryMode.Text;
+      string frequency = txtEntryFrequency.Text;
 
       foreach (VariablesQSORecord qso in QSOList.QSOlist)
       {
@@ -215,7 +215,7 @@ namespace ZalleDor
         if ((txtEntryAge.Visible == true) && (txtEntryAge.TextLength > 0) && (txtEntryAge.Text.ToUpper() != qso.fldAge.ToUpper())) { continue; }
         if ((txtEntryARCI.Visible == true) && (txtEntryARCI.TextLength > 0) && (txtEntryARCI.Text.ToUpper() != qso.fldARCI.ToUpper())) { continue; }
 
-        if ((txtEntryBand.Visible == true) && (tb.Length > 0) && (tb.ToUpper() != qso.fldBand.ToUpper())) { continue; }
+        if ((txtEntryBand.Visible == true) && (band.Length > 0) && (band.ToUpper() != qso.fldBand.ToUpper())) { continue; }
         if ((txtEntryCategory.Visible == true) && (txtEntryCategory.Text.Length > 0) && (txtEntryCategory.Text.ToUpper() != qso.fldCategory.ToUpper())) { continue; }
         if ((txtEntryCheck.Visible == true) && (txtEntryCheck.Text.Length > 0) && (txtEntryCheck.Text.ToUpper() != qso.fldCheck.ToUpper())) { continue; }
         if ((txtEntryClass.Visible == true) && (txtEntryClass.Text.Length > 0) && (txtEntryClass.Text.ToUpper() != qso.fldClass.ToUpper())) { continue; }
@@ -238,7 +238,7 @@ namespace ZalleDor
         }
 
         if ((txtEntryFists.Visible == true) && (txtEntryFists.Text.Length > 0) && (txtEntryFists.Text.ToUpper() != qso.fldFists.ToUpper())) { continue; }
-        if ((txtEntryFrequency.Visible == true) && (tf.Length > 0) && (tf.ToUpper() != qso.fldFrequency.ToUpper())) { continue; }
+        if ((txtEntryFrequency.Visible == true) && (frequency.Length > 0) && (frequency.ToUpper() != qso.fldFrequency.ToUpper())) { continue; }
         // The grid is a case-insensitive prefix match, e.g. "fn" matches a record with "FN31pr"
         // but not one with "XFN3".
         if ((txtEntryGrid.Visible == true) && (txtEntryGrid.Text.Length > 0) && (qso.fldGridR.ToUpper().IndexOf(txtEntryGrid.Text.ToUpper()) != 0)) { continue; }
@@ -246,7 +246,7 @@ namespace ZalleDor
         if ((txtEntryIOTA.Visible == true) && (txtEntryIOTA.Text.Length > 0) && (txtEntryIOTA.Text.ToUpper() != qso.fldIOTA.ToUpper())) { continue; }
         if ((txtEntryITUz.Visible == true) && (txtEntryITUz.Text.Length > 0) && (txtEntryITUz.Text.ToUpper() != qso.fldITUZone.ToUpper())) { continue; }
         if ((txtEntryLightHouse.Visible == true) && (txtEntryLightHouse.Text.Length > 0) && (txtEntryLightHouse.Text.ToUpper() != qso.fldLightHouse.ToUpper())) { continue; }
-        if ((txtEntryMode.Visible == true) && (tm.Length > 0) && (tm.ToUpper() != qso.fldMode.ToUpper())) { continue; }
+        if ((txtEntryMode.Visible == true) && (mode.Length > 0) && (mode.ToUpper() != qso.fldMode.ToUpper())) { continue; }
         if ((txtEntryNameR.Visible == true) && (txtEntryNameR.Text.Length > 0) && (txtEntryNameR.Text.ToUpper() != qso.fldNameR.ToUpper())) { continue; }
 
         if ((txtEntryOther1.Visible == true) && (txtEntryOther1.Text.Length > 0) && (txtEntryOther1.Text.ToUpper() != qso.fldOther1.ToUpper())) { continue; }
@@ -492,15 +492,15 @@ namespace ZalleDor
     {
       // fileTimer is stopped while the modal awards dialog is open and restarted when it closes.
       fileTimer.Enabled = false;
-      // sName has a fixed length of 50, so txtEntryState must hold no more than 50 items. Unused
+      // stateNames has a fixed length of 50, so txtEntryState must hold no more than 50 items. Unused
       // slots stay null.
-      string[] sName = new string[50];
+      string[] stateNames = new string[50];
       for (int k = 0; k < txtEntryState.Items.Count; k++)
       {
-        sName[k] = txtEntryState.Items[k].ToString();
+        stateNames[k] = txtEntryState.Items[k].ToString();
       }
 
-      frmAwards1 fa = new frmAwards1(sName);
+      frmAwards1 fa = new frmAwards1(stateNames);
       fa.ShowDialog();
       fileTimer.Enabled = true;
     }
