@@ -607,23 +607,23 @@ namespace ZalleDor
             {
                 if (txtEntryCountyR.Text.Length > 0)
                 {
-                    string valueToCheck;
+                    string stateToCheck;
                     // State and county are both uppercased and matched together. The same county
                     // name logged under a different state counts as not worked.
-                    valueToCheck = txtEntryState.Text.ToUpper();
-                    string value2ToCheck;
-                    value2ToCheck = txtEntryCountyR.Text.ToUpper();
+                    stateToCheck = txtEntryState.Text.ToUpper();
+                    string countyToCheck;
+                    countyToCheck = txtEntryCountyR.Text.ToUpper();
 
                     if (Variables.NewAlertSetting == 4)
                     {  //Band&Mode
                         // Both fldState and fldCountyR must be non-null on every logged contact
                         // Find visits, because both are uppercased for the comparison.
-                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode)) == null) //if not found at all
+                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode)) == null) //if not found at all
                         {
                             ColorNewLabel(LabelToChange);
                         }
                         //else if it's not confirmed
-                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") == null) //if QSLR is not "Y" for all occurrences?
+                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") == null) //if QSLR is not "Y" for all occurrences?
                         {
                             // This is reached only when the state and county pair was worked in
                             // scope. It shows when no such contact has fldQSLR exactly "Y".
@@ -633,12 +633,12 @@ namespace ZalleDor
 
                     if (Variables.NewAlertSetting == 3)
                     {         //Mode
-                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode)) == null)
+                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode)) == null)
                         {
                             ColorNewLabel(LabelToChange);
                         }
                         //else if it's not confirmed
-                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") == null) //if QSLR is not "Y" for all occurrences?
+                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") == null) //if QSLR is not "Y" for all occurrences?
                         {
                             ColorNeedConfirmedLabel(LabelToChange);
                         }
@@ -646,12 +646,12 @@ namespace ZalleDor
 
                     if (Variables.NewAlertSetting == 2)
                     {  //Band
-                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck && c.fldBand == Variables.currentBand) == null)
+                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck && c.fldBand == Variables.currentBand) == null)
                         {
                             ColorNewLabel(LabelToChange);
                         }
                         //else if it's not confirmed
-                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck && c.fldBand == Variables.currentBand && c.fldQSLR == "Y") == null)
+                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck && c.fldBand == Variables.currentBand && c.fldQSLR == "Y") == null)
                         {
                             ColorNeedConfirmedLabel(LabelToChange);
                         }
@@ -660,13 +660,13 @@ namespace ZalleDor
                     if (Variables.NewAlertSetting == 1)
                     {         //None
                         //if "not found at all"
-                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck) == null)
+                        if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck) == null)
                         {
                             ColorNewLabel(LabelToChange);
                             return;
                         }
                         //else if it's not confirmed
-                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == valueToCheck && c.fldCountyR.ToUpper() == value2ToCheck && c.fldQSLR == "Y") == null)
+                        else if (QSOList.QSOlist.Find(c => c.fldState.ToUpper() == stateToCheck && c.fldCountyR.ToUpper() == countyToCheck && c.fldQSLR == "Y") == null)
                         {
                             ColorNeedConfirmedLabel(LabelToChange);
                         }
