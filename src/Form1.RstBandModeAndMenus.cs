@@ -24,7 +24,6 @@ namespace ZalleDor
 
         private void txtEntrySatName_KeyPress(object sender, KeyPressEventArgs e)
         {
-            TextBox t = (TextBox)sender;
             StringFunctions.CapitalForce(e);
             ThisFormTxtEntryKeypressGeneric(sender, e);
         }
@@ -71,8 +70,8 @@ namespace ZalleDor
         {
             // The label is hidden before any test. It stays hidden when the field is hidden,
             // empty, or NewAlertSetting is not 1 to 4.
-            Label ll = lblNew1010;
-            ll.Visible = false;
+            Label newLabel = lblNew1010;
+            newLabel.Visible = false;
             if (txtEntry1010.Visible && txtEntry1010.Text.Length > 0)
             {
                 string s = txtEntry1010.Text.ToUpper();
@@ -84,33 +83,33 @@ namespace ZalleDor
                     // count as the same mode.
                     if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode)) is null) 
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") is null) //Call Confirmed by Band/Mode
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
                 if (Variables.NewAlertSetting == 3)
                 {
                     if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode)) is null) //New Mode
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") is null) //Call Confirmed by Band/Mode
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
                 if (Variables.NewAlertSetting == 2)
                 {
                     if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s && c.fldBand == Variables.currentBand) is null) //New Band
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s && c.fldBand == Variables.currentBand && c.fldQSLR == "Y") is null) //Call Confirmed by Band/Mode
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
                 if (Variables.NewAlertSetting == 1)
@@ -119,11 +118,11 @@ namespace ZalleDor
                     // counts.
                     if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s) is null) //New
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldTenTen.ToUpper() == s && c.fldQSLR == "Y") is null) //Call Confirmed
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
             }
@@ -541,8 +540,8 @@ namespace ZalleDor
 
         private void txtEntrySpcNum_TextChanged(object sender, EventArgs e)
         {
-            Label ll = lblNewSPCNum;
-            ll.Visible = false;
+            Label newLabel = lblNewSPCNum;
+            newLabel.Visible = false;
             if (txtEntrySpcNum.Visible && txtEntrySpcNum.Text.Length > 0)
             {
                 string s = txtEntrySpcNum.Text.ToUpper();
@@ -553,44 +552,44 @@ namespace ZalleDor
                     // as the 10-10 field, keyed on fldSPCNum.
                     if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode)== RigInterface.PH_CWorDig(Variables.currentMode)) is null)
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s && c.fldBand == Variables.currentBand && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") is null) //Call Confirmed by Band/Mode
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
                 if (Variables.NewAlertSetting == 3)
                 {
                     if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode)) is null) //New Mode
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s && RigInterface.PH_CWorDig(c.fldMode) == RigInterface.PH_CWorDig(Variables.currentMode) && c.fldQSLR == "Y") is null) //Call Confirmed by Band/Mode
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
                 if (Variables.NewAlertSetting == 2)
                 {
                     if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s && c.fldBand == Variables.currentBand) is null) //New band
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s && c.fldBand == Variables.currentBand && c.fldQSLR == "Y") is null) //Call Confirmed by Band/Mode
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
                 if (Variables.NewAlertSetting == 1)
                 {
                     if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s) is null) //New
                     {
-                        ColorNewLabel(ll);
+                        ColorNewLabel(newLabel);
                     }
                     else if (QSOList.QSOlist.Find(c => c.fldSPCNum.ToUpper() == s && c.fldQSLR == "Y") is null) //Call Confirmed
                     {
-                        ColorNeedConfirmedLabel(ll);
+                        ColorNeedConfirmedLabel(newLabel);
                     }
                 }
             }
