@@ -331,9 +331,9 @@ namespace ZalleDor
 					return false;
 				}
 
-				double i = time1.Subtract(time2).TotalSeconds;
+				double secondsApart = time1.Subtract(time2).TotalSeconds;
 
-				if (i <= SecondsWindow && i >= SecondsWindow * -1.0)
+				if (secondsApart <= SecondsWindow && secondsApart >= SecondsWindow * -1.0)
 				{
 					return true;
 				}
@@ -476,9 +476,9 @@ namespace ZalleDor
 		/// </summary>
 		private void listView1_RetrieveVirtualItem(object sender, RetrieveVirtualItemEventArgs e)
 		{
-			System.Collections.Generic.List<VariablesQSORecord> geMainList = QSOListTemp.QSOlistTemp;
+			System.Collections.Generic.List<VariablesQSORecord> listedRecords = QSOListTemp.QSOlistTemp;
 
-			if (e.ItemIndex < 0 || e.ItemIndex >= geMainList.Count)
+			if (e.ItemIndex < 0 || e.ItemIndex >= listedRecords.Count)
 			{
 				// If there is an invalid item index, just return an empty list view item
 				// object to prevent an exception being raised (because we never want one)
@@ -492,13 +492,13 @@ namespace ZalleDor
 
 			// The ListView will request items in reverse order from the list, because new items
 			// are added at the bottom of the list but ListViews show the newest at the top.
-			int reverseIndex = geMainList.Count - e.ItemIndex - 1;
+			int reverseIndex = listedRecords.Count - e.ItemIndex - 1;
 
 			DateTime timeEntry = Convert.ToDateTime("1099/01/01");
 
 			bool timeOnSuccess = false;
 			// Times show as HH:mm, and a time that does not parse shows as an empty string.
-			timeOnSuccess = DateTime.TryParse(geMainList[reverseIndex].fldTimeOnStr, out timeEntry);
+			timeOnSuccess = DateTime.TryParse(listedRecords[reverseIndex].fldTimeOnStr, out timeEntry);
 
 			string timeOn = "";
 			if (timeOnSuccess)
@@ -507,7 +507,7 @@ namespace ZalleDor
 			}
 
 			bool timeOffSuccess = false;
-			timeOffSuccess = DateTime.TryParse(geMainList[reverseIndex].fldTimeOffStr, out timeEntry);
+			timeOffSuccess = DateTime.TryParse(listedRecords[reverseIndex].fldTimeOffStr, out timeEntry);
 
 			string timeOff = "";
 			if (timeOffSuccess)
@@ -518,71 +518,71 @@ namespace ZalleDor
 
 			// The order of these values must match the column order of listView1; adding or
 			// removing a field shifts every later column.
-			ListViewItem newItem = new ListViewItem(new string[] {geMainList[reverseIndex].fldPrimaryKey.ToString(),
-																geMainList[reverseIndex].fldAge,
-																geMainList[reverseIndex].fldARCI,
-																geMainList[reverseIndex].fldBand,
-																geMainList[reverseIndex].fldCall,
-																geMainList[reverseIndex].fldCategory,
-																geMainList[reverseIndex].fldCheck,
-																geMainList[reverseIndex].fldClass,
-																geMainList[reverseIndex].fldComments,
-																geMainList[reverseIndex].fldComputerName,
-																geMainList[reverseIndex].fldContestID,
-																geMainList[reverseIndex].fldContinent,
-																geMainList[reverseIndex].fldCountryDXCC,
-																geMainList[reverseIndex].fldCountryWorked,
-																geMainList[reverseIndex].fldCountyR,
-																geMainList[reverseIndex].fldCountyS,
-																geMainList[reverseIndex].fldCQZone,
-																StringFunctions.DateSlashEnsure(MainWorker.DateFormatForUserOption(geMainList[reverseIndex].fldDateStr)) + "  " + timeOn,
-																geMainList[reverseIndex].fldFists,
-																MainWorker.FormatFrequencyString(geMainList[reverseIndex].fldFrequency),
-																geMainList[reverseIndex].fldFuture1,
-																geMainList[reverseIndex].fldFuture2,
-																geMainList[reverseIndex].fldGridR,
-																geMainList[reverseIndex].fldGridS,
-																geMainList[reverseIndex].fldIARUZone,
-																geMainList[reverseIndex].fldInitials,
-																geMainList[reverseIndex].fldIOTA,
-																geMainList[reverseIndex].fldITUZone,
-																geMainList[reverseIndex].fldLightHouse,
-																geMainList[reverseIndex].fldMode,
-																geMainList[reverseIndex].fldModeContest,
-																geMainList[reverseIndex].fldNameR,
-																geMainList[reverseIndex].fldNameS,
-																geMainList[reverseIndex].fldOperator,
-																geMainList[reverseIndex].fldOther1,
-																geMainList[reverseIndex].fldOther2,
-																geMainList[reverseIndex].fldOther3,
-																geMainList[reverseIndex].fldOther4,
-																geMainList[reverseIndex].fldOther5,
-																geMainList[reverseIndex].fldOther6,
-																geMainList[reverseIndex].fldOther7,
-																geMainList[reverseIndex].fldOther8,
-																geMainList[reverseIndex].fldPoints.ToString(),
-																geMainList[reverseIndex].fldPower,
-																geMainList[reverseIndex].fldPrecedence,
-																geMainList[reverseIndex].fldPrefix,
-																geMainList[reverseIndex].fldPropMode,
-																geMainList[reverseIndex].fldQSLConfByR,
-																geMainList[reverseIndex].fldQSLConfByS,
-																geMainList[reverseIndex].fldQSLR,
-																geMainList[reverseIndex].fldQSLS,
-																geMainList[reverseIndex].fldQTHGroup,
-																geMainList[reverseIndex].fldRstR,
-																geMainList[reverseIndex].fldRstS,
-																geMainList[reverseIndex].fldSatName,
-																geMainList[reverseIndex].fldSection,
-																geMainList[reverseIndex].fldSerialNoR,
-																geMainList[reverseIndex].fldSerialNoS,
-																geMainList[reverseIndex].fldSPC,
-																geMainList[reverseIndex].fldSPCNum,
-																geMainList[reverseIndex].fldState,
-																geMainList[reverseIndex].fldStation,
-																geMainList[reverseIndex].fldTenTen,
+			ListViewItem newItem = new ListViewItem(new string[] {listedRecords[reverseIndex].fldPrimaryKey.ToString(),
+																listedRecords[reverseIndex].fldAge,
+																listedRecords[reverseIndex].fldARCI,
+																listedRecords[reverseIndex].fldBand,
+																listedRecords[reverseIndex].fldCall,
+																listedRecords[reverseIndex].fldCategory,
+																listedRecords[reverseIndex].fldCheck,
+																listedRecords[reverseIndex].fldClass,
+																listedRecords[reverseIndex].fldComments,
+																listedRecords[reverseIndex].fldComputerName,
+																listedRecords[reverseIndex].fldContestID,
+																listedRecords[reverseIndex].fldContinent,
+																listedRecords[reverseIndex].fldCountryDXCC,
+																listedRecords[reverseIndex].fldCountryWorked,
+																listedRecords[reverseIndex].fldCountyR,
+																listedRecords[reverseIndex].fldCountyS,
+																listedRecords[reverseIndex].fldCQZone,
+																StringFunctions.DateSlashEnsure(MainWorker.DateFormatForUserOption(listedRecords[reverseIndex].fldDateStr)) + "  " + timeOn,
+																listedRecords[reverseIndex].fldFists,
+																MainWorker.FormatFrequencyString(listedRecords[reverseIndex].fldFrequency),
+																listedRecords[reverseIndex].fldFuture1,
+																listedRecords[reverseIndex].fldFuture2,
+																listedRecords[reverseIndex].fldGridR,
+																listedRecords[reverseIndex].fldGridS,
+																listedRecords[reverseIndex].fldIARUZone,
+																listedRecords[reverseIndex].fldInitials,
+																listedRecords[reverseIndex].fldIOTA,
+																listedRecords[reverseIndex].fldITUZone,
+																listedRecords[reverseIndex].fldLightHouse,
+																listedRecords[reverseIndex].fldMode,
+																listedRecords[reverseIndex].fldModeContest,
+																listedRecords[reverseIndex].fldNameR,
+																listedRecords[reverseIndex].fldNameS,
+																listedRecords[reverseIndex].fldOperator,
+																listedRecords[reverseIndex].fldOther1,
+																listedRecords[reverseIndex].fldOther2,
+																listedRecords[reverseIndex].fldOther3,
+																listedRecords[reverseIndex].fldOther4,
+																listedRecords[reverseIndex].fldOther5,
+																listedRecords[reverseIndex].fldOther6,
+																listedRecords[reverseIndex].fldOther7,
+																listedRecords[reverseIndex].fldOther8,
+																listedRecords[reverseIndex].fldPoints.ToString(),
+																listedRecords[reverseIndex].fldPower,
+																listedRecords[reverseIndex].fldPrecedence,
+																listedRecords[reverseIndex].fldPrefix,
+																listedRecords[reverseIndex].fldPropMode,
+																listedRecords[reverseIndex].fldQSLConfByR,
+																listedRecords[reverseIndex].fldQSLConfByS,
+																listedRecords[reverseIndex].fldQSLR,
+																listedRecords[reverseIndex].fldQSLS,
+																listedRecords[reverseIndex].fldQTHGroup,
+																listedRecords[reverseIndex].fldRstR,
+																listedRecords[reverseIndex].fldRstS,
+																listedRecords[reverseIndex].fldSatName,
+																listedRecords[reverseIndex].fldSection,
+																listedRecords[reverseIndex].fldSerialNoR,
+																listedRecords[reverseIndex].fldSerialNoS,
+																listedRecords[reverseIndex].fldSPC,
+																listedRecords[reverseIndex].fldSPCNum,
+																listedRecords[reverseIndex].fldState,
+																listedRecords[reverseIndex].fldStation,
+																listedRecords[reverseIndex].fldTenTen,
 																timeOff,
-																geMainList[reverseIndex].fldTransmitterID
+																listedRecords[reverseIndex].fldTransmitterID
 																});
 
 
@@ -592,17 +592,17 @@ namespace ZalleDor
 			{
 				// Only "Y" counts as confirmed. A record with neither flag "Y", or with a value
 				// other than "Y" or "N", keeps the default colour.
-				if (geMainList[reverseIndex].fldQSLS == "Y" && geMainList[reverseIndex].fldQSLR == "N")
+				if (listedRecords[reverseIndex].fldQSLS == "Y" && listedRecords[reverseIndex].fldQSLR == "N")
 				{
 					newItem.ForeColor = Variables.ConfirmedSentColor;
 				}
 
-				if (geMainList[reverseIndex].fldQSLR == "Y" && geMainList[reverseIndex].fldQSLS == "N")
+				if (listedRecords[reverseIndex].fldQSLR == "Y" && listedRecords[reverseIndex].fldQSLS == "N")
 				{
 					newItem.ForeColor = Variables.ConfirmedReceivedColor;
 				}
 
-				if (geMainList[reverseIndex].fldQSLR == "Y" && geMainList[reverseIndex].fldQSLS == "Y")
+				if (listedRecords[reverseIndex].fldQSLR == "Y" && listedRecords[reverseIndex].fldQSLS == "Y")
 				{
 					newItem.ForeColor = Variables.ConfirmedSentAndReceivedColor;
 				}
