@@ -35,8 +35,7 @@ namespace ZalleDor
 
             txtEntryCall.Focus();
 
-            int LastCount = MainWorker.LastLoadedPrimaryKeyNumberIncrement;
-            String InputReply = LastCount.ToString();
+            String InputReply = MainWorker.LastLoadedPrimaryKeyNumberIncrement.ToString();
             int Val = 0;
             Boolean Accepted = false;
 
@@ -134,8 +133,7 @@ namespace ZalleDor
                     Backup.BackupNow();
                     // Ordering is on the stored date and time strings, so the result is
                     // chronological only as far as those strings sort that way as text.
-                    String OrderByStatement = "select * from tblcontacts order by fldDateStr, fldTimeOnStr";
-                    MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, OrderByStatement);
+                    MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, "select * from tblcontacts order by fldDateStr, fldTimeOnStr");
 
                     // The rebuild starts only when the ordered query returned as many records as
                     // the loaded list. Otherwise the database is not recreated, the user is told
