@@ -36,7 +36,7 @@ namespace ZalleDor
             txtEntryCall.Focus();
 
             String InputReply = MainWorker.LastLoadedPrimaryKeyNumberIncrement.ToString();
-            int Val = 0;
+            int HighestToKeep = 0;
             Boolean Accepted = false;
 
             if (ShowPrompt)
@@ -50,7 +50,7 @@ namespace ZalleDor
 
                 // Empty or non-numeric input fails the parse and takes the cancel branch, which
                 // restores the cursor and timer without touching the database.
-                Accepted = Int32.TryParse(InputReply, out Val);
+                Accepted = Int32.TryParse(InputReply, out HighestToKeep);
             }
             else
             {
@@ -58,7 +58,7 @@ namespace ZalleDor
                 // LastLoadedPrimaryKeyNumberIncrement is current. That value becomes the cut-off,
                 // so no loaded record lies above it.
                 fileTimer_Tick(null, null);
-                Val = MainWorker.LastLoadedPrimaryKeyNumberIncrement;
+                HighestToKeep = MainWorker.LastLoadedPrimaryKeyNumberIncrement;
                 Accepted = true;
             }
 
@@ -68,8 +68,8 @@ namespace ZalleDor
                 {
                     this.Cursor = Cursors.WaitCursor;
                     // Order matters: the backup is taken before the connection is closed and the
-                    // database at userPathFile is recreated. The worker receives Val only after
-                    // that.
+                    // database at userPathFile is recreated. The worker receives HighestToKeep
+                    // only after that.
                     Backup.BackupNow();
 
                     // Close connection in case user has synced his logs and only wants to use the new location going forward.
@@ -81,7 +81,7 @@ namespace ZalleDor
                     // Set before the worker starts, so no file timer tick reads the file being rewritten.
                     accessingDatabase = true;
                     N3FJPTCP.SortingOrDeleting = true;
-                    BWSaveFileResetCounter.RunWorkerAsync(Val);
+                    BWSaveFileResetCounter.RunWorkerAsync(HighestToKeep);
                 }
                 catch (Exception ex)
                 {
