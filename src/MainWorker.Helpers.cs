@@ -39,15 +39,15 @@ namespace ZalleDor
                 dxsitem.SubItems.Add(new ListViewItem.ListViewSubItem(dxsitem, DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxBearing));
                 dxsitem.SubItems.Add(new ListViewItem.ListViewSubItem(dxsitem, DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxDistance));
                 dxsitem.SubItems.Add(new ListViewItem.ListViewSubItem(dxsitem, OnLineStatus));
-                string dxsMode = DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxStatus.ToUpper();
-                if (dxsMode == "NEW!")
+                string dxsStatus = DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxStatus.ToUpper();
+                if (dxsStatus == "NEW!")
                 {
                     dxsitem.UseItemStyleForSubItems = false;
                     dxsitem.SubItems[6].Font = new Font(l.Font.Name, l.Font.Size, FontStyle.Bold);
                     dxsitem.SubItems[6].ForeColor = Color.Red;
                 }
 
-                if (dxsMode == "UNCONFIRMED!")
+                if (dxsStatus == "UNCONFIRMED!")
                 {
                     dxsitem.UseItemStyleForSubItems = false;
                     dxsitem.SubItems[6].Font = new Font(l.Font.Name, l.Font.Size, FontStyle.Bold);
@@ -61,7 +61,7 @@ namespace ZalleDor
 
                 MiscellaneousFunctions.PlotDXSpotsOnWorldMap(DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxCall, DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxQTH,
                     DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxPrefix, DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxFrequency,
-                    DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxBand, DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxMode, dxsMode);
+                    DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxBand, DXSpotsListACLog.DXSpotslist[DXSpotsListACLog.DXSpotslist.Count - 1].dxMode, dxsStatus);
             }
             catch (Exception)
             {
@@ -336,10 +336,10 @@ namespace ZalleDor
 
                     DataSet records = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, query);
 
-                    int localCCounter = Convert.ToInt32(records.Tables[0].Rows[0].ItemArray[0]);
+                    int primaryKey = Convert.ToInt32(records.Tables[0].Rows[0].ItemArray[0]);
 
                     records.Dispose();
-                    return localCCounter;
+                    return primaryKey;
                 }
                 catch
                 {
@@ -572,21 +572,21 @@ namespace ZalleDor
         {
             try
             {
-                string xPrg = "FENVIDEX's Amateur Contact Log";
+                string programName = "FENVIDEX's Amateur Contact Log";
 
                 if (!Variables.SuppressDXSpotsTextAutofill && QSOList.QSOlist.Count > 0)
                 {
-                    if (xPrg == "FENVIDEX's ARRL November Sweepstakes Contest Log" || xPrg == "FENVIDEX's ARRL 160 Meter Contest Log" || xPrg == "FENVIDEX's ARRL Field Day Contest Log" ||
-                        xPrg == "FENVIDEX's SPAR Winter Field Day Contest Log")
+                    if (programName == "FENVIDEX's ARRL November Sweepstakes Contest Log" || programName == "FENVIDEX's ARRL 160 Meter Contest Log" || programName == "FENVIDEX's ARRL Field Day Contest Log" ||
+                        programName == "FENVIDEX's SPAR Winter Field Day Contest Log")
                     {
                         if (QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldSection != null && QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldSection != "DX")
                         {
                             return " " + QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldSection;
                         }
                     }
-                    if (xPrg == "FENVIDEX's ARRL 10 Meter Contest Log" || xPrg == "FENVIDEX's ARRL 10 Meter Contest Log (DX Version)" || xPrg == "FENVIDEX's ARRL International DX Contest Log (DX Version)" ||
-                        xPrg == "FENVIDEX's ARRL RTTY Roundup Contest Log" || xPrg == "FENVIDEX's CQ WW 160 Contest Log" || xPrg == "FENVIDEX's NAQP Contest Log" || xPrg == "FENVIDEX's NA Sprint Contest Log" ||
-                        xPrg == "FENVIDEX's RAC Contest Log" || xPrg == "FENVIDEX's Ten Ten Contest Log")
+                    if (programName == "FENVIDEX's ARRL 10 Meter Contest Log" || programName == "FENVIDEX's ARRL 10 Meter Contest Log (DX Version)" || programName == "FENVIDEX's ARRL International DX Contest Log (DX Version)" ||
+                        programName == "FENVIDEX's ARRL RTTY Roundup Contest Log" || programName == "FENVIDEX's CQ WW 160 Contest Log" || programName == "FENVIDEX's NAQP Contest Log" || programName == "FENVIDEX's NA Sprint Contest Log" ||
+                        programName == "FENVIDEX's RAC Contest Log" || programName == "FENVIDEX's Ten Ten Contest Log")
                     {
                         int JustAcheckForSPCQSOs = 0;
                         if (QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldSPCNum != null && !int.TryParse(QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldSPCNum, out JustAcheckForSPCQSOs) &&
@@ -595,12 +595,12 @@ namespace ZalleDor
                             return " " + QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldSPCNum;
                         }
                     }
-                    if (xPrg.IndexOf("QSO Party") > -1 || xPrg.IndexOf("Out of") > -1)
+                    if (programName.IndexOf("QSO Party") > -1 || programName.IndexOf("Out of") > -1)
                     {
                         return " " + QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldCountyR;
                     }
 
-                    if (xPrg == "FENVIDEX's Amateur Contact Log")
+                    if (programName == "FENVIDEX's Amateur Contact Log")
                     {
                         string workedState = QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldState;
                         string workedCounty = QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldCountyR;
@@ -913,14 +913,14 @@ namespace ZalleDor
         {
             try
             {
-                double genosineHelp = Math.Sin(UrLat / 57.29577951) * Math.Sin(cntlat / 57.29577951) +
+                double cosCentralAngle = Math.Sin(UrLat / 57.29577951) * Math.Sin(cntlat / 57.29577951) +
                     Math.Cos(UrLat / 57.29577951) * Math.Cos(cntlat / 57.29577951) * Math.Cos((UrLong - cntlong) / 57.29577951);
 
-                double alpha = 57.29577951 * (Math.Atan(-genosineHelp / Math.Sqrt(-genosineHelp * genosineHelp + 1)) + 2 * Math.Atan(1));  // arccosine in deg
+                double alpha = 57.29577951 * (Math.Atan(-cosCentralAngle / Math.Sqrt(-cosCentralAngle * cosCentralAngle + 1)) + 2 * Math.Atan(1));  // arccosine in deg
 
-                double longPathBeginnerSRadCompletionConstant = (Math.Sin(cntlat / 57.29577951) - Math.Sin(UrLat / 57.29577951) * genosineHelp) / (Math.Cos(UrLat / 57.29577951) * Math.Sin(alpha / 57.29577951));
+                double cosBearing = (Math.Sin(cntlat / 57.29577951) - Math.Sin(UrLat / 57.29577951) * cosCentralAngle) / (Math.Cos(UrLat / 57.29577951) * Math.Sin(alpha / 57.29577951));
 
-                double Bearing = Math.Atan(-longPathBeginnerSRadCompletionConstant / Math.Sqrt(-longPathBeginnerSRadCompletionConstant * longPathBeginnerSRadCompletionConstant + 1)) + 2 * Math.Atan(1);
+                double Bearing = Math.Atan(-cosBearing / Math.Sqrt(-cosBearing * cosBearing + 1)) + 2 * Math.Atan(1);
 
                 if (Math.Sin((UrLong - cntlong) / 57.29577951) > 0)
                     return 57.29577951 * Bearing;
@@ -937,12 +937,12 @@ namespace ZalleDor
         {
             try
             {
-                double genosineHelp = Math.Sin(UrLat / 57.29577951) * Math.Sin(cntlat / 57.29577951) +
+                double centralAngle = Math.Sin(UrLat / 57.29577951) * Math.Sin(cntlat / 57.29577951) +
                     Math.Cos(UrLat / 57.29577951) * Math.Cos(cntlat / 57.29577951) * Math.Cos((UrLong - cntlong) / 57.29577951);
 
-                genosineHelp = Math.Atan(-genosineHelp / Math.Sqrt(-genosineHelp * genosineHelp + 1)) + 2 * Math.Atan(1);  // central angle in radians
+                centralAngle = Math.Atan(-centralAngle / Math.Sqrt(-centralAngle * centralAngle + 1)) + 2 * Math.Atan(1);  // central angle in radians
 
-                return 3955.75791314991 * genosineHelp; // miles; kilometers would use 6366.707
+                return 3955.75791314991 * centralAngle; // miles; kilometers would use 6366.707
             }
             catch
             {

@@ -34,14 +34,14 @@ namespace ZalleDor
         {
             // Starts true, so only a .clr name turns off loading of the confirmed colours; an
             // empty name and any other extension keep it on.
-            bool CallingForLOADorQTCsOnly = true;
+            bool LoadConfirmedColors = true;
 
             // The length check runs before the EndsWith test, and ToLower makes the match
             // case-insensitive. For example, "Night.CLR" sets the flag false, while "Night.xml"
             // leaves it true.
             if ((FileName.Length > 0) && (FileName.ToLower().EndsWith(".clr")))
             {
-                CallingForLOADorQTCsOnly = false;
+                LoadConfirmedColors = false;
             }
  
             // The default path is filled in after the extension test, so loading with no argument
@@ -54,7 +54,7 @@ namespace ZalleDor
                 UserPreferencesGeneric upf = new UserPreferencesGeneric();
                 upf.LoadSettingsFile(FileName);
 
-                if (CallingForLOADorQTCsOnly == true)
+                if (LoadConfirmedColors == true)
                 {
                     // The keys named MultiplierColorRemaining, MultiplierColorWorked and
                     // MultiplierColorNeededSpot supply the confirmed-sent, confirmed-received and
