@@ -40,27 +40,27 @@ namespace ZalleDor
                 return true;
             }
 
-            bool b = false;
-            // Strings of three characters or fewer skip this block and keep b false, so they
+            bool valid = false;
+            // Strings of three characters or fewer skip this block and keep valid false, so they
             // always fail.
             if (s.Length > 3)
             {
-                b = true;
+                valid = true;
                 int ign;
                 bool isnum3 = Int32.TryParse(s.Substring(2, 1), out ign);
                 bool isnum4 = Int32.TryParse(s.Substring(3, 1), out ign);
                 if (!isnum3 || !isnum4)
                 {
-                    b = false;
+                    valid = false;
                 }
                 bool isnum1 = Int32.TryParse(s.Substring(0, 1), out ign);
                 bool isnum2 = Int32.TryParse(s.Substring(1, 1), out ign);
                 if (isnum1 || isnum2)
                 {
-                    b = false;
+                    valid = false;
                 }
             }
-            if (!b)
+            if (!valid)
             {
                 if (DisplayMessage)
                 {
@@ -75,7 +75,7 @@ namespace ZalleDor
                     }
                 }
             }
-            return b;
+            return valid;
         }
 
         /// <summary>
@@ -153,7 +153,6 @@ namespace ZalleDor
         /// </summary>
         private static void SaveLogBackground()
         {
-            int counter = 0;
             // A copy is written, so contacts the form adds meanwhile cannot end the loop.
             VariablesQSORecord[] records;
             lock (QSOList.QSOlist)
@@ -163,7 +162,6 @@ namespace ZalleDor
             foreach (VariablesQSORecord o in records)
             {
                 AddRecord(o, 1);
-                counter++;
             }
             AccessDatabaseManager.CloseMDBConnection();
         }
@@ -397,7 +395,6 @@ namespace ZalleDor
                 {
                     if (QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldComputerName == Dns.GetHostName())
                     {
-                        Label l = new Label();
                         PostEnterProcessing(frm, txtCall, txtFrequency);
                     }
                 }
@@ -437,7 +434,6 @@ namespace ZalleDor
                 }
                 if (CW.GoAuto && RigInterface.PH_CWorDig(Variables.currentMode) == "PH")
                 {
-                    Label l = new Label();
                     PhoneWaves.ProcessPHFKeys("F2", frm, lblSmallDialogue);
                 }
                 // The CW send waits for at least two characters in the call field. It goes out
@@ -786,8 +782,7 @@ namespace ZalleDor
                         }
                         if (freq > 0)
                         {
-                            string cdx = " QRV";
-                            string msg = "DX " + StringFunctions.CheckAndReformatForCommaInsteadOfDecimal(freq.ToString("f1")) + " " + call + cdx + "\r\n";
+                            string msg = "DX " + StringFunctions.CheckAndReformatForCommaInsteadOfDecimal(freq.ToString("f1")) + " " + call + " QRV\r\n";
                             telnetWorker.TelnetWrite(msg);
                             N3FJPTCP.FormAction("<CMD><UPDATEDIALOGUE><VALUE>" + msg.Replace("\r\n", "") + " sent!</VALUE></CMD>");
                         }
