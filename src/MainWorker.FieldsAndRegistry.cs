@@ -690,9 +690,8 @@ namespace ZalleDor
                         // recorded, with no download and no prompt.
                         if (Variables.CountryUpdateDate.Length > 0)
                         {
-                          // 6 is the value of DialogResult.Yes. When asking is off, this keeps the
-                          // value equal to a Yes answer.
-                          int result = 6;
+                          // When asking is off, this keeps the value equal to a Yes answer.
+                          int result = (int)DialogResult.Yes;
                           if (Variables.AskBeforeDownloadingCountrylist)
                             {
                                 result = (int)MessageBox.Show("There is a new country list file.  If you would like to download the file now, click Yes.  " +
