@@ -225,7 +225,7 @@ namespace ZalleDor
         /// <summary>
         /// Replace that nasty single quote character with its little sibling.  Otherwise, searching blows up.
         /// </summary>
-        public static string SNSQC(string s)
+        public static string SubstituteNastySingleQuoteCharacter(string s)
         {
             if (s != null && s.Length > 0)
             {
