@@ -939,12 +939,12 @@ namespace ZalleDor
                 if (Variables.LastProgramTableListCheckDate != lastchecked)
                 {
                     Variables.LastProgramTableListCheckDate = lastchecked;
-                    string pl = WebData.GetWebDataString(url, "ISO-8859-1", false, 20000, false, "");
+                    string programList = WebData.GetWebDataString(url, "ISO-8859-1", false, 20000, false, "");
                     string ver = "";
                     string FileName = "";
                     string MD5 = "";
                     string size = "";
-                    foreach (string Line in pl.Split(new string[] { "\r\n" }, StringSplitOptions.None))
+                    foreach (string Line in programList.Split(new string[] { "\r\n" }, StringSplitOptions.None))
                     {
                         string[] s = Line.Split(new char[] { '|' });
                         // A blank line splits into one empty field, fails both name tests and is
