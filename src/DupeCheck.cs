@@ -99,27 +99,27 @@ namespace ZalleDor
                 FormFunctions.SetProgressbarValueSafe(f, p, i);
                 for (int j = i + 1; j < QSOList.QSOlist.Count; j++)
                 {
-                    string timeOned = QSOList.QSOlist[j].fldTimeOnStr;
-                    string timeOnei = QSOList.QSOlist[i].fldTimeOnStr;
+                    string timeOnJ = QSOList.QSOlist[j].fldTimeOnStr;
+                    string timeOnI = QSOList.QSOlist[i].fldTimeOnStr;
 
                     // Times are compared on their first five characters only, so records a few
                     // seconds apart within the same minute match; for example 12:34:10 and
                     // 12:34:55 both become 12:34.
-                    if (timeOned.Length > 5)
+                    if (timeOnJ.Length > 5)
                     {
-                        timeOned = timeOned.Substring(0, 5);
+                        timeOnJ = timeOnJ.Substring(0, 5);
                     }
 
-                    if (timeOnei.Length > 5)
+                    if (timeOnI.Length > 5)
                     {
-                        timeOnei = timeOnei.Substring(0, 5);
+                        timeOnI = timeOnI.Substring(0, 5);
                     }
 
                     // Need at least the same callsign, QSO Date, QSO time, band, and mode to consider as duplicates
                     // Also - if records are otherwise duplicates and have grid square in one and not the other - keep the grid square in the end result
                     if (QSOList.QSOlist[j].fldCall == QSOList.QSOlist[i].fldCall &&
                             QSOList.QSOlist[j].fldDateStr == QSOList.QSOlist[i].fldDateStr &&
-                            timeOned == timeOnei &&
+                            timeOnJ == timeOnI &&
                             QSOList.QSOlist[j].fldBand == QSOList.QSOlist[i].fldBand &&
                             QSOList.QSOlist[j].fldMode == QSOList.QSOlist[i].fldMode)
                     {
@@ -222,7 +222,7 @@ namespace ZalleDor
                     // remove the second record if all compared fields match
                     if (QSOList.QSOlist[j].fldCall == QSOList.QSOlist[i].fldCall &&
                             QSOList.QSOlist[j].fldDateStr == QSOList.QSOlist[i].fldDateStr &&
-                            timeOned == timeOnei &&
+                            timeOnJ == timeOnI &&
                             QSOList.QSOlist[j].fldBand == QSOList.QSOlist[i].fldBand &&
                             QSOList.QSOlist[j].fldMode == QSOList.QSOlist[i].fldMode &&
                             QSOList.QSOlist[j].fldGridR.ToUpper() == QSOList.QSOlist[i].fldGridR.ToUpper() &&
@@ -265,7 +265,7 @@ namespace ZalleDor
             FormFunctions.SetControlVisibility(f, p, false);
         }
 
-        public static void ListPrevousContacts(string CallToCheck, ListView l)
+        public static void ListPreviousContacts(string CallToCheck, ListView l)
         {
             // The temp list is cleared first so it holds only this call's matches; the match is
             // exact and case-sensitive.
@@ -280,7 +280,7 @@ namespace ZalleDor
             MainWorker.ListCallsInTempList(l, QSOListTemp.QSOlistTemp.Count);
         }
 
-        public static void ListPrevousContactsIncludingPartials(string CallToCheck, ListView l)
+        public static void ListPreviousContactsIncludingPartials(string CallToCheck, ListView l)
         {
             QSOListTemp.QSOlistTemp.Clear();
             foreach (VariablesQSORecord rec in QSOList.QSOlist)

@@ -25,7 +25,7 @@ namespace ZalleDor
         /// </summary>
         private bool LoadingForm1 = true;
 
-        private bool NeedToSaveColumnWdith3 = true;
+        private bool NeedToSaveColumnWidth3 = true;
 
         private bool NeedToSaveDXColumnWidth3 = true;
 

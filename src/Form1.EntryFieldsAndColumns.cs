@@ -563,7 +563,7 @@ namespace ZalleDor
                 // With the flag off, the Width3 file is deleted, so the next LoadColumnWidth3
                 // finds no saved widths. With it on, widths are saved only if column 4 is wider
                 // than 20 pixels.
-                if (NeedToSaveColumnWdith3)
+                if (NeedToSaveColumnWidth3)
                 {
                     if (listView1.Columns[4].Width > 20)
                     {

@@ -136,7 +136,7 @@ namespace ZalleDor
                     MainWorker.SaveSettings("");
                     mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem.Text = "Start a New Log with the &Current Database File Name: (" + MainWorker.userPathFile + ")";
                     UpdateLblFileName();
-                    MainWorker.GetEditDeleteDateFromFileAttibute(MainWorker.userPathFile);
+                    MainWorker.GetEditDeleteDateFromFileAttribute(MainWorker.userPathFile);
                     lblDialogue.Text = "Ready to begin!";
                     TellTCPClientsAboutFileChange();
                     WSJTWorker.Reindex();

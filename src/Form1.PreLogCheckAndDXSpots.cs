@@ -132,7 +132,7 @@ namespace ZalleDor
         {
         }
         
-        private void PopulaterMasterSectionList()
+        private void PopulateMasterSectionList()
         {
             // The ARRL and RAC sections, one for each lblSec label, a line per call area. The two
             // arrays are parallel, and LookupFullSectionName reads SectionCounter entries of them.

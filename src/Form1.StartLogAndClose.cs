@@ -64,7 +64,7 @@ namespace ZalleDor
             aboutToolStripMenuItem.Text = "About FENVIDEX's Amateur Contact Log " + Constants.ProgramVersion;
 
             AssignLabelsAndEventsOnLoad();
-            PopulaterMasterSectionList();
+            PopulateMasterSectionList();
             PopulateComboBoxes();
             SetToolTips();
 
@@ -524,7 +524,7 @@ namespace ZalleDor
                     Variables.FormLocationY = 0;
                     Variables.FormWidth = 0;
                     Variables.FormHeight = 0;
-                    NeedToSaveColumnWdith3 = false;
+                    NeedToSaveColumnWidth3 = false;
                     NeedToSaveDXColumnWidth3 = false;
                 }
                 else

@@ -367,7 +367,7 @@ namespace ZalleDor
 
                     if (!DontRecordDate)
                     {
-                        GetEditDeleteDateFromFileAttibute(file);
+                        GetEditDeleteDateFromFileAttribute(file);
                         N3FJPTCP.Send("<CMD><EDITDELETEEVENT></CMD>");
                     }
                 }
@@ -413,7 +413,7 @@ namespace ZalleDor
         /// <summary>
         /// Retrieve the filetime of the most recent edit/delete action from the edit/delete file; use the current UTC time if it is not available.
         /// </summary>
-        public static void GetEditDeleteDateFromFileAttibute(string file)
+        public static void GetEditDeleteDateFromFileAttribute(string file)
         {
             if (ApplicationPath.FileExists(file) && file.Length > 3)
             {

@@ -99,7 +99,7 @@ namespace ZalleDor
             // reopen it on the default log if that path no longer exists.
             AccessDatabaseManager.OpenAccessPersistentConnection(userPathFile);
             CheckLogOnStartup();
-            GetEditDeleteDateFromFileAttibute(userPathFile);
+            GetEditDeleteDateFromFileAttribute(userPathFile);
             CheckFilePathAgainstRegistrySettings();
             // Read from the shared folder, where the copy step has already placed the distributed
             // file if the user had none.

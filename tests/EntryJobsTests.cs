@@ -269,7 +269,7 @@ namespace ZalleDor.Tests
             Form1 f = NewForm();
             // Form1_Load wires the section labels; the form is not shown, so this runs it by hand.
             Call(f, "AssignLabelsAndEventsOnLoad");
-            Call(f, "PopulaterMasterSectionList");
+            Call(f, "PopulateMasterSectionList");
             VariablesQSORecord worked = Qso("W1AW", "20", "CW");
             worked.fldSection = "EMA";
             // A contact that came without a grid square.
