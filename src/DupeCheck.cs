@@ -9,7 +9,7 @@ namespace ZalleDor
         /// <summary>
         /// All database dupe queries go through this lock so only one runs at a time.
         /// </summary>
-        private static object SpinLock = new object();
+        private static object LogFileLock = new object();
 
         // Dup checking
         public static int DupeCheckFromFile(string CallToCheck)
@@ -55,7 +55,7 @@ namespace ZalleDor
         /// </summary>
         private static int CheckifDupe(string SQLCommand)
         {
-            lock (SpinLock)
+            lock (LogFileLock)
             {
                 if (ApplicationPath.FileExists(MainWorker.userPathFile))
                 {

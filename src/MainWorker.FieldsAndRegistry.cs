@@ -130,7 +130,7 @@ namespace ZalleDor
        
         public static bool DisplayingRoute66 = false;
 
-        private static object SpinLock = new Object();
+        private static object LogFileLock = new Object();
          
 
 

@@ -116,7 +116,7 @@ namespace ZalleDor
    
         /// <summary>
         /// The new row's text is built before the lock is taken, and only the send runs inside
-        /// SpinLock. StayOpen 0 uses the reset-counter call against userPathFile, and 1 uses the
+        /// LogFileLock. StayOpen 0 uses the reset-counter call against userPathFile, and 1 uses the
         /// stay-open call. Any other value sends nothing and ends in the warning box. Failures of
         /// both kinds are shown to the user and never rethrown, so the caller cannot tell whether
         /// the row was stored. The in-memory list is left alone; UpdateLogFile can pick the row up
@@ -151,9 +151,9 @@ namespace ZalleDor
                     + SubstituteNastySingleQuoteCharacter(qso.fldState) + "' , '" + SubstituteNastySingleQuoteCharacter(qso.fldStation) + "' , '" + SubstituteNastySingleQuoteCharacter(qso.fldTenTen) + "' , '" + SubstituteNastySingleQuoteCharacter(qso.fldTimeOffStr) + "' , '"
                     + SubstituteNastySingleQuoteCharacter(qso.fldTimeOnStr) + "' , '" + SubstituteNastySingleQuoteCharacter(qso.fldTransmitterID) + "')";
 
-            // SpinLock is the same lock that OpenLogFile and UpdateLogFile take, so a write cannot
+            // LogFileLock is the same lock that OpenLogFile and UpdateLogFile take, so a write cannot
             // interleave with a reload of the list.
-            lock (SpinLock)
+            lock (LogFileLock)
             {
                 try
                 {
@@ -236,9 +236,9 @@ namespace ZalleDor
                 return;
             }
 
-            lock (SpinLock)
+            lock (LogFileLock)
             {
-                // Locks are taken as SpinLock first and then the list, the same order
+                // Locks are taken as LogFileLock first and then the list, the same order
                 // UpdateLogFile uses. Keeping that order prevents the two from deadlocking each
                 // other. Both are held until the list is filled again, so no other thread sees or
                 // changes it half-loaded.
@@ -318,7 +318,7 @@ namespace ZalleDor
         {
 
 
-            lock (SpinLock)
+            lock (LogFileLock)
             {
                 lock (QSOList.QSOlist)
                 {
@@ -384,7 +384,7 @@ namespace ZalleDor
         /// Runs the caller's SQL and replaces QSOListTemp.QSOlistTemp with the result. The query
         /// must return every column that PopulateListQSORecordFromDatarow reads, for example with
         /// select *. A missing column makes the DataRow indexer throw, and nothing here catches it.
-        /// The clear is locked, but the refill runs outside the lock, and SpinLock is not taken.
+        /// The clear is locked, but the refill runs outside the lock, and LogFileLock is not taken.
         /// </summary>
         public static void RetrieveTempRecordsQuery(string ConnectionString, string SQLString)
         {
