@@ -201,7 +201,7 @@ namespace ZalleDor
                 MainWorker.AddRecord(ReceivedData, 0);
                 MainWorker.LastLoadedPrimaryKeyNumberIncrement++;
 
-                MainWorker.CCounter++;
+                MainWorker.ContactCounter++;
 
                 MainWorker.UploadOnEntryAll(lblDialogue);
 

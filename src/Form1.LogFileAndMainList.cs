@@ -203,7 +203,7 @@ namespace ZalleDor
                             if (fileRecords == -1) return;
 
                             // On -2 the in-memory log, the counter and the last-loaded keys are
-                            // cleared. When the file can be read again, CCounter is 0, so the
+                            // cleared. When the file can be read again, ContactCounter is 0, so the
                             // branch below does a full reload.
                             if (fileRecords == -2)
                             {
@@ -211,25 +211,25 @@ namespace ZalleDor
                                 MessageBox.Show("Unable to connect to your log file.  The most likely causes are that a network error caused this client to become disconnected or the file path is no longer valid." + "\r\n\r\n" + "If the server is down but will be up shortly, click OK to close this message box and then press Esc to reconnect to the server after it is back on line." + "\r\n\r\n" + "If the file has been moved to a new location, please click File > Open, navigate to your log file and select it." + "\r\n\r\n" + MainWorker.userPathFile, "Unable To Connect to the Log File", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                                 
                                 QSOList.QSOlist.Clear();
-                                MainWorker.CCounter = 0;
+                                MainWorker.ContactCounter = 0;
                                 MainWorker.LastLoadedPrimaryKey = 0;
                                 MainWorker.LastLoadedPrimaryKeyNumberIncrement = 0;
                                 MainWorker.ListCallsInMainList(this, listView1, -1);
                                 UpdateCountLabel();
                             }
 
-                            // Comparing the file's record count with CCounter is how additions by
+                            // Comparing the file's record count with ContactCounter is how additions by
                             // other stations are noticed. A -2 result never gets past here because
                             // it fails the > -1 test.
-                            if (fileRecords != MainWorker.CCounter && fileRecords > -1)
+                            if (fileRecords != MainWorker.ContactCounter && fileRecords > -1)
                             {
                                 fileTimer.Enabled = false;
                                 // Fewer records in the file than loaded means something was
                                 // removed, so only a full reload is correct; a count of 0 loaded
                                 // also forces a full reload. Otherwise new rows are fetched
-                                // incrementally. Example: CCounter 120 and file 118 reloads
+                                // incrementally. Example: ContactCounter 120 and file 118 reloads
                                 // everything, while file 123 calls UpdateLogFile.
-                                if (fileRecords < MainWorker.CCounter || MainWorker.CCounter == 0)
+                                if (fileRecords < MainWorker.ContactCounter || MainWorker.ContactCounter == 0)
                                 {
                                     MainWorker.OpenLogFile(MainWorker.userPathFile);    
                                 }
@@ -499,9 +499,9 @@ namespace ZalleDor
                         }
                     }
 
-                    // Setting CCounter to the in-memory count keeps fileTimer_Tick from seeing a
+                    // Setting ContactCounter to the in-memory count keeps fileTimer_Tick from seeing a
                     // count mismatch and reloading right after this delete.
-                    MainWorker.CCounter = QSOList.QSOlist.Count;
+                    MainWorker.ContactCounter = QSOList.QSOlist.Count;
 
                     if (!NetworkLogging.TCPNetworkLogging)
                     {

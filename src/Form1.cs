@@ -592,7 +592,7 @@ namespace ZalleDor
 
 						QSOList.QSOlist.Add(NewQSO);
 
-						MainWorker.CCounter=QSOList.QSOlist.Count;
+						MainWorker.ContactCounter=QSOList.QSOlist.Count;
 
 						if(!Variables.ListPreviousMatchesOnCallTab)
 							MainWorker.InsertCallInMainList(this,listView1,-1,NewQSO);
@@ -639,7 +639,7 @@ namespace ZalleDor
 
 						QSOList.QSOlist.Add(TempQSO);
 
-						MainWorker.CCounter=QSOList.QSOlist.Count;
+						MainWorker.ContactCounter=QSOList.QSOlist.Count;
 
 						// During a reload the counter follows the key of the last record received,
 						// not the largest one. LIST then sorts the list by key.
@@ -657,7 +657,7 @@ namespace ZalleDor
 
 						QSOList.QSOlist.Clear();
 
-						MainWorker.CCounter =0;
+						MainWorker.ContactCounter =0;
 
 						MainWorker.CWContactCount =0;
 
@@ -720,7 +720,7 @@ namespace ZalleDor
 
 						int.TryParse(StringFunctions.ParseFieldInXMLRecord(data,"LAST"),out last);
 
-						if(counter!=MainWorker.CCounter || last!=MainWorker.LastLoadedPrimaryKeyNumberIncrement)
+						if(counter!=MainWorker.ContactCounter || last!=MainWorker.LastLoadedPrimaryKeyNumberIncrement)
 						{
 							NBaC.SendFromClientToServer("<BOR><NTWK><OPEN>");
 						}
@@ -750,7 +750,7 @@ namespace ZalleDor
 							QSOList.QSOlist.RemoveAt(QSOIndex);
 						}
 
-						MainWorker.CCounter=QSOList.QSOlist.Count;
+						MainWorker.ContactCounter=QSOList.QSOlist.Count;
 
 						if(QSOList.QSOlist.Count>0)
 						{

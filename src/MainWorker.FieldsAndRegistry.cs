@@ -50,7 +50,7 @@ namespace ZalleDor
         public static string ProgramDataPathSettings = "";
 
 
-        public static int CCounter = 0;
+        public static int ContactCounter = 0;
         public static int LastLoadedPrimaryKeyNumberIncrement = 0;
         public static int LastLoadedPrimaryKey = 0;
         public static string LastEditDeleteWriteDateString = "";

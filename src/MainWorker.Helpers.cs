@@ -276,17 +276,17 @@ namespace ZalleDor
                 {
                     if (!CheckIfFileHasBeenModifiedByAnotherUser(ConnectionString))
                     {
-                        return CCounter;
+                        return ContactCounter;
                     }
 
                     string query = "SELECT COUNT(*) FROM tblcontacts";
 
                     DataSet records = AccessDatabaseManager.GetDatasetResetCounter(userPathFile, query);
 
-                    int localCCounter = Convert.ToInt32(records.Tables[0].Rows[0].ItemArray[0]);
+                    int contactCount = Convert.ToInt32(records.Tables[0].Rows[0].ItemArray[0]);
 
                     records.Dispose();
-                    return localCCounter;
+                    return contactCount;
                 }
                 catch
                 {

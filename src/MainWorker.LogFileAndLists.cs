@@ -263,7 +263,7 @@ namespace ZalleDor
                         {
                             // The totals are zeroed before UpdateScoreTotals adds each row again; without
                             // this step, reopening the log would count every contact twice.
-                            CCounter = 0;
+                            ContactCounter = 0;
                             CWContactCount = 0;
                             PHContactCount = 0;
                             DIGContactCount = 0;
@@ -287,11 +287,11 @@ namespace ZalleDor
 
                                     UpdateScoreTotals(qso);
                                     // After the loop this holds the highest key. For example, rows keyed
-                                    // 3, 7 and 12 leave it at 12 and set CCounter to 3.
+                                    // 3, 7 and 12 leave it at 12 and set ContactCounter to 3.
                                     LastLoadedPrimaryKey = qso.fldPrimaryKey;
 
                                 }
-                                CCounter = QSOList.QSOlist.Count;
+                                ContactCounter = QSOList.QSOlist.Count;
                                 LastLoadedPrimaryKeyNumberIncrement = LastLoadedPrimaryKey;
                             }
                         }
@@ -360,9 +360,9 @@ namespace ZalleDor
                                     LastLoadedPrimaryKey = qso.fldPrimaryKey;
                                 }
 
-                                // CCounter becomes the whole list's length, not the number of rows
+                                // ContactCounter becomes the whole list's length, not the number of rows
                                 // added in this pass.
-                                CCounter = QSOList.QSOlist.Count;
+                                ContactCounter = QSOList.QSOlist.Count;
                                 LastLoadedPrimaryKeyNumberIncrement = LastLoadedPrimaryKey;
 
                             }

@@ -385,7 +385,7 @@ namespace ZalleDor
                 }
                 else if (message.StartsWith("<BOR><NTWK><CHECK>", StringComparison.Ordinal))
                 {
-                    Write(from, "<BOR><NTWK><FROM>" + Dns.GetHostName() + "</FROM><TRANSACTION>CHECK</TRANSACTION><XMLDATA><COUNT>" + MainWorker.CCounter +
+                    Write(from, "<BOR><NTWK><FROM>" + Dns.GetHostName() + "</FROM><TRANSACTION>CHECK</TRANSACTION><XMLDATA><COUNT>" + MainWorker.ContactCounter +
                         "</COUNT><LAST>" + MainWorker.LastLoadedPrimaryKeyNumberIncrement + "</LAST></XMLDATA><EOR>");
                 }
                 else

@@ -64,7 +64,7 @@ namespace ZalleDor.Tests
             network.SaveSettingsFile(MainWorker.userPathSettings + "/NetworkDisplaySettings.xml");
             // A client opens no log file, so nothing else sets the counters of a new start.
             QSOList.QSOlist.Clear();
-            MainWorker.CCounter = 0;
+            MainWorker.ContactCounter = 0;
             MainWorker.LastLoadedPrimaryKeyNumberIncrement = 0;
             NetworkList.Networklist.Clear();
             return new StartTests.UserAtStart();
@@ -231,7 +231,7 @@ namespace ZalleDor.Tests
                 client.Send(Transaction("CLEAR", ""));
                 client.Send(Transaction("GET", Record("K1ABC", 1, "")));
                 client.Send(Transaction("LIST", ""));
-                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 1 && MainWorker.CCounter == 1), "step 17");
+                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 1 && MainWorker.ContactCounter == 1), "step 17");
 
                 // The client's contact goes to the server only; it is listed when it comes back.
                 ((TextBox)Field(user.Window, "txtEntryCall")).Text = "JA1XYZ";
@@ -277,12 +277,12 @@ namespace ZalleDor.Tests
             using (StartTests.UserAtStart user = new StartTests.UserAtStart())
             {
                 QSOList.QSOlist.Clear();
-                MainWorker.CCounter = 0;
+                MainWorker.ContactCounter = 0;
                 // The other copy writes to the same file.
                 MainWorker.AddRecord(new VariablesQSORecord { fldCall = "VE3XYZ", fldBand = "40", fldMode = "CW", fldModeContest = "CW", fldDateStr = "2026/12/18", fldTimeOnStr = "13:00" }, 0);
                 user.Window.fileTimer_Tick(null, EventArgs.Empty);
                 Assert.Contains(QSOList.QSOlist, q => q.fldCall == "VE3XYZ");
-                Assert.Equal(1, MainWorker.CCounter);
+                Assert.Equal(1, MainWorker.ContactCounter);
 
                 // An update reads a second contact on its own; the updates after it find nothing
                 // new and change nothing, so no contact is counted twice.
